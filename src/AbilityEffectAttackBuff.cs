@@ -1,0 +1,134 @@
+using UnityEngine;
+
+public class AbilityEffectAttackBuff : BaseAbilityEffect 
+{
+    public bool autoAttackReset = false;
+
+    //stat modifications
+    public float attackBuff = 0;
+    private int attackModVal = 0;
+
+    public float attackSpeedBuff = 0;
+    private float attackSpeedModVal = 0;
+
+    public int accuracyBuff = 0;
+
+    public float rangeBuff = 0;
+    private float rangeMod = 0;
+
+    public int penetrationBuff = 0;
+
+    public float critChance = 0;
+    public float critDamage = 0;
+
+    public override void initialize_effect()
+    {
+        TimeBasedAbility timeBasedAbility = GetComponent<TimeBasedAbility>();
+        float duration = timeBasedAbility.abilityDuration;
+        PassiveAbility.StatModData statData = new PassiveAbility.StatModData();
+
+        statData.abilityID = timeBasedAbility.abilityID;
+        statData.abilityDuration = duration;
+        statData.stackCount = timeBasedAbility.maxStackCount;
+        statData.spriteRef = timeBasedAbility.buffIconDisplay;
+        statData.statList = new System.Collections.Generic.List<PassiveAbility.StatModifier>();
+
+        if(attackBuff != 0)
+        {
+            int prevAttackVal;
+            prevAttackVal = character.combatData.damage;
+            character.combatData.damage = (int)(character.combatData.damage * attackBuff / 100.0f);
+            attackModVal = character.combatData.damage - prevAttackVal;
+            character.combatData.damage = prevAttackVal;
+
+            statData.statList.Add(new PassiveAbility.StatModifier() {
+                int32StatVal = attackModVal,
+                statIdentifier = PassiveAbility.StatIdentifier.DAMAGE
+            });
+        }
+
+        if (attackSpeedBuff != 0)
+        {            
+            float prevAttackSpeed = character.combatData.reloadTime * (1.0f / attackSpeedBuff);
+            attackSpeedModVal = prevAttackSpeed - character.combatData.reloadTime;
+
+            statData.statList.Add(new PassiveAbility.StatModifier() {
+                floatStatVal = attackSpeedModVal,
+                statIdentifier = PassiveAbility.StatIdentifier.FIREDELAY
+            });
+        }
+
+        if (accuracyBuff != 0)
+        {
+            character.combatData.accuracy += accuracyBuff;
+
+            statData.statList.Add(new PassiveAbility.StatModifier()
+            {
+                int32StatVal = accuracyBuff,
+                statIdentifier = PassiveAbility.StatIdentifier.ACCURACY
+            });
+        }
+
+        if(rangeBuff != 0)
+        {
+            float preModEnergy = character.combatData.range;
+            rangeMod = ((preModEnergy * rangeBuff) - preModEnergy);
+
+            Debug.Log(rangeMod);
+
+            statData.statList.Add(new PassiveAbility.StatModifier()
+            {
+                floatStatVal = rangeMod,
+                statIdentifier = PassiveAbility.StatIdentifier.RANGE
+            });
+        }
+
+        if (penetrationBuff != 0)
+        {
+            character.combatData.armorPen += penetrationBuff;
+
+            statData.statList.Add(new PassiveAbility.StatModifier()
+            {
+                int32StatVal = penetrationBuff,
+                statIdentifier = PassiveAbility.StatIdentifier.ARMORPEN
+            });
+        }
+
+        if (critChance != 0)
+        {
+            statData.statList.Add(new PassiveAbility.StatModifier()
+            {
+                floatStatVal = critChance,
+                statIdentifier = PassiveAbility.StatIdentifier.CRITRATE
+            });
+        }
+
+        if (critDamage != 0)
+        {
+            statData.statList.Add(new PassiveAbility.StatModifier()
+            {
+                floatStatVal = critDamage,
+                statIdentifier = PassiveAbility.StatIdentifier.CRITHIT
+            });
+        }
+
+        if(autoAttackReset)
+        {
+            character.attackNode.reload_reset();
+        }
+
+        AOEBuffAbilityEffect aoeBuffScript = GetComponent<AOEBuffAbilityEffect>();
+        if (aoeBuffScript == null)
+        {
+            character.statModifiedTracker.add_modifier(statData);
+        }
+        else
+        {
+            aoeBuffScript.add_new_modifier(statData);
+        }      
+    }
+
+    public override void deactivate_effect()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class AbilityPopupActivator : MonoBehaviour {
+
+	public string whatThisDoes;
+	public int abilityRef;
+
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class CombatAudioController : MonoBehaviour {
+    public AudioSource[] audioList;
+    private AudioSource curPlayingAudio;
+    
+    public void play_ref_audio(int inputOpt)
+    {
+        curPlayingAudio = audioList[inputOpt];
+        audioList[inputOpt].Play();
+    }
+
+
+    public void stop_current_audio()
+    {
+        curPlayingAudio.Stop();
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+
+public class CombatFieldData : MonoBehaviour {
+    public GameObject p1PlayerTurrets;
+    public GameObject p3PlayerTurrets;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DeckRestoreServer : MonoBehaviour {
+    public void restore_deck(){
+    }
+}

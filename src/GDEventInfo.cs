@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using System.ServiceModel;
+using System.Net.NetworkInformation;
+using System.Net.Security;
+using SimpleJSON;
+
+public class GDEventInfo {
+    public string eventID;
+    public string eventStart;
+    public string eventEnd;
+
+    public List<GDEventEntry> achievementEntry; // main source loaded from
+
+    public Dictionary<string, GDEventBucket> clearConditionDictionary; //for faster lookup only
+
+    public GDEventInfo()
+    {
+        eventID = "REQUIRED_FIELD";
+        eventStart = "NOT_USED";
+        eventEnd = "NOT_USED";
+        achievementEntry = new List<GDEventEntry>();
+        clearConditionDictionary = new Dictionary<string, GDEventBucket>();
+    }
+    public GDEventInfo(string dataInput)
+    {
+        var parsedData = JSON.Parse(dataInput); // convert input to json
+        eventID = parsedData["eventID"].Value;
+        eventStart = parsedData["eventStart"].Value;
+        eventEnd = parsedData["eventEnd"].Value;
+
+        achievementEntry = new List<GDEventEntry>();
+        clearConditionDictionary = new Dictionary<string, GDEventBucket>(); // create evententry container
+
+        for (int i = 0; !string.IsNullOrEmpty(((object)parsedData["achievementEntry"][i]).ToString()); i++)
+        {
+            GDEventEntry tempEntry = new GDEventEntry(((object)parsedData["achievementEntry"][i]).ToString());
+            achievementEntry.Add(tempEntry);
+            if (!clearConditionDictionary.ContainsKey(tempEntry.conditionID))
+            {
+                clearConditionDictionary[tempEntry.conditionID] = new GDEventBucket(tempEntry);
+            }
+            clearConditionDictionary[tempEntry.conditionID].eventEntries.Add(tempEntry);
+        }
+    }
+    public void FillTestData()
+    {
+        for (int i = 0; i < 5; i++)
+        {
+            GDEventEntry tempEntry = new GDEventEntry();
+            tempEntry.conditionID = "incre_test";
+            tempEntry.incReq = 1 + 2*i; // 1 3 5 7 9
+            achievementEntry.Add(tempEntry);
+            if (!clearConditionDictionary.ContainsKey(tempEntry.conditionID))
+            {
+                clearConditionDictionary[tempEntry.conditionID] = new GDEventBucket(tempEntry);
+            }
+            clearConditionDictionary[tempEntry.conditionID].eventEntries.Add(tempEntry);
+        }
+    }
+    public override string ToString()
+    {
+        return ToJSON().ToString();
+    }
+
+
+    public JSONNode ToJSON()
+    {
+        JSONNode retVal = new JSONClass();
+
+        retVal["eventID"] = eventID;
+        retVal["eventStart"] = eventStart;
+        retVal["eventEnd"] = eventEnd;
+
+        for (int i = 0; i < achievementEntry.Count; i++)
+        {
+            retVal["achievementEntry"][-1] = JSON.Parse(achievementEntry[i].ToString());
+        }
+
+        return retVal;
+    }
+
+    public GDEventTracker CreatePlayerTracker()
+    {
+        GDEventTracker playerTracker = new GDEventTracker(this);
+        return playerTracker;
+    }
+}
+
+public class GDEventBucket
+{
+    public string conditionID;
+    public GDEventEntry.CLEAR_CONDITION clearCondition;
+
+    public List<GDEventEntry> eventEntries;
+
+    public GDEventBucket(GDEventEntry entry)
+    {
+        conditionID = entry.conditionID;
+        clearCondition = entry.clearCondition;
+        eventEntries = new List<GDEventEntry>();
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public class PauseButton : Button {
+
+    public GameObject pauseMenu;
+
+    public override void OnPointerUp(PointerEventData eventData)
+    {
+        UserData.gamePaused = true;
+        Time.timeScale = 0;
+        pauseMenu.SetActive(true);
+    }
+
+    void OnApplicationPause(bool inputFlag)
+    {
+        if(inputFlag)
+        {
+            UserData.gamePaused = true;
+            Time.timeScale = 0;
+            pauseMenu.SetActive(true);
+        }
+    }
+}

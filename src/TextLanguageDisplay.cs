@@ -1,0 +1,5 @@
+using UnityEngine;
+using TMPro;
+
+public class TextLanguageDisplay : MonoBehaviour {
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class TurretPlacer : MonoBehaviour {
+
+	public GameObject turretObj;
+
+	public GameObject initialize_turret_start(){
+		return (GameObject) Instantiate (turretObj, this.transform.position, this.gameObject.transform.rotation);
+	}
+}
