@@ -4,7 +4,7 @@ public class AchievementEventTester : MonoBehaviour {
 
     private ArmorBlitzServerServicesClient serviceClient;
 
-    private string serverIPAddress = "http://203.0.113.10:80/ArmorBlitzServerService/File%20Backup%20Service";
+    private string serverIPAddress { get { WCFServerConnection.InitializeServerEP(); return WCFServerConnection.inputURL; } }
 
     private static GDEventInfo eventInfo;
     private static GDEventTracker eventTracker;

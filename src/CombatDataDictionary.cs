@@ -12,6 +12,8 @@ public class CombatDataDictionary : MonoBehaviour
     private void initialize_dictionary()
     {
         chapterDictionary = new Dictionary<string, CombatData>();
+        foreach (CombatChapter chapter in chapterList)
+            foreach (CombatData combat in chapter.combatDataList) chapterDictionary[combat.name] = combat;
     }
 
     public CombatData find_combat_data(string combatNameRef)

@@ -8,7 +8,7 @@ using SimpleJSON;
 public class GDEventEntry
 { // subject to change!
     public enum CLEAR_CONDITION { INCREMENTAL, BOOLEAN };
-    public enum REWARD_TYPE { UNIT, ITEM, UNKNOWN, RESOURCE, DROPTABLE };
+    public enum REWARD_TYPE { UNIT, ITEM, UNKNOWN, RESOURCE, DROPTABLE, MED_KIT };
 
     #region attributes_definition
     public string title;

@@ -232,4 +232,10 @@ public class GameData
     public static float unitWidthOffset = 3f;
 
     public static bool damageTakenDisplay = true;
+
+    //state of a scouting slot (UserData.ScoutSaveData.state)
+    public enum ScoutingState { NONE, AVAILABLE, CONFIRMED, DEPLOYED, RETURNING, RETURNED, INJURED, DIED = INJURED }
+
+    //kind of a scouting journal event (ScoutingEventHandler.ScoutingEvent.eventType)
+    public enum ScoutingEventType { OIL, METAL, CURRENCY, CORE, ITEM, HURT, PERMAHURT, DEADLY }
 }

@@ -170,6 +170,7 @@ public class MainNetworkManager : MonoBehaviour {
 
             currentNetworkRequest = new List<ServerRequestData>();
             requestHandleThread = new Thread(HandleNetworkRequest);
+            requestHandleThread.IsBackground = true;
 
             requestHandleThread.Start();
 
@@ -178,8 +179,6 @@ public class MainNetworkManager : MonoBehaviour {
 
         ~NetworkHandler()
         {
-            requestHandleThread.Abort();
-
             while (requestHandleThread.IsAlive) { }
         }
 

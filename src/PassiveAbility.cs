@@ -16,7 +16,8 @@ public class PassiveAbility : MonoBehaviour {
         RANGE,
         EVASION,
         TURNSPEED,
-        MOVESPEED      
+        MOVESPEED,
+        NONE
         
     }
 

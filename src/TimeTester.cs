@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class TimeTester : MonoBehaviour {
 
-    private static string liveBuildURL = "http://203.0.113.10:80/ArmorBlitzServerService/File%20Backup%20Service";
+    private static string liveBuildURL { get { WCFServerConnection.InitializeServerEP(); return WCFServerConnection.inputURL; } }
 
     private string returnTime(){
         return System.DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss");

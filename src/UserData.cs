@@ -74,7 +74,7 @@ public class UserData
         }
     }
 
-    public static bool CheckTankObtained(string tankID, bool addTankToHistory)
+    public static bool CheckTankObtained(string tankID, bool addTankToHistory = false)
     {
         //if the tank id exists in the history, return it
         if(tankObtainedHistory.Contains(tankID))
@@ -429,7 +429,7 @@ public class UserData
 
     //add resources to appropriate type of resource
     //the return value is the difference that goes above max
-    public static int add_resource(ResourceType resType, int resourceToAdd, bool allowOverflow)
+    public static int add_resource(ResourceType resType, int resourceToAdd, bool allowOverflow = true)
     {
         ResourceTracker tempRef;
         if(resType == ResourceType.Oil)
@@ -569,7 +569,7 @@ public class UserData
         };
     }
 
-    public static bool add_tank_to_collection(TankSaveData inputTankData, bool overrideDisplay, bool showAnimation, bool saveRequired)
+    public static bool add_tank_to_collection(TankSaveData inputTankData, bool overrideDisplay, bool showAnimation = true, bool saveRequired = false)
     {
         bool returnVal = true;
         if(tankList.Count < maxCardLimit)

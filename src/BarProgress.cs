@@ -1,0 +1,2 @@
+//BarProgress is the same bar as CustomBarModifier (update_bar(float)): the name resolves to it.
+global using BarProgress = global::CustomBarModifier;

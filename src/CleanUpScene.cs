@@ -1,0 +1,6 @@
+using UnityEngine;
+
+//Clean up of the battle scene (CombatResultScreen.sceneCleaner).
+public class CleanUpScene : MonoBehaviour
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+//The battle's story dialogue display (CombatInitializer.dialogueSystem).
+public class DialogueSystem : MonoBehaviour
+{
+}

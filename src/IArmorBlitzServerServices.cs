@@ -1,0 +1,14 @@
+using System;
+using System.ServiceModel;
+
+//Stands in for the game's missing WCF service contract (generated with its proxy, ArmorBlitzServerServicesClient).
+//SOAP 1.1 actions: http://tempuri.org/IArmorBlitzServerServices/<Operation>.
+[ServiceContract(Namespace = "http://tempuri.org/")]
+public interface IArmorBlitzServerServices {
+
+    [OperationContract]
+    string SendServerRequest(string request);
+
+    [OperationContract]
+    string LogInUser(string userEmail, DateTime loginTime);
+}

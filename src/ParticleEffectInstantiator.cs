@@ -1,0 +1,12 @@
+using UnityEngine;
+
+//Spawns a copy of its particle effect where this object stands.
+public class ParticleEffectInstantiator : MonoBehaviour {
+
+	public GameObject particleEffect;
+
+	public GameObject instantiate_particle_effect(){
+		GameObject effect = Instantiate(particleEffect, transform.position, transform.rotation);
+		return effect;
+	}
+}
