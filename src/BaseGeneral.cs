@@ -4,6 +4,7 @@ using UnityEngine;
 //The general (lieutenant) of one side: stands at its base (it does not march), defends itself with its turrets
 //and carries the general abilities, aimed at a point of the battlefield (GeneralAbilityUse for the player,
 //SimpleAILogic for the enemy). The battle is lost when its general is destroyed.
+[RequireComponent(typeof(Animation))] //idle, aiming ("attackaim", AimActivationAbility) and "death" (CombatBaseScript)
 public class BaseGeneral : CharacterBaseBehavior
 {
     [HideInInspector]

@@ -16,9 +16,6 @@ public class ItemDisplay : MonoBehaviour
     GameObject owner;
     bool selected;
 
-    //The item once taken out of the inventory by remove_item_reference
-    UserData.ItemData takenItem;
-
     public int ItemType
     {
         get { return itemType; }
@@ -70,16 +67,10 @@ public class ItemDisplay : MonoBehaviour
     }
 
     //Takes the item out of the inventory (to be equipped) and returns it.
-    //The icon then no longer refers to the inventory: asked again, it returns the same item.
     public UserData.ItemData remove_item_reference()
     {
-        if (itemRef >= 0)
-        {
-            takenItem = UserData.fetch_item(itemType, itemRef);
-            UserData.remove_item(itemType, itemRef);
-            itemRef = -1;
-        }
-
-        return takenItem;
+        UserData.ItemData item = UserData.fetch_item(itemType, itemRef);
+        UserData.remove_item(itemType, itemRef);
+        return item;
     }
 }

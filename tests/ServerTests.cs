@@ -91,6 +91,8 @@ public class ServerTests : IDisposable
 
         UserData.cores.curResourceCount = 1234;
         GDMileageSystem.UpdateMileagePt(10);
+        for (int i = 0; i < 3000; i++)
+            UserData.tileClearList.Add(new UserData.MapSaveProgress { mapID = "MAP_" + i, clearProgress = i % 3 });
         AmazonCognitoServices.SavePlayerData(true);
         Assert.True(WCFServerConnection.SaveInProgress);
         WaitWhile(() => WCFServerConnection.SaveInProgress);
@@ -102,8 +104,10 @@ public class ServerTests : IDisposable
         WaitWhile(() => WCFServerConnection.LoadInProgress);
         UserData.load_save_file_JSON(WCFServerConnection.curUserSaveData);
 
+        Assert.True(WCFServerConnection.curUserSaveData.Length > 64 * 1024);
         Assert.Equal(1234, UserData.cores.curResourceCount);
         Assert.Equal("Tester", UserData.userName);
+        Assert.Equal("MAP_2999", UserData.tileClearList[2999].mapID);
         Assert.Contains("\"mileagePt\"", WCFServerConnection.curUserSaveData);
     }
 
