@@ -83,7 +83,7 @@ public class Item : MonoBehaviour
             }
             else if (itemData.itemAttributes[i].attributeID == "ROT")
             {
-                tankCombatData.turnSpeed *= (1.0f + GameData.ATTRIBUTE_RNG * itemData.itemAttributes[i].stackCount / 100f);
+                tankCombatData.turnSpeed *= (1.0f + GameData.ATTRIBUTE_ROT * itemData.itemAttributes[i].stackCount / 100f);
             }
             else if (itemData.itemAttributes[i].attributeID == "MOVESPD")
             {

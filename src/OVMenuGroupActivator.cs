@@ -21,7 +21,7 @@ public class OVMenuGroupActivator : MonoBehaviour {
 		mailButton.SetActive(activateMail);
 		shopButton.SetActive(activateShop);
 		friendButton.SetActive(activateFriend);
-		settingsButton.SetActive(settingsButton);
+		settingsButton.SetActive(activateSettings);
 		scoutButton.SetActive(activateScout);
 	}
 

@@ -169,7 +169,7 @@ public class ScoutingJournal : MonoBehaviour
         GameObject newEntry = Instantiate(journalEntryPrefab) as GameObject;
 
         //Add timestamp
-        newEntry.GetComponent<TextMeshProUGUI>().text = "<color=#FBB03B>" + string.Format("{0:DD\\:hh\\:mm}", newEvent.timeStamp) + "</color> - " + newEvent.content.text;
+        newEntry.GetComponent<TextMeshProUGUI>().text = "<color=#FBB03B>" + string.Format("{0:dd\\:hh\\:mm}", newEvent.timeStamp) + "</color> - " + newEvent.content.text;
 
         //Add whatever type of event it was.
 
