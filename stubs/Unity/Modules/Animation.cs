@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: legacy Animation (named clips, play state by game time) and Animator (state names).
+// Part of the Unity engine stand-in: legacy Animation (named clips, play state by game time) and Animator (state name and time against a per-state length).
 using System;
 using System.Collections.Generic;
 
@@ -138,18 +138,58 @@ namespace UnityEngine
         internal AnimatorStateInfo(string name, float normalizedTime) { m_Name = name; m_NormalizedTime = normalizedTime; }
 
         public bool IsName(string name) => name != null && name == m_Name;
+        // whole loops done plus the fraction of the current one: over 1 once the state has run its length
         public float normalizedTime => m_NormalizedTime;
     }
 
-    // Mecanim: only the current state's name and the parameters are kept; state lengths and transitions come later.
+    // Mecanim, plain: the current state is the last one played (no state machine, no transitions), timed by game
+    // time since it was played against its length. Lengths are per Animator (the host calls SetStateLength on the
+    // prefab; Instantiate copies them); a state without one lasts 1 s.
     public class Animator : Behaviour
     {
+        [Serializable]
+        struct StateLength { public string name; public float length; }
+
+        public const float DefaultStateLength = 1f;
+
         string m_State;
+        float m_StateStart;
+        List<StateLength> m_Lengths = new List<StateLength>();
         Dictionary<string, float> m_Floats;
 
-        public void Play(string stateName) => m_State = stateName;
+        // for the host: the length in seconds of a state of this Animator
+        public void SetStateLength(string stateName, float seconds)
+        {
+            m_Lengths ??= new List<StateLength>();
+            m_Lengths.RemoveAll(l => l.name == stateName);
+            m_Lengths.Add(new StateLength { name = stateName, length = seconds });
+        }
+
+        public float GetStateLength(string stateName)
+        {
+            if (m_Lengths != null) foreach (StateLength l in m_Lengths) if (l.name == stateName) return l.length;
+            return DefaultStateLength;
+        }
+
+        // playing the current state again does not restart it
+        public void Play(string stateName)
+        {
+            if (stateName == m_State) return;
+            m_State = stateName;
+            m_StateStart = Time.time;
+        }
+
         public void SetFloat(string name, float value) => (m_Floats ??= new Dictionary<string, float>())[name] = value;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(m_State, 0f);
+        public float GetFloat(string name) => m_Floats != null && m_Floats.TryGetValue(name, out float v) ? v : 0f;
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            if (m_State == null) return new AnimatorStateInfo(null, 0f);
+            float length = GetStateLength(m_State);
+            float elapsed = Time.time - m_StateStart;
+            return new AnimatorStateInfo(m_State, length > 0f ? elapsed / length : 1f);
+        }
+
         public bool IsInTransition(int layerIndex) => false;
     }
 }
