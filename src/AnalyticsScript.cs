@@ -10,7 +10,7 @@ public class AnalyticsScript
 
     public void EventTracking(string eventName, mixpanel.Value eventProperties)
     {
-        Debug.Log("Analytics event: " + eventName + " " + eventProperties);
+        mixpanel.Mixpanel.Track(eventName, eventProperties);
     }
 
     public void SetPlayerIntProperty(string propertyName, int value)

@@ -32,7 +32,7 @@ public class GameData
     public struct SecretaryMessage{
         public string messageTag;
     }
-    public static List<SecretaryMessage> messageList;
+    public static List<SecretaryMessage> messageList = new List<SecretaryMessage>();
 
     public struct AbilityUseTracker{
         public string abilityID;

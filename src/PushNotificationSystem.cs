@@ -11,6 +11,6 @@ public class PushNotificationSystem
 
     public void SendNotification(string channel, string message, DateTime notificationTime)
     {
-        Debug.Log("Push notification [" + channel + "] at " + notificationTime.ToString("u") + ": " + message);
+        PushNotifications.Schedule(channel, message, notificationTime);
     }
 }

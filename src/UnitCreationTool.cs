@@ -90,7 +90,7 @@ public class UnitCreationTool :  MonoBehaviour
         // append number
         for (int i = curUnitCounter; i != 0; i /= 10)
         {
-            ret += (i % 10).ToString();
+            ret = ret.Insert(9 - size, (i % 10).ToString());
         }
         return ret;
     }

@@ -879,7 +879,7 @@ public class UserData
 
     public static void load_user_option()
     {
-        string path = Application.persistentDataPath + "/setting.txt";
+        string path = Application.persistentDataPath + "/settings.txt";
 
         if(System.IO.File.Exists(path))
         {

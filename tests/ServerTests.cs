@@ -37,7 +37,7 @@ public class ServerTests : IDisposable
         try { Directory.Delete(dataFolder, true); } catch (IOException) { }
     }
 
-    static int FreePort()
+    internal static int FreePort()
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -46,7 +46,7 @@ public class ServerTests : IDisposable
         return port;
     }
 
-    static void WaitWhile(Func<bool> condition)
+    internal static void WaitWhile(Func<bool> condition)
     {
         DateTime giveUp = DateTime.UtcNow.AddSeconds(30);
         while (condition())
@@ -57,7 +57,7 @@ public class ServerTests : IDisposable
     }
 
     // A new player's data, as the start makes it before the first save.
-    static void NewPlayer(string email)
+    internal static void NewPlayer(string email)
     {
         UserData.userEmail = email;
         UserData.userName = "Tester";
@@ -124,7 +124,7 @@ public class ServerTests : IDisposable
     }
 
     [Fact]
-    public void AChannelTheServerDoesNotKnowFailsWithItsFailureValues()
+    public void AFriendRequestFromAPlayerTheServerCannotNameFails()
     {
         NewPlayer("friendless@test");
 

@@ -1,6 +1,9 @@
 // Stand-in for the game server's database: the whole state in one JSON file (state.json) in the data folder,
-// loaded at start and written again after each change.
+// loaded at start and written again after each change. A state without the "seeded" mark gets the game's online
+// content at start (ServerSeed: the event, drop tables, login calendar, research catalogue, daily achievements,
+// the leaderboard's season and a few other players); sections already there are kept.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -26,6 +29,11 @@ namespace ArmorBlitz.GameServer
             Root = File.Exists(FilePath) ? JsonNode.Parse(File.ReadAllText(FilePath)) as JsonObject : null;
             if (Root == null)
                 Root = new JsonObject();
+            if (Root["seeded"] == null)
+            {
+                ServerSeed.Fill(Root, DateTime.UtcNow);
+                Commit();
+            }
         }
 
         // The record of one player (by userID) in the "players" section; null when absent and create is false.
@@ -51,6 +59,23 @@ namespace ArmorBlitz.GameServer
             return section;
         }
 
+        // The records of all players, by userID.
+        public IEnumerable<KeyValuePair<string, JsonObject>> Players()
+        {
+            foreach (KeyValuePair<string, JsonNode> entry in Section("players"))
+                if (entry.Value is JsonObject player)
+                    yield return new KeyValuePair<string, JsonObject>(entry.Key, player);
+        }
+
+        // The player known by this userName (from their save, or seeded); null when none.
+        public JsonObject PlayerByName(string userName)
+        {
+            foreach (KeyValuePair<string, JsonObject> entry in Players())
+                if (userName.Length > 0 && entry.Value["userName"]?.ToString() == userName)
+                    return entry.Value;
+            return null;
+        }
+
         public void Commit()
         {
             string tmp = FilePath + ".tmp";
@@ -61,6 +86,12 @@ namespace ArmorBlitz.GameServer
         public static string Now()
         {
             return DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss");
+        }
+
+        // A UTC day as the game writes it (GameData.GetDateStringRep): yyyyMMdd.
+        public static string Day(DateTime utc)
+        {
+            return utc.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

@@ -1,0 +1,191 @@
+// Issue 4: the start. The host's scenes (UserLoadingScene, OverworldScene) and content, the sign-in and the save on the
+// game server stand-in (started in-process on a free loopback port), played through the host's device (show, tap).
+// A "restart" drops the scene and the session's flags, as a new process starts without them.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using ArmorBlitz.GameServer;
+using ArmorBlitz.Host;
+using UnityEngine;
+using Xunit;
+
+public class StartTests : IDisposable
+{
+    readonly string folder = Path.Combine(Path.GetTempPath(), "ArmorBlitzStartTests", Guid.NewGuid().ToString("N"));
+    readonly int port = FreePort();
+    readonly string oldServerUrl, oldPlayer, oldDataPath;
+    SoapServer server;
+
+    public StartTests()
+    {
+        oldServerUrl = Environment.GetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING);
+        oldPlayer = Environment.GetEnvironmentVariable(CognitoSignIn.PlayerSetting);
+        oldDataPath = Environment.GetEnvironmentVariable(Application.DataPathVariable);
+        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, "http://127.0.0.1:" + port + "/");
+        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, "tester@localhost");
+        Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(folder, "device"));
+        Scenes.Register();
+    }
+
+    public void Dispose()
+    {
+        Restart();
+        server?.Stop();
+        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, oldServerUrl);
+        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, oldPlayer);
+        Environment.SetEnvironmentVariable(Application.DataPathVariable, oldDataPath);
+        WCFServerConnection.inputURL = string.Empty;
+        CustomTimeManager.CurInstance.SetServerTime(DateTime.UtcNow);
+        try { Directory.Delete(folder, true); } catch (IOException) { }
+    }
+
+    static int FreePort()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int free = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return free;
+    }
+
+    void StartServer() => server = ArmorBlitz.GameServer.Program.Start(port, Path.Combine(folder, "server"));
+
+    // the scene and the session's flags gone, as when the game is closed
+    static void Restart()
+    {
+        Engine.Reset();
+        Device.Reset();
+        UserData.gameStartSignal = false;
+        UserData.resetData = false;
+        UserData.loggedIn = false;
+        UserData.userDataLoaded = false;
+        UserData.characterSelectionStarted = false;
+        UserData.characterSelectionComplete = false;
+        UserData.detailedData = false;
+    }
+
+    // the game starts with its first scene
+    static string StartGame()
+    {
+        Restart();
+        Application.LoadLevel(Scenes.UserLoading);
+        Device.Settle();
+        return Device.Show();
+    }
+
+    // the first deck is chosen at first; another one is selected first
+    static string PickDeck(int deck)
+    {
+        if (deck != 1)
+            Device.Tap("Canvas/CharacterSelection/Deck" + deck + "/Deselected/SelectButton");
+        Device.Tap("Canvas/CharacterSelection/Deck" + deck + "/Selected/ConfirmButton");
+        return Device.Show();
+    }
+
+    [Fact]
+    public void ANewPlayerPicksAStarterDeckAndComesBackWithIt()
+    {
+        StartServer();
+
+        string screen = StartGame();
+        Assert.Contains("Canvas/Loading/Status  \"Pick your starter deck\"", screen);
+        Assert.Contains("Canvas/CharacterSelection/Deck2/Name  \"Lt.Ortega\"", screen);
+        Assert.Contains("Canvas/CharacterSelection/Deck1/Selected/Unit2  [button]  \"Light Tank\"", screen);
+
+        screen = PickDeck(2);
+        Assert.Contains("Canvas/Overworld/General/Name  \"tester\"", screen);
+        Assert.Contains("Canvas/Overworld/General/Level  \"Lv.1\"", screen);
+        Assert.Contains("Canvas/Overworld/Secretary/Messages/SecretaryText(Clone)  \"Wren ", screen); // the deck's first unit
+        Assert.DoesNotContain("CharacterSelection", screen);
+        Assert.Empty(Debug.Errors);
+
+        // tapping the secretary answers
+        Device.Tap("Canvas/Overworld/Secretary/Portrait");
+        Assert.Equal(2, Device.Show().Split("Secretary/Messages/SecretaryText(Clone)  \"Wren ").Length - 1);
+
+        // a new start: the save comes back from the server
+        screen = StartGame();
+        Assert.Contains("Canvas/Overworld/General/Name  \"tester\"", screen);
+        Assert.DoesNotContain("CharacterSelection", screen);
+        Assert.Equal("G00002", UserData.generals[UserData.mainDeckNum].generalID);
+        Assert.Equal(new[] { "T00000002", "T00000004", "T00000005" },
+            UserData.generals[UserData.mainDeckNum].equippedSaveData.ConvertAll(t => t.tankID).ToArray());
+        Assert.Equal(1000, UserData.currency.curResourceCount);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void TheSettingsResetStartsOverAsANewPlayer()
+    {
+        StartServer();
+        StartGame();
+        PickDeck(1);
+
+        Device.Tap("Canvas/Overworld/Menu/SettingsButton");
+        Device.Tap("Canvas/Overworld/Settings/ResetButton");
+        Assert.Contains("Canvas/Loading/Status  \"Pick your starter deck\"", Device.Show());
+
+        Assert.Contains("Secretary/Messages/SecretaryText(Clone)  \"Pip ", PickDeck(3));
+        Assert.Equal("G00003", UserData.generals[UserData.mainDeckNum].generalID);
+
+        StartGame();
+        Assert.Equal("G00003", UserData.generals[UserData.mainDeckNum].generalID);
+    }
+
+    [Fact]
+    public void TheDetailedDataSettingSurvivesARestart()
+    {
+        StartServer();
+        StartGame();
+        PickDeck(1);
+        Device.Tap("Canvas/Overworld/Menu/SettingsButton");
+        Assert.Contains("Canvas/Overworld/Settings/DetailButton  [button]  \"Detailed Info Off\"", Device.Show()); // on by default
+
+        Device.Tap("Canvas/Overworld/Settings/DetailButton");
+        Assert.False(UserData.detailedData);
+
+        StartGame();
+        Assert.False(UserData.detailedData);
+        Device.Tap("Canvas/Overworld/Menu/SettingsButton");
+        Assert.Contains("Canvas/Overworld/Settings/DetailButton  [button]  \"Detailed Info On\"", Device.Show());
+    }
+
+    [Fact]
+    public void WithoutTheServerTheNetworkErrorShowsAndItsRetryGoesOn()
+    {
+        string screen = StartGame();
+        Assert.Contains("Canvas/NetworkError/RetryButton  [button]  \"Retry\"", screen);
+        Assert.Contains("Canvas/Loading/Status  \"Connecting to the server...\"", screen);
+
+        StartServer();
+        Device.Tap("Canvas/NetworkError/RetryButton");
+        screen = Device.Show();
+        Assert.DoesNotContain("NetworkError", screen);
+        Assert.Contains("Canvas/Loading/Status  \"Pick your starter deck\"", screen);
+    }
+
+    [Fact]
+    public void ANewPlayerCollectsAUnitInTheirFirstSession()
+    {
+        StartServer();
+        StartGame();
+        PickDeck(1);
+
+        Assert.True(UserData.add_tank_to_collection(UserData.create_new_tank("T00000004", 1), false, false));
+        Assert.True(UserData.CheckTankObtained("T00000004"));
+    }
+
+    [Fact]
+    public void EscapeOnTheMapOpensTheExitMenuAndItsCancelClosesIt()
+    {
+        StartServer();
+        StartGame();
+        PickDeck(1);
+
+        Device.Key("Escape");
+        Assert.Contains("Canvas/ExitMenu/CancelButton  [button]  \"Cancel\"", Device.Show());
+        Device.Key("Escape");
+        Assert.DoesNotContain("ExitMenu", Device.Show());
+    }
+}
