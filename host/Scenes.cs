@@ -145,7 +145,14 @@ namespace ArmorBlitz.Host
 
             GameObject resources = Build.Node(overworld, "ResourceDisplay");
             resources.AddComponent<ResourceDisplayController>();
-            Build.Node(resources, "Resources");
+            GameObject resourceList = Build.Node(resources, "Resources");
+            foreach (string resource in new[] { "Oil", "Metal", "Currency", "Cores", "Blueprints" })
+            {
+                ResourceTypeDisplay display = Build.Add<ResourceTypeDisplay>(resourceList, resource);
+                display.resourceIcons = Build.Sprites("ResourceIcon", 5);
+                display.resourceDisplay = Build.Tmp(display.gameObject, "Count");
+                display.iconDisplay = Build.Image(display.gameObject, "Icon");
+            }
 
             Secretary(overworld, units);
 

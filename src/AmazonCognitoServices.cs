@@ -110,6 +110,7 @@ public class AmazonCognitoServices : MonoBehaviour {
         UserData.userDataLoaded = true;
         UserData.gameStartSignal = true;
         show_status("Welcome, " + UserData.userName);
+        UIScreenSwapper.ResourceCanvasSwitchModify(true);
         Application.LoadLevel("OverworldScene");
     }
 

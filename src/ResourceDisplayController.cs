@@ -12,4 +12,12 @@ public class ResourceDisplayController : MonoBehaviour {
 
 	}
 
+	//shows the player's resources on the ResourceTypeDisplays below, in ResourceType order
+	void Update () {
+		UserData.ResourceTracker[] trackers = { UserData.oil, UserData.metal, UserData.currency, UserData.cores, UserData.blueprint };
+		ResourceTypeDisplay[] displays = GetComponentsInChildren<ResourceTypeDisplay>(true);
+		for (int i = 0; i < displays.Length && i < trackers.Length; i++)
+			displays[i].display_resource((UserData.ResourceType)i, trackers[i].curResourceCount);
+	}
+
 }
