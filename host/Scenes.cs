@@ -143,7 +143,7 @@ namespace ArmorBlitz.Host
             general.generalPortraitDisplay = Build.Image(generalObj, "Portrait");
             general.barProgress = ExperienceBar(generalObj);
 
-            GameObject resources = Build.Node(overworld, "ResourceDisplay");
+            GameObject resources = Build.Node(canvas, "ResourceDisplay");
             resources.AddComponent<ResourceDisplayController>();
             GameObject resourceList = Build.Node(resources, "Resources");
             foreach (string resource in new[] { "Oil", "Metal", "Currency", "Cores", "Blueprints" })

@@ -1,6 +1,7 @@
 // Issue 5: screen navigation (UIScreenSwapper behind the TransitionDoors) and the popup scale effect
 // (TargetScaleModifier.toggle_popup), on a few objects built in code with the engine stand-in running frames.
 using System;
+using ArmorBlitz.Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -22,7 +23,9 @@ public class NavigationTests : IDisposable
     public void Dispose()
     {
         Engine.Reset();
+        Device.Reset();
         ResourceDisplayController.resourceDisplayControl = false;
+        UserData.gameStartSignal = false;
     }
 
     static GameObject Child(GameObject parent, string name)
@@ -230,5 +233,35 @@ public class NavigationTests : IDisposable
         Engine.RunSeconds(0.5f);
         Assert.True(window.activeSelf);
         Assert.Equal(1f, window.transform.localScale.x, 3);
+    }
+
+    // The host's overworld: a menu button brings its screen up behind the doors, the copy's back button (wired to the
+    // switch outside the template) takes it down again, on every visit.
+    [Fact]
+    public void the_overworld_menu_opens_a_screen_whose_back_button_returns_each_visit()
+    {
+        Scenes.Register();
+        TempUserDataGenerator newPlayer = new GameObject("NewPlayer").AddComponent<TempUserDataGenerator>();
+        newPlayer.playerDeckData = Content.StarterDecks[0];
+        newPlayer.create_user_data();
+        UserData.gameStartSignal = true;
+        Application.LoadLevel(Scenes.Overworld);
+        Device.Settle();
+
+        for (int visit = 0; visit < 2; visit++)
+        {
+            Device.Tap("Canvas/Overworld/Menu/RecycleButton");
+            Device.Wait(2f);
+            string screen = Device.Show();
+            Assert.Contains("Canvas/RecycleScreen/BackButton  [button]  \"Back\"", screen);
+            Assert.DoesNotContain("Canvas/Overworld", screen);
+
+            Device.Tap("Canvas/RecycleScreen/BackButton");
+            Device.Wait(2f);
+            screen = Device.Show();
+            Assert.Contains("Canvas/Overworld/Menu/RecycleButton", screen);
+            Assert.DoesNotContain("RecycleScreen", screen);
+        }
+        Assert.Empty(Debug.Errors);
     }
 }

@@ -96,7 +96,7 @@ public class StartTests : IDisposable
         screen = PickDeck(2);
         Assert.Contains("Canvas/Overworld/General/Name  \"tester\"", screen);
         Assert.Contains("Canvas/Overworld/General/Level  \"Lv.1\"", screen);
-        Assert.Contains("Canvas/Overworld/ResourceDisplay/Resources/Currency/Count  \"1000\"", screen);
+        Assert.Contains("Canvas/ResourceDisplay/Resources/Currency/Count  \"1000\"", screen);
         Assert.Contains("Canvas/Overworld/Secretary/Messages/SecretaryText(Clone)  \"Wren ", screen); // the deck's first unit
         Assert.DoesNotContain("CharacterSelection", screen);
         Assert.Empty(Debug.Errors);
