@@ -123,6 +123,7 @@ namespace ArmorBlitz.Host
             bundle.Add(id + "_face", Build.Sprite(id + "_face"));
             bundle.Add(id + "_card", Build.Sprite(id + "_card"));
             bundle.Add(id + "_portrait", Build.Sprite(id + "_portrait"));
+            bundle.Add(id + "_model", UnitModel(id));
             AssetBundle.Register(id, bundle);
 
             Units.Add(unit);
@@ -199,6 +200,214 @@ namespace ArmorBlitz.Host
             line.AddComponent<Text>();
             line.AddComponent<SecretaryTextMessage>().displayDuration = 4f;
             return line;
+        }
+
+        // a unit's model (UnitData.get_unit_skin): the scouting journal shows it with CharacterBaseBehavior and
+        // DamageCalculator switched off, its CharacterAnimator playing "idle" or "moveloop"
+        static GameObject UnitModel(string id)
+        {
+            GameObject model = new GameObject(id + "_model");
+            Animation animation = model.AddComponent<Animation>();
+            animation.AddClip(new AnimationClip("idle", 1f, WrapMode.Loop), "idle");
+            animation.AddClip(new AnimationClip("moveloop", 1f, WrapMode.Loop), "moveloop");
+            model.AddComponent<CharacterBaseBehavior>(); // and its CharacterAnimator
+            model.AddComponent<DamageCalculator>();
+            BattleContent.ArmUnit(model); // its battle parts (issue 8): body collider, clips, muzzle and shell, team glow
+            return model;
+        }
+
+        // ---- the card screens' prefabs (issue 6; host/CardScreens.cs), made when first asked for ----
+        static GameObject s_CardButton, s_FullCard, s_ItemIcon;
+
+        // the small card as a button: the collection (its popup), upgrade fodder and the recycler (selected)
+        public static GameObject CardButton
+        {
+            get
+            {
+                if (s_CardButton != null)
+                    return s_CardButton;
+                using (Engine.AssetScope())
+                {
+                    GameObject card = SmallCardPrefab();
+                    SmallCardDisplay display = card.GetComponent<SmallCardDisplay>();
+                    Build.Tmp(display.lockIconDisplay.gameObject, "Label", "Locked");
+                    Build.Tmp(display.equippedIndicator, "Label", "In deck");
+                    display.selectedIcon = Build.Tmp(card, "Selected", "Selected").gameObject;
+                    display.selectedIcon.SetActive(false);
+                    card.AddComponent<SmallCardAction>();
+                    card.AddComponent<RecycleCard>().selectedIndicator = display.selectedIcon;
+                    SmallCardButtonBehavior behavior = card.AddComponent<SmallCardButtonBehavior>();
+                    InspectorClick.Wire(card.AddComponent<Button>(), behavior, nameof(SmallCardButtonBehavior.button_press_action));
+                    card.AddComponent<GridPlaceName>().prefix = "Card";
+                    s_CardButton = card;
+                }
+                return s_CardButton;
+            }
+        }
+
+        // the army's full card: a deck or reserve tank (SmallCardEquip), or the deck's empty place to add one
+        public static GameObject FullCard
+        {
+            get
+            {
+                if (s_FullCard != null)
+                    return s_FullCard;
+                using (Engine.AssetScope())
+                {
+                    GameObject card = Build.Node(null, "FullCard");
+                    FullCardView(card);
+                    SmallCardEquip equip = card.AddComponent<SmallCardEquip>();
+                    InspectorClick.Wire(card.AddComponent<Button>(), equip, nameof(SmallCardEquip.card_selection));
+                    card.AddComponent<GridPlaceName>().prefix = "Card";
+                    s_FullCard = card;
+                }
+                return s_FullCard;
+            }
+        }
+
+        // FullCardDisplay and its parts on the card object
+        public static FullCardDisplay FullCardView(GameObject card)
+        {
+            FullCardDisplay display = card.AddComponent<FullCardDisplay>();
+            GameObject info = Build.Node(card, "Info");
+            display.cardInfoDisplay = info;
+            display.unitBGDisplay = Build.Image(info, "Background");
+            display.unitNameDisplay = Build.Tmp(info, "Name");
+            display.levelDisplay = Build.Tmp(info, "Level");
+            display.unitCostTextDisplay = Build.Tmp(info, "Cost");
+            display.dur = Build.Tmp(info, "Durability");
+            display.dps = Build.Tmp(info, "Firepower");
+            display.unitRarityDisplay = Build.Image(info, "Rarity");
+            display.lockedIconDisplay = Build.Image(info, "Lock", null, false);
+            Build.Tmp(display.lockedIconDisplay.gameObject, "Label", "Locked");
+            display.itemIndicators = new[] { Build.Image(info, "Item1", null, false), Build.Image(info, "Item2", null, false), Build.Image(info, "Item3", null, false) };
+            display.itemTypeColor = new[] { Color.red, Color.blue, Color.green };
+            display.unitPortraitDisplay = Build.Image(card, "Portrait");
+            display.cardAddDisplay = Build.Tmp(card, "Add", "Add a tank").gameObject;
+            display.selectedIcon = Build.Tmp(card, "Selected", "Selected").gameObject;
+            display.duplicateCardBlock = Build.Tmp(card, "Duplicate", "Already in the deck").gameObject;
+            display.secretaryFrame = Build.Tmp(card, "Secretary", "Secretary").gameObject;
+            display.repairObj = Build.Node(card, "Repair");
+            display.repairTimeDisplay = Build.Add<TimeSpanDisplay>(display.repairObj, "RepairTime");
+            display.repairTimeDisplay.gameObject.AddComponent<TextMeshProUGUI>();
+            foreach (GameObject hidden in new[] { display.cardAddDisplay, display.selectedIcon, display.duplicateCardBlock, display.secretaryFrame, display.repairObj })
+                hidden.SetActive(false);
+            display.unitBG = Build.Sprites("card_bg_", 5);
+            display.unitRaritySprites = Build.Sprites("card_rarity_", 5);
+            return display;
+        }
+
+        // an item of the inventory: the tank details' item menu (shows it) and the recycler (selected for sale)
+        public static GameObject ItemIcon
+        {
+            get
+            {
+                if (s_ItemIcon != null)
+                    return s_ItemIcon;
+                using (Engine.AssetScope())
+                {
+                    GameObject icon = Build.Node(null, "ItemIcon");
+                    ItemDisplay display = icon.AddComponent<ItemDisplay>();
+                    display.upgradeDisplay = Build.Tmp(icon, "Upgrades");
+                    display.itemImage = Build.Image(icon, "Icon");
+                    display.selectedIndicator = Build.Tmp(icon, "Selected", "Selected").gameObject;
+                    display.selectedIndicator.SetActive(false);
+                    InspectorClick.Wire(icon.AddComponent<Button>(), display, nameof(ItemDisplay.item_pressed));
+                    icon.AddComponent<GridPlaceName>().prefix = "Item";
+                    s_ItemIcon = icon;
+                }
+                return s_ItemIcon;
+            }
+        }
+
+        // ---- the factory, the booster packs and the cash shop (issue 7) ----
+        static CombatDrop s_FactoryDrops;
+        static GameObject s_DropRow, s_ShopSlot, s_WellParticle;
+
+        // the booster packs on the overworld: cards drawn from FactoryDrops, price in cores
+        public static readonly (string name, int pullCount, int corePrice)[] BoosterPacks = { ("Single", 1, 5), ("Triple", 3, 12) };
+
+        // the construction and booster-pack drop table: a tier by its chance (%), then one of its units
+        public static CombatDrop FactoryDrops
+        {
+            get
+            {
+                if (s_FactoryDrops != null)
+                    return s_FactoryDrops;
+                using (Engine.AssetScope())
+                {
+                    s_FactoryDrops = new GameObject("FactoryDropTable").AddComponent<CombatDrop>();
+                    s_FactoryDrops.dropList = new List<CombatDrop.DropTableElement>
+                    {
+                        new CombatDrop.DropTableElement { tableElementDes = "Common", dropChance = 70f, listOfDrops = new List<string> { "T00000001", "T00000002" } },
+                        new CombatDrop.DropTableElement { tableElementDes = "Rare", dropChance = 25f, listOfDrops = new List<string> { "T00000003", "T00000005", "T00000006" } },
+                        new CombatDrop.DropTableElement { tableElementDes = "Epic", dropChance = 5f, listOfDrops = new List<string> { "T00000004" } },
+                    };
+                }
+                return s_FactoryDrops;
+            }
+        }
+
+        // one line of the drop-rate popup (DropTableDisplay)
+        public static DropDisplayRow DropRow
+        {
+            get
+            {
+                if (s_DropRow == null)
+                    using (Engine.AssetScope())
+                    {
+                        s_DropRow = Build.Node(null, "DropRow");
+                        DropDisplayRow row = s_DropRow.AddComponent<DropDisplayRow>();
+                        row.tankName = Build.Tmp(s_DropRow, "Name");
+                        row.rarityDisplay = Build.Image(s_DropRow, "Rarity");
+                        row.rarityOptions = Build.Sprites("rarity_", 5);
+                    }
+                return s_DropRow.GetComponent<DropDisplayRow>();
+            }
+        }
+
+        // the cash shop's products (sold through app-store billing)
+        public static List<CashShopWindow.ProductData> ShopProducts => new List<CashShopWindow.ProductData>
+        {
+            new CashShopWindow.ProductData { spriteIcon = Build.Sprite("cores_small"), name = "Handful of cores", itemTitle = "100 cores", priceDisplay = "$0.99", generalIdentifier = "cores_100", coreAmount = 100 },
+            new CashShopWindow.ProductData { spriteIcon = Build.Sprite("cores_large"), name = "Crate of cores", itemTitle = "550 cores", priceDisplay = "$4.99", generalIdentifier = "cores_550", coreAmount = 550 },
+        };
+
+        // a product of the cash shop: its buy button shows the price
+        public static GameObject ShopSlot
+        {
+            get
+            {
+                if (s_ShopSlot == null)
+                    using (Engine.AssetScope())
+                    {
+                        s_ShopSlot = Build.Node(null, "ShopSlot");
+                        CashShopSlot slot = s_ShopSlot.AddComponent<CashShopSlot>();
+                        slot.iconImage = Build.Image(s_ShopSlot, "Icon");
+                        slot.title = Build.Tmp(s_ShopSlot, "Title");
+                        slot.titleName = Build.Tmp(s_ShopSlot, "Contents");
+                        Button buy = Build.Button(s_ShopSlot, "BuyButton", "");
+                        slot.price = buy.GetComponentInChildren<TextMeshProUGUI>();
+                        InspectorClick.Wire(buy, slot, nameof(CashShopSlot.buy_product));
+                        s_ShopSlot.AddComponent<GridPlaceName>().prefix = "Product";
+                    }
+                return s_ShopSlot;
+            }
+        }
+
+        // what a collected resource well gives off (ResourceData spawns it), gone after a while
+        public static GameObject WellParticle
+        {
+            get
+            {
+                if (s_WellParticle == null)
+                    using (Engine.AssetScope())
+                    {
+                        s_WellParticle = Build.Node(null, "WellParticle");
+                        s_WellParticle.AddComponent<TimedObjectDestructor>().timeOut = 1f;
+                    }
+                return s_WellParticle;
+            }
         }
     }
 }

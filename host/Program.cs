@@ -85,6 +85,7 @@ namespace ArmorBlitz.Host
                 case "quit":
                     Device.Quit();
                     break;
+                case "scene": case "run": DevTools.Command(command.ToLowerInvariant(), rest); break; // developer tools (host/DevTools.cs)
                 default:
                     throw new ArgumentException("unknown command: " + command + " (show, tap, drag, key, wait, quit)");
             }

@@ -70,8 +70,8 @@ namespace ArmorBlitz.Host
             Build.Button(buttons, "ResearchButton", "Research", menu.switch_to_research_scene);
 
             ScreenContext ov = Context(overworld);
-            BuildOverworldShop(ov);
             BuildOverworldMap(ov);
+            BuildOverworldShop(ov); // after the map: the resource wells stand on its TileController
             BuildOverworldOnline(ov);
         }
 

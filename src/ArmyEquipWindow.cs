@@ -244,6 +244,7 @@ public class ArmyEquipWindow : CardManageWindow
     {
         UserData.tankList.Add(UserData.generals[UserData.mainDeckNum].equippedSaveData[selectedSlot]);
         UserData.generals[UserData.mainDeckNum].equippedSaveData.RemoveAt(selectedSlot);
+        AmazonCognitoServices.SavePlayerData(true);
         initialize_deck_view();
     }
 

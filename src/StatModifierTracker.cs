@@ -214,7 +214,7 @@ public class StatModifierTracker
             }
         }
 
-        newData.timeEnd = DateTime.Now + new TimeSpan(0, 0, (int)data.abilityDuration);
+        newData.timeEnd = new DateTime().AddSeconds(Time.time) + new TimeSpan(0, 0, (int)data.abilityDuration);
         abilityList[data.abilityID].statModData.Add(newData);
     }
 
@@ -229,7 +229,7 @@ public class StatModifierTracker
                     for (int ctr1 = 0; ctr1 < abilityList[data.abilityID].statModData.Count; ctr1++)
                     {
                         StatModifierData tempData = abilityList[data.abilityID].statModData[ctr1];
-                        tempData.timeEnd = DateTime.Now + new TimeSpan(0, 0, (int)data.abilityDuration);
+                        tempData.timeEnd = new DateTime().AddSeconds(Time.time) + new TimeSpan(0, 0, (int)data.abilityDuration);
                         abilityList[data.abilityID].statModData[ctr1] = tempData;
                     }
                 }
@@ -303,7 +303,7 @@ public class StatModifierTracker
             {
                 for (int ctr2 = 0; ctr2 < abilityTracker[ctr1].statModData.Count; ctr2++)
                 {
-                    if(abilityTracker[ctr1].statModData[ctr2].timeEnd < DateTime.Now || abilityTracker[ctr1].statModData[ctr2].forceRemove)
+                    if(abilityTracker[ctr1].statModData[ctr2].timeEnd < new DateTime().AddSeconds(Time.time) || abilityTracker[ctr1].statModData[ctr2].forceRemove)
                     {
                         remove_modifier(abilityTracker[ctr1].statModData[ctr2]);
                         abilityTracker[ctr1].statModData.RemoveAt(ctr2);

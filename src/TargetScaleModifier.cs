@@ -12,7 +12,6 @@ public class TargetScaleModifier : MonoBehaviour {
 	//Scale of the window when open
 	Vector3 popupScale;
 	bool popupAnimating;
-	bool popupClosing;
 
 	public void start_scale_animation(){
 		if(!gameObject.activeInHierarchy){
@@ -33,19 +32,17 @@ public class TargetScaleModifier : MonoBehaviour {
 			popupScale = transform.localScale;
 		}
 
-		if(gameObject.activeSelf && !popupClosing){
+		if(gameObject.activeSelf){
 			//Close: shrink away, then switch off
 			if(!gameObject.activeInHierarchy){
 				gameObject.SetActive(false);
 				return;
 			}
-			popupClosing = true;
 			popupAnimating = true;
 			StartCoroutine(close_popup());
 		}
 		else {
 			//Open: switch on, then grow to full size
-			popupClosing = false;
 			gameObject.SetActive(true);
 			if(!gameObject.activeInHierarchy){
 				return;
@@ -74,7 +71,6 @@ public class TargetScaleModifier : MonoBehaviour {
 		yield return StartCoroutine(scale_animation(popupScale, Vector3.zero));
 		transform.localScale = popupScale;
 		popupAnimating = false;
-		popupClosing = false;
 		gameObject.SetActive(false);
 	}
 
@@ -84,6 +80,5 @@ public class TargetScaleModifier : MonoBehaviour {
 			transform.localScale = popupScale;
 			popupAnimating = false;
 		}
-		popupClosing = false;
 	}
 }

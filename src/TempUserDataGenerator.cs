@@ -31,6 +31,7 @@ public class TempUserDataGenerator : MonoBehaviour //temp for testing
         UserData.mainDeckNum = 0;
         UserData.tankCostLimit = 20;
         UserData.mailBoxData = new List<MailBoxData>();
+        UserData.TankObtainedHistory.Clear();
 
         //data generation
         genData.generalID = playerDeckData.modifiedDeckData.genName;

@@ -69,7 +69,13 @@ public class UIScreenSwapper : MonoBehaviour {
 	}
 
 	public void initialize_factconst_scene_swap(){
-		start_swap(factoryScreen, true, null);
+		start_swap(factoryScreen, true, screen => {
+			ConstructionWindow factory = screen.GetComponentInChildren<ConstructionWindow>(true);
+			if(factory != null){
+				factory.initialize_window();
+			}
+			return false;
+		});
 	}
 
 	public void initialize_rmt_scene_swap(string windowOpt){

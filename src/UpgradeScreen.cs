@@ -235,6 +235,7 @@ public class UpgradeScreen : CardManageWindow {
 			UserData.tankList = newList;
 			
 			//Clear the tanks to delete
+			if(deckSlot < 0) cardSlot -= tanksToDelete.FindAll(x => x < cardSlot).Count;
 			tanksToDelete.Clear();
 
 			//Remove the total amount of currency

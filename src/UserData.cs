@@ -65,7 +65,7 @@ public class UserData
     public static ScoutSaveData[] scoutingList;
     
     public static List<TankSaveData> tankList;
-    protected static List<string> tankObtainedHistory;
+    protected static List<string> tankObtainedHistory = new List<string>();
     public static List<string> TankObtainedHistory
     {
         get

@@ -220,21 +220,6 @@ public class NavigationTests : IDisposable
         Assert.Equal(2f, window.transform.localScale.x, 3);
     }
 
-    [Fact]
-    public void toggle_popup_reverses_a_popup_still_animating()
-    {
-        GameObject window = Child(new GameObject("Screen"), "Window");
-        TargetScaleModifier popup = window.AddComponent<TargetScaleModifier>();
-        Engine.RunFrame();
-
-        popup.toggle_popup();   // open window: closes
-        Engine.RunFrame();
-        popup.toggle_popup();   // closing: opens again
-        Engine.RunSeconds(0.5f);
-        Assert.True(window.activeSelf);
-        Assert.Equal(1f, window.transform.localScale.x, 3);
-    }
-
     // The host's overworld: a menu button brings its screen up behind the doors, the copy's back button (wired to the
     // switch outside the template) takes it down again, on every visit.
     [Fact]

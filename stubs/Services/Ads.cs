@@ -1,5 +1,6 @@
 // Stands in for showing ads with Unity Ads (UnityEngine.Advertisements), a plain stand-in: no ad is shown here.
-// Show reports at once how the ad ended: not finished (Failed) unless a test's own call set the outcome.
+// Show reports at once how the ad ended: not finished (Failed) unless the setting ARMORBLITZ_AD_RESULT or a test's own
+// call set the outcome.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -19,7 +20,8 @@ namespace UnityEngine.Advertisements
 
     public static partial class Advertisement
     {
-        static ShowResult outcome = ShowResult.Failed;
+        // The setting ARMORBLITZ_AD_RESULT (Finished, Skipped or Failed) says how ads end on this machine; default Failed.
+        static ShowResult outcome = Enum.TryParse(Environment.GetEnvironmentVariable("ARMORBLITZ_AD_RESULT"), true, out ShowResult r) ? r : ShowResult.Failed;
 
         // For tests only: how the following ads end.
         public static void SetOutcomeForTest(ShowResult result)

@@ -103,10 +103,19 @@ namespace UnityEngine
         public string text => m_Text;
     }
 
-    // Reads local files only ("file://" addresses or plain paths), at once; any other address fails with error set.
+    // Reads local files only ("file://" addresses or plain paths), at once, and the addresses the host serves (Serve);
+    // any other address fails with error set. Nothing reaches beyond this machine.
     public class WWW : CustomYieldInstruction
     {
+        static readonly Dictionary<string, byte[]> s_Served = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
         readonly byte[] m_Bytes;
+
+        // for the host: what a content server's address answers (e.g. an announcement's image), as AssetBundle.Register
+        public static void Serve(string url, byte[] content)
+        {
+            if (content == null) s_Served.Remove(url);
+            else s_Served[url] = content;
+        }
 
         public WWW(string url)
         {
@@ -114,7 +123,8 @@ namespace UnityEngine
             try
             {
                 string path = LocalPath(url);
-                if (path == null) error = "Only local files can be read here: " + url;
+                if (url != null && s_Served.TryGetValue(url, out byte[] served)) m_Bytes = served;
+                else if (path == null) error = "Only local files can be read here: " + url;
                 else if (!File.Exists(path)) error = "Couldn't open file " + path;
                 else m_Bytes = File.ReadAllBytes(path);
             }

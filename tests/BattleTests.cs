@@ -1,0 +1,268 @@
+// Issue 8: battles, from a map tile to the result screen, through the host's overworld scene (its map tiles, battle
+// prep and combat screen: host/BattleScreens.cs, host/BattleContent.cs) with the game server stand-in started in-process,
+// played through the host's device (tap, drag, wait); then the rules the battles rest on.
+using System;
+using System.IO;
+using ArmorBlitz.GameServer;
+using ArmorBlitz.Host;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests : IDisposable
+{
+    const string Hud = "Canvas/CombatScreen/HUD/";
+    const string Result = "Canvas/CombatScreen/Result/";
+    readonly string folder = Path.Combine(Path.GetTempPath(), "ArmorBlitzBattleTests", Guid.NewGuid().ToString("N"));
+    readonly string oldServerUrl, oldPlayer, oldDataPath;
+    readonly SoapServer server;
+
+    public BattleTests()
+    {
+        oldServerUrl = Environment.GetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING);
+        oldPlayer = Environment.GetEnvironmentVariable(CognitoSignIn.PlayerSetting);
+        oldDataPath = Environment.GetEnvironmentVariable(Application.DataPathVariable);
+        server = ArmorBlitz.GameServer.Program.Start(ServerTests.FreePort(), Path.Combine(folder, "server"));
+        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, server.Url);
+        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, "commander@localhost");
+        Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(folder, "device"));
+        Scenes.Register();
+        PlayerLogic.autoDeplayUnit = false;
+        AutomaticBattleRunner.runAutomaticBattle = false;
+        AutoCombatToggleButton.battleSpeed = 1;
+    }
+
+    public void Dispose()
+    {
+        Start(); // the scene and the session's flags gone
+        server.Stop();
+        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, oldServerUrl);
+        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, oldPlayer);
+        Environment.SetEnvironmentVariable(Application.DataPathVariable, oldDataPath);
+        WCFServerConnection.inputURL = string.Empty;
+        PlayerLogic.autoDeplayUnit = false;
+        AutomaticBattleRunner.runAutomaticBattle = false;
+        AutoCombatToggleButton.battleSpeed = 1;
+        Time.timeScale = 1f;
+        try { Directory.Delete(folder, true); } catch (IOException) { }
+    }
+
+    // the game from its first scene: a new player picks the first starter deck (Scout Car 2, Light Tank 3,
+    // Medium Tank 4), a returning one comes straight to the overworld
+    static void Start(bool newPlayer = false)
+    {
+        Engine.Reset();
+        Device.Reset();
+        UserData.gameStartSignal = false;
+        UserData.userDataLoaded = false;
+        UserData.characterSelectionStarted = false;
+        UserData.characterSelectionComplete = false;
+        if (!newPlayer)
+            return;
+        Application.LoadLevel(Scenes.UserLoading);
+        Device.Settle();
+        Device.Tap("Canvas/CharacterSelection/Deck1/Selected/ConfirmButton");
+    }
+
+    static void Returning()
+    {
+        Start();
+        Application.LoadLevel(Scenes.UserLoading);
+        Device.Settle();
+    }
+
+    // the border tile's battle, its prep window's start, and the tap that starts the fighting
+    static string StartBattle()
+    {
+        Device.Tap("Canvas/Overworld/Tiles/zone1_border");
+        string prep = Device.Show();
+        Device.Tap("Canvas/CombatPrep/StartButton");
+        Device.Wait(3f);
+        if (!AutomaticBattleRunner.runAutomaticBattle)
+            Device.Tap("Canvas/CombatScreen/StartAnimation/PressToStart");
+        Device.Wait(2f);
+        if (!Device.Show().Contains("Hand/")) { Console.WriteLine("DBG prep " + prep); Console.WriteLine("DBG now " + Device.Show()); foreach (var e in Debug.Errors) Console.WriteLine("DBG err " + e); }
+        return prep;
+    }
+
+    // A win is reported to the achievement and event managers (issue 10's, kept by the overworld): made here while the
+    // overworld does not hold them.
+    static void AchievementManagers()
+    {
+        if (MainNetworkManager.networkManager == null)
+            new GameObject("Network").AddComponent<MainNetworkManager>();
+        if (AchievementsLogNetworkManager.CurrentManager == null)
+            new GameObject("Achievements").AddComponent<AchievementsLogNetworkManager>();
+        if (AchievementEventNetworkManager.CurInstance == null)
+            new GameObject("Events").AddComponent<AchievementEventNetworkManager>();
+        Device.Settle();
+    }
+
+    static CombatBaseScript Battle => CombatInitializer.combatScript;
+
+    static Vector3 ScreenPoint(Component unit) => Camera.main.WorldToScreenPoint(unit.transform.position);
+
+    [Fact]
+    public void ATileStartsABattleForOilAndADraggedCardDeploysAUnitThatMarchesAndFights()
+    {
+        Start(newPlayer: true);
+        string prep = StartBattle();
+        Assert.Contains("Canvas/CombatPrep/Battle  \"Border Crossing\"", prep);
+        Assert.Contains("Canvas/CombatPrep/EnemyGeneral  \"Novak\"", prep);
+        Assert.Contains("Canvas/CombatPrep/OilCost  \"x10\"", prep);
+        Assert.Equal(490, UserData.oil.curResourceCount);
+        Assert.Equal("1 Zone_battle_1_1", UserData.combatNameRef);
+        Assert.Equal("zone1_border", GameData.curTileID);
+        Assert.Equal(2, Battle.Player3List.Count);              // the enemy deployed its two scout cars at once
+
+        string screen = Device.Show();
+        Assert.Contains(Hud + "Player/Army  \"3 Reserves Remain\"", screen);
+        Assert.Contains(Hud + "Hand/Scout Car/Cost  \"2\"", screen);
+        Device.Drag(Hud + "Hand/Scout Car", 640f, 200f);        // onto the player's side of the field
+        Device.Wait(1f);
+        screen = Device.Show();
+        Assert.Contains(Hud + "Player/Army  \"2 Reserves Remain\"", screen);
+        Assert.DoesNotContain(Hud + "Hand/Scout Car", screen);
+        Assert.True(Battle.p1Logic.ResourceAcc < 5f);          // 5 at the start, less the card's 2, plus 1.1 s of regen
+        CharacterBaseBehavior scout = Assert.Single(Battle.Player1List);
+        Assert.InRange(scout.transform.position.z, 10f, 22f);   // dropped at z 22, marching towards the enemy at -z
+
+        Device.Wait(20f);
+        Assert.True(scout == null || scout.transform.position.z < 20f);   // marched towards the enemy base
+        Assert.True(Battle.p3General.combatData.hp < Battle.p3General.combatData.maxHp
+                    || Battle.Player3List.TrueForAll(u => u.combatData.hp <= 0) || scout == null);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void PauseStopsTheBattleTheSpeedAndAutoButtonsAnswerAndLeavingReturnsToTheMap()
+    {
+        Start(newPlayer: true);
+        StartBattle();
+        Device.Tap(Hud + "SpeedButton");
+        Assert.Contains(Hud + "SpeedButton  [button]  \"x2\"", Device.Show());
+        Device.Tap(Hud + "AutoButton");                        // auto deploy is not unlocked (autoButtonEnabled)
+        Assert.Contains(Hud + "AutoButton/AutoHint2(Clone)  \"is not available yet\"", Device.Show());
+        Assert.False(PlayerLogic.autoDeplayUnit);
+
+        Device.Tap(Hud + "PauseButton");
+        float timer = CombatBaseScript.battleTimer;
+        Device.Wait(5f);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(timer, CombatBaseScript.battleTimer);
+        Device.Tap(Hud + "PauseMenu/Panel/ResumeButton");
+        Device.Wait(5f);
+        Assert.DoesNotContain("PauseMenu", Device.Show());
+        Assert.True(CombatBaseScript.battleTimer < timer - 4f);
+
+        Device.Tap(Hud + "PauseButton");
+        Device.Tap(Hud + "PauseMenu/Panel/ExitButton");
+        Device.Wait(2f);
+        string screen = Device.Show();
+        Assert.Contains("Canvas/Overworld/Tiles/zone1_border  [button]  \"Border\"", screen);
+        Assert.DoesNotContain("CombatScreen", screen);
+        Assert.Equal("Main Camera", Camera.main.name);          // the overworld's camera is back
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(490, UserData.oil.curResourceCount);
+    }
+
+    [Fact]
+    public void TheGeneralsStrikeIsDraggedOntoTheEnemyAndHitsIt()
+    {
+        Start(newPlayer: true);
+        UserData.generals[0].equippedAbilityRef[0] = 0;        // the general's first ability (no equip screen in the game)
+        StartBattle();
+        Device.Wait(5f);                                        // the strike's first charge-up; the scouts attack the general
+        Assert.Contains(Hud + "Ability1/Charges  \"Charges: 2/2\"", Device.Show());
+        CharacterBaseBehavior target = Battle.Player3List[0];
+        int hp = target.combatData.hp;
+        float resource = Battle.p1Logic.ResourceAcc;
+        Vector3 at = ScreenPoint(target);
+        Device.Drag(Hud + "Ability1", at.x, at.y);
+        Device.Wait(0.5f);
+        Assert.True(target == null || target.combatData.hp < hp);
+        Assert.True(Battle.p1Logic.ResourceAcc < resource - 3f); // it costs 4
+        Assert.Contains(Hud + "Ability1/Charges  \"Charges: 1/2\"", Device.Show());
+    }
+
+    [Fact]
+    public void AUnitsAbilityIsTappedAndItsBuffEndsInGameTime()
+    {
+        Start(newPlayer: true);
+        StartBattle();
+        Device.Drag(Hud + "Hand/Medium Tank", 680f, 150f);      // with its Rally, ready 4 s after it lands
+        Device.Wait(5f);
+        CharacterBaseBehavior tank = System.Linq.Enumerable.First(Battle.Player1List, u => u.unitData.name == "T00000003");
+        int damage = tank.combatData.damage;
+        Device.Tap("AbilityIndicator(Clone)/Bubble");
+        Assert.Equal(damage * 3 / 2, tank.combatData.damage);  // +50% for 6 seconds
+        Device.Wait(8f);
+        Assert.Equal(damage, tank.combatData.damage);
+    }
+
+    [Fact]
+    public void AnAutomaticBattleIsWonItsRewardsShownAndSaved()
+    {
+        Start(newPlayer: true);
+        AutomaticBattleRunner.runAutomaticBattle = true;        // starts without a tap
+        PlayerLogic.autoDeplayUnit = true;                      // the player's cards go out by themselves
+        int currency = UserData.currency.curResourceCount;
+        AchievementManagers();
+        StartBattle();
+        Device.Wait(120f);
+
+        string screen = Device.Show();
+        Assert.Contains(Result + "Victory/Label  \"Victory!\"", screen);
+        Assert.Contains(Result + "Currency/Amount  \"+32\"", screen);   // CombatData.GetCurrency(enemy general level 1)
+        Assert.Contains(Result + "General/Experience/Gain  \"+118\"", screen);
+        Assert.Contains(Result + "Units/ResultCard(Clone)/Experience/Gain  \"+118\"", screen);
+        Assert.Contains(Result + "ExitButton  [button]  \"Back to the map\"", screen);
+        Assert.Equal(currency + 32, UserData.currency.curResourceCount);
+        Assert.Equal(1, UserData.tileClearList.Find(t => t.mapID == "zone1_border").clearProgress);
+        bool dropped = screen.Contains(Result + "NewUnit/Name") || screen.Contains(Result + "NewItem/Name");
+        Assert.True(dropped);
+
+        AutomaticBattleRunner.runAutomaticBattle = false;
+        Device.Tap(Result + "ExitButton");
+        Device.Wait(2f);
+        Assert.Contains("Canvas/Overworld/Tiles/zone1_border", Device.Show());
+
+        Returning();                                            // the save came back from the server
+        Assert.Equal(118, UserData.generals[0].experience);
+        Assert.Equal(currency + 32, UserData.currency.curResourceCount);
+        Assert.Equal(1, UserData.tileClearList.Find(t => t.mapID == "zone1_border").clearProgress);
+        Device.Tap("Canvas/Overworld/Tiles/zone1_border");
+        Assert.Contains("Canvas/CombatPrep/Battle  \"Border Crossing II\"", Device.Show());
+    }
+
+    [Fact]
+    public void RunningOutOfTimeLosesTheBattleWithoutRewards()
+    {
+        Start(newPlayer: true);
+        int currency = UserData.currency.curResourceCount;
+        StartBattle();
+        Device.Wait(305f);                                      // CombatBaseScript.battleTimer (300 s): the player's general falls
+
+        string screen = Device.Show();
+        Assert.Contains(Result + "Defeat/Label  \"Defeat\"", screen);
+        Assert.DoesNotContain("Victory", screen);
+        Assert.DoesNotContain(Result + "Currency", screen);
+        Assert.Contains(Result + "Units/ResultCard(Clone)/Experience/Gain  \"+1\"", screen);   // 1% of the experience
+        Assert.Equal(currency, UserData.currency.curResourceCount);
+        Assert.Equal(0, UserData.tileClearList.Find(t => t.mapID == "zone1_border").clearProgress);
+        Assert.Equal(1, UserData.totalBattleDefeated);
+    }
+
+    [Fact]
+    public void WithoutEnoughOilTheBattleDoesNotStart()
+    {
+        Start(newPlayer: true);
+        UserData.oil.curResourceCount = 9;
+        Device.Tap("Canvas/Overworld/Tiles/zone1_border");
+        Device.Tap("Canvas/CombatPrep/StartButton");
+        Device.Wait(3f);
+        string screen = Device.Show();
+        Assert.Contains("Canvas/CombatPrep/NotEnoughOil/Message  \"Not enough oil for this battle.\"", screen);
+        Assert.DoesNotContain("CombatScreen", screen);
+        Assert.Equal(9, UserData.oil.curResourceCount);
+    }
+}

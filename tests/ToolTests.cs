@@ -1,0 +1,193 @@
+// Issue 11: the developers' tools and test scenes, loaded and run as the host's `scene` and `run` commands do
+// (host/DevTools.cs). The scenes that talk to the server start the stand-in in-process on a free loopback port.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ArmorBlitz.GameServer;
+using ArmorBlitz.Host;
+using UnityEngine;
+using Xunit;
+
+public class ToolTests : IDisposable
+{
+    readonly string oldServerUrl = Environment.GetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING);
+    string serverFolder;
+    SoapServer server;
+
+    public ToolTests()
+    {
+        Engine.Reset();
+        Device.Reset();
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        if (server != null)
+        {
+            server.Stop();
+            Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, oldServerUrl);
+            WCFServerConnection.inputURL = string.Empty;
+            try { Directory.Delete(serverFolder, true); } catch (IOException) { }
+        }
+    }
+
+    void StartServer()
+    {
+        serverFolder = Path.Combine(Path.GetTempPath(), "ArmorBlitzToolTests", Guid.NewGuid().ToString("N"));
+        server = ArmorBlitz.GameServer.Program.Start(ServerTests.FreePort(), serverFolder);
+        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, server.Url);
+    }
+
+    static string Tools()
+    {
+        DevTools.LoadScene(DevTools.ToolScene);
+        return DevTools.Run("Tools/UnitCreationTool UnitCreationTool.get_unit_id");
+    }
+
+    [Fact]
+    public void TheUnitCreationToolGivesTheNextUnitID()
+    {
+        Assert.Equal("T00000007", Tools()); // six units registered
+        Device.Find("Tools/UnitCreationTool").GetComponent<UnitCreationTool>().curUnitCounter = 1234;
+        Assert.Equal("T00001234", DevTools.Run("Tools/UnitCreationTool UnitCreationTool.get_unit_id"));
+    }
+
+    [Fact]
+    public void TheDeckConversionReplacesUnitNamesByTheirIDs()
+    {
+        Tools();
+        string decks = DevTools.Run("Tools/DeckDataConversionTool DeckDataConversionTool.convert_all_unit_data");
+
+        Assert.StartsWith("2 item(s)\n[0] Zone1_Player DeckData{generalName=\"G00001\"", decks);
+        DeckData enemy = ((GameObject)Resources.LoadAll("DeckData/Zone 1 Decks")[1]).GetComponent<DeckData>();
+        Assert.Equal(new[] { "T00000004", "T00000005", "T00000006" }, enemy.deckEntry.ConvertAll(e => e.unitID).ToArray());
+        Assert.Contains("deckEntry=[DeckEntry{unitType=0, unitTier=0, unitID=\"T00000001\"", decks);
+    }
+
+    [Fact]
+    public void TheTileToolTurnsCombatReferencesIntoNames()
+    {
+        Tools();
+        Assert.Equal("1 item(s)\n[0] Tile_1_1 TileData{combatData=null, combatDataNameList=[\"1_Outskirts_1\", \"1_Outskirts_2\"]}",
+            DevTools.Run("Tools/TileDataModifierTool TileDataModifierTool.convert_all_tile_data"));
+    }
+
+    [Fact]
+    public void TheCombatDataAndDropTableToolsListWhatTheResourcesHold()
+    {
+        Tools();
+        string combats = DevTools.Run("Tools/CombatDataConversionTool CombatDataConversionTool.update_map_name_storage");
+        Assert.StartsWith("3 item(s)\n[0] 0_Tutorial Battle_1 CombatData{mapName=\"0_Tutorial Battle_1\", chapterNum=0", combats);
+        Assert.Contains("\n[2] 1_Outskirts_2 ", combats);
+
+        Assert.StartsWith("1 item(s)\n[0] Zone1_Drops CombatDrop{dropList=[DropTableElement{tableElementDes=\"units\"",
+            DevTools.Run("Tools/DropTableConversionTool DropTableConversionTool.update_all_drop_table"));
+    }
+
+    [Fact]
+    public void TheDropTableBeingMadeRollsItsDropsByChance()
+    {
+        Tools();
+        HashSet<string> rolled = new HashSet<string>();
+        for (int i = 0; i < 60; i++)
+            rolled.Add(DevTools.Run("Tools/DropTableCreationTool CombatDrop.get_drop"));
+        Assert.Subset(new HashSet<string> { "T00000004", "T00000005", "100001", "200001", "300001" }, rolled);
+        Assert.Contains("T00000004", rolled);
+        Assert.Contains("100001", rolled);
+    }
+
+    [Fact]
+    public void TheUserDataGeneratorMakesANewPlayerFromItsDeckWithAnEmptyHistory()
+    {
+        Tools();
+        UserData.CheckTankObtained("T00000009", true); // a unit the previous player had
+        Assert.Equal("done", DevTools.Run("Tools/TempUserDataGenerator TempUserDataGenerator.create_user_data"));
+
+        Assert.Equal("G00001", UserData.generals[0].generalID);
+        Assert.Equal(new[] { "T00000001", "T00000002", "T00000003" }, UserData.tankList.ConvertAll(t => t.tankID).ToArray());
+        Assert.Equal(1000, UserData.currency.curResourceCount);
+        Assert.False(UserData.CheckTankObtained("T00000009"));
+        Assert.True(UserData.add_tank_to_collection(UserData.create_new_tank("T00000004", 1), false, false));
+        Assert.True(UserData.CheckTankObtained("T00000004"));
+    }
+
+    [Fact]
+    public void TheBundleLoadersFindTheRegisteredBundles()
+    {
+        Tools();
+        AssetBundleLoadManager loader = AssetBundleLoadManager.bundleManager;
+        Assert.Equal("done", DevTools.Run("Services AssetBundleLoadManager.load_asset_bundle DeckData"));
+        Assert.True(loader.check_bundle_loaded("deckdata"));
+
+        Assert.StartsWith("2 item(s)\n[0] StarterDeck_Hale DeckData",
+            DevTools.Run("Services AssetBundleLoadManager.load_resource_obj_batch deckdata x StarterDeck_Hale,StarterDeck_Novak"));
+        Assert.Equal("T00000003", loader.load_combat_object("T00000003", "", "T00000003").name);
+
+        DevTools.Run("Services AssetBundleLoadManager.load_asset_bundle_async item");
+        DevTools.Run("Services AssetBundleLoadManager.load_resource_obj_async item 200001");
+        Assert.Equal("200001", AssetBundleLoadManager.asyncLoadResult.name);
+        Sprite face = null;
+        loader.StartCoroutine(loader.load_resource_sprite_async("T00000002", "T00000002_face", s => face = s));
+        Assert.Equal("T00000002_face", face.name);
+
+        Assert.Equal("null", DevTools.Run("Services AssetBundleLoadManager.load_resource_obj nosuchbundle x a"));
+    }
+
+    [Fact]
+    public void TheTimeTesterReadsTheServerTime()
+    {
+        StartServer();
+        DateTime before = DateTime.UtcNow.AddSeconds(-1);
+        DevTools.LoadScene("TimeTester");
+
+        string parsed = Debug.Lines.Find(l => l.StartsWith("Parsed server time: "));
+        DateTime serverTime = CustomTimeManager.ParseISO1806Time(parsed.Substring("Parsed server time: ".Length));
+        Assert.InRange(serverTime, before, DateTime.UtcNow.AddSeconds(1));
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void TheAchievementEventTesterFetchesTheEventAndLogsTheServersAnswers()
+    {
+        StartServer();
+        DevTools.LoadScene("AchievementEventTester");
+
+        Assert.Contains("Data fetch test success!", Debug.Lines);
+        Assert.Equal("ANZAC", AchievementEventTester.EventInfo.eventID);
+        Assert.Equal(5, AchievementEventTester.EventInfo.achievementEntry.Count);
+        // the tester's progress condition is not one of the running event's: each update is refused
+        Assert.Equal(20, Debug.Lines.FindAll(l => l == "{\"success\":false,\"message\":\"the event has no condition SCORE_REQUIREMENT\"}").Count);
+    }
+
+    [Fact]
+    public void TheJsonCheckReadsAMissingValueAsFalse()
+    {
+        DevTools.LoadScene("JSONBehaviorTest");
+        Assert.Contains("Output false", Debug.Lines);
+        Assert.Empty(Debug.Errors);
+    }
+
+    [Fact]
+    public void TheArcedShellLandsOnItsTarget()
+    {
+        DevTools.LoadScene("ArcedProjectileTest");
+        Assert.NotNull(Device.Find("ArcedProjectile"));
+        Engine.RunSeconds(2f);
+
+        Assert.Null(Device.Find("ArcedProjectile"));
+        string[] landing = Debug.Lines.FindLast(l => l.StartsWith("(")).Trim('(', ')').Split(", ");
+        Assert.InRange(float.Parse(landing[0], System.Globalization.CultureInfo.InvariantCulture), 11.5f, 12.5f);
+        Assert.InRange(float.Parse(landing[1], System.Globalization.CultureInfo.InvariantCulture), -0.5f, 0.1f);
+    }
+
+    [Fact]
+    public void UnknownScenesAndMethodsAreRefused()
+    {
+        Assert.Throws<ArgumentException>(() => DevTools.LoadScene("NoSuchScene"));
+        Tools();
+        Assert.Throws<ArgumentException>(() => DevTools.Run("Tools/UnitCreationTool UnitCreationTool.get_num_of_digits 5")); // private
+        Assert.Throws<ArgumentException>(() => DevTools.Run("Tools/UnitCreationTool DeckData.convert_all_unit_data"));
+        Assert.Throws<ArgumentException>(() => DevTools.Run("Tools/Nothing UnitCreationTool.get_unit_id"));
+    }
+}
