@@ -165,9 +165,7 @@ namespace ArmorBlitz.Host
             bubble.AddComponent<SpriteRenderer>();
             Build.Node(bubble, "Vein").AddComponent<SpriteRenderer>();
             Build.Tmp(bubble, "Label", "Ability!");
-            bubble.AddComponent<UnityEngine.UI.Button>();
-            bubble.AddComponent<ButtonCall>().target = indicator;
-            bubble.GetComponent<ButtonCall>().method = nameof(AbilityIndicator.use_ability);
+            InspectorClick.Wire(bubble.AddComponent<UnityEngine.UI.Button>(), indicator, nameof(AbilityIndicator.use_ability));
             indicator.trackerObject = bubble;
             return go;
         }

@@ -3,7 +3,7 @@
 // the battle's cameras, the start animation, the HUD (the hand of cards, the general's ability slots, both sides' info,
 // auto and speed buttons, pause menu) and the result screen (CombatResultScreen, with the switch back on its parent).
 // The combat screen is a template copied on each visit (UIScreenSwapper) and its cards are copies of a prefab: their
-// calls are inspector values that a copy keeps (ButtonCall for buttons, CardDrag for a card's drag).
+// calls are inspector values that a copy keeps (InspectorClick for buttons, CardDrag for a card's drag).
 // Screen points: the battle camera looks straight down on the field (the player's base at the bottom of the screen,
 // 100 world units from bottom to top); the UI camera, its first child, maps screen points to themselves.
 using System.Collections.Generic;
@@ -99,8 +99,7 @@ namespace ArmorBlitz.Host
                 friend.loginDisplay = Build.Node(card, "Login");
                 friend.deleteButton = Build.Button(card, "DeleteButton", "Delete");
                 friend.friendSelection = Build.Button(card, "TakeButton", "Take along");
-                friend.friendSelection.gameObject.AddComponent<ButtonCall>().target = friend;
-                friend.friendSelection.GetComponent<ButtonCall>().method = nameof(FriendDisplay.take_friend_to_battle);
+                InspectorClick.Wire(friend.friendSelection, friend, nameof(FriendDisplay.take_friend_to_battle));
                 s_FriendCard = card;
             }
             return s_FriendCard;
@@ -118,7 +117,7 @@ namespace ArmorBlitz.Host
             BattleView view = screen.AddComponent<BattleView>();
             foreach (GameObject root in Engine.Roots)
             {
-                if (root.GetComponent<Camera>() != null)
+                if (root.CompareTag("MainCamera"))
                     view.overworldCamera = root;
                 if (root.GetComponent<MapMovementControl>() != null)
                     view.mapControl = root.GetComponent<MapMovementControl>();
@@ -167,8 +166,7 @@ namespace ArmorBlitz.Host
             CombatStartAnimationSequence seq = obj.AddComponent<CombatStartAnimationSequence>();
             seq.enabled = false;
             seq.generalDictionary = generals;
-            Build.Image(obj, "Background");
-            seq.backgroundFadeOut = Fade(obj.transform.GetChild(0).gameObject, 1f, 0f);
+            seq.backgroundFadeOut = Fade(Build.Image(obj, "Background").gameObject, 1f, 0f);
             AudioSource sound = obj.AddComponent<AudioSource>();
             seq.windowSlideInSound = seq.characterSlideInSound = seq.logoImpactSound = seq.vsImpactSound = seq.pressToStartImpactSound = sound;
             seq.characterSlideOutSound = seq.pressStartFadeOutSound = seq.vsFadeOutSound = seq.logoFadeOutSound = sound;
@@ -294,12 +292,7 @@ namespace ArmorBlitz.Host
             return library;
         }
 
-        static void Call(Button button, Object target, string method)
-        {
-            ButtonCall call = button.gameObject.AddComponent<ButtonCall>();
-            call.target = target;
-            call.method = method;
-        }
+        static void Call(Button button, Object target, string method) => InspectorClick.Wire(button, target, method);
 
         // a side's general (portrait, hp bar) and army (resource, reserves / enemies remaining, level)
         static CanvasBattleLibrary.PlayerInfoData SideInfo(GameObject hud, string name, bool player, Vector3 at)

@@ -3,11 +3,12 @@
 //                                     editor's console shows it. `scene` alone lists them.
 //   run PATH Component.method [ARG..] call a public method of that object's component, as the inspector did, and print
 //                                     what it returns (components by their inspector fields); Type.method [ARG..]
-//                                     calls a static one (e.g. UserData.convert_save_file_S_JSON), Type.field reads
-//                                     a static field. ARGs are strings, numbers, or comma lists; a coroutine runs
-//                                     until it ends.
-// The scene "DevTools" holds the tools; the data they read (legacy decks, combat data, drop tables, map tiles) is
-// registered in the Resources folders they load from.
+//                                     calls a static one (e.g. UserData.convert_save_file_S_JSON); a name that is
+//                                     a field reads it (Component.field.field, Type.field). ARGs are strings,
+//                                     numbers, or comma lists; a coroutine runs until it ends.
+// The scene "DevTools" holds the tools (over the game's dictionaries); the data they read is registered in the
+// Resources folders and bundles they load from (ToolData). Each test scene is its tester component on the objects it
+// reads; the battle ones stand on the game's combat screen and battle content (host/BattleScreens.cs, BattleContent.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,16 +70,29 @@ namespace ArmorBlitz.Host
                     ?? throw new ArgumentException(words[0] + ": no " + componentName + " on " + go.name);
             }
             string[] call = words[0].Split('.');
-            if (call.Length != 2)
+            if (call.Length < 2)
                 throw new ArgumentException("expected Component.method or Type.method, not " + words[0]);
             Type type = target?.GetType() ?? typeof(UserData).Assembly.GetType(call[0]) ?? throw new ArgumentException("no type " + call[0]);
             int argc = words.Count - 1;
-            MemberInfo field = target == null && argc == 0 ? type.GetMember(call[1], BindingFlags.Public | BindingFlags.Static).FirstOrDefault() : null;
-            if (field is FieldInfo f) return Describe(f.GetValue(null), 0);
-            if (field is PropertyInfo p) return Describe(p.GetValue(null), 0);
+            // Component.field.field... reads through the inspector fields; the last name is a method or a field
+            for (int i = 1; i < call.Length; i++)
+            {
+                BindingFlags flags = BindingFlags.Public | (target == null ? BindingFlags.Static : BindingFlags.Instance);
+                MemberInfo member = type.GetMember(call[i], MemberTypes.Field | MemberTypes.Property, flags).FirstOrDefault();
+                if (member == null || (i == call.Length - 1 && argc > 0))
+                {
+                    if (i < call.Length - 1)
+                        throw new ArgumentException("no public field " + call[i] + " on " + type.Name);
+                    break;
+                }
+                target = member is FieldInfo f ? f.GetValue(target) : ((PropertyInfo)member).GetValue(target);
+                if (i == call.Length - 1)
+                    return Describe(target, 0);
+                type = target?.GetType() ?? throw new ArgumentException(call[i] + " is null");
+            }
             MethodInfo method = type.GetMethods(BindingFlags.Public | (target == null ? BindingFlags.Static : BindingFlags.Instance))
-                .FirstOrDefault(m => m.Name == call[1] && m.GetParameters().Length == argc)
-                ?? throw new ArgumentException("no public " + call[1] + " with " + argc + " argument(s) on " + type.Name);
+                .FirstOrDefault(m => m.Name == call[^1] && m.GetParameters().Length == argc)
+                ?? throw new ArgumentException("no public " + call[^1] + " with " + argc + " argument(s) on " + type.Name);
             ParameterInfo[] parameters = method.GetParameters();
             object[] args = new object[argc];
             for (int i = 0; i < argc; i++)
@@ -87,12 +101,19 @@ namespace ArmorBlitz.Host
             object result = method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
             if (result is IEnumerator routine && target is MonoBehaviour behaviour)
             {
-                behaviour.StartCoroutine(routine);
+                bool done = false;
+                behaviour.StartCoroutine(Then(routine, () => done = true));
                 Device.Settle();
-                return "coroutine done";
+                return done ? "coroutine done" : "coroutine still running";
             }
             Device.Settle();
             return method.ReturnType == typeof(void) ? "done" : Describe(result, 0);
+        }
+
+        static IEnumerator Then(IEnumerator routine, Action after)
+        {
+            yield return routine;
+            after();
         }
 
         static object Argument(string word, Type type)
@@ -153,6 +174,11 @@ namespace ArmorBlitz.Host
             ["ArcedProjectileTest"] = BuildArcedProjectileTest,
             ["PvPTileData"] = BuildPvPTileData,
             ["DeckRestoreServer"] = () => TestObject<DeckRestoreServer>("DeckRestoreServer"),
+            ["CombatInitializerInjector"] = BuildCombatInitializerInjector,
+            ["OfflineCombatTester"] = BuildOfflineCombatTester,
+            ["AutomatedBattleTester"] = BuildAutomatedBattleTester,
+            ["UnitTesterScript"] = BuildUnitTester,
+            ["ConJaNaiBattleInitializer"] = BuildConJaNaiBattle,
         };
 
         public static IEnumerable<string> TestSceneNames => s_TestScenes.Keys;
@@ -203,14 +229,8 @@ namespace ArmorBlitz.Host
             dropTool.itemDictionary = services.GetComponent<ItemDictionary>();
             dropTool.unitCreationTool = unitTool;
 
-            TempUserDataGenerator generator = Build.Add<TempUserDataGenerator>(tools, "TempUserDataGenerator");
-            generator.oil = new UserData.ResourceTracker { curResourceCount = 500 };
-            generator.steel = new UserData.ResourceTracker { curResourceCount = 500 };
-            generator.currency = new UserData.ResourceTracker { curResourceCount = 1000 };
-            generator.gem = new UserData.ResourceTracker { curResourceCount = 50 };
-            generator.playerDeckData = Content.StarterDecks[0];
+            TempUserDataGenerator generator = TestPlayer(tools, "TempUserDataGenerator");
             generator.createList = true;
-            generator.unitDataList = Content.Units.ToArray();
         }
 
         // ---- test scenes ----
@@ -226,18 +246,121 @@ namespace ArmorBlitz.Host
             shell.errorMultiplier = 1f;
         }
 
+        // ---- battle test scenes, over the game's combat screen (host/BattleScreens.cs) ----
+
+        // the game's combat screen on a canvas, or built into a prefab root; its initializer
+        static CombatInitializer CombatScreen(GameObject services, GameObject prefab = null)
+        {
+            GameObject canvas = prefab == null ? Build.Root("Canvas") : null;
+            GameObject screen = prefab ?? Build.Node(canvas, "CombatScreen");
+            SceneObjectSwapperAccScript swapper = services.AddComponent<SceneObjectSwapperAccScript>();
+            BuildCombatScreen(new ScreenContext { screen = screen, canvas = canvas, services = services, swapper = swapper });
+            return screen.transform.Find("CombatInitializer").GetComponent<CombatInitializer>();
+        }
+
+        // the player's side made from a starter deck, as the editor's tests did
+        static TempUserDataGenerator TestPlayer(GameObject parent, string name = "TestPlayer")
+        {
+            TempUserDataGenerator generator = Build.Add<TempUserDataGenerator>(parent, name);
+            generator.oil = new UserData.ResourceTracker { curResourceCount = 500 };
+            generator.steel = new UserData.ResourceTracker { curResourceCount = 500 };
+            generator.currency = new UserData.ResourceTracker { curResourceCount = 1000 };
+            generator.gem = new UserData.ResourceTracker { curResourceCount = 50 };
+            generator.playerDeckData = Content.StarterDecks[0];
+            generator.unitDataList = Content.Units.ToArray();
+            return generator;
+        }
+
+        // CombatInitializer's test branch: the injector hands it the test combat and switches it on
+        static void BuildCombatInitializerInjector()
+        {
+            GameObject services = Services(out _);
+            CombatInitializer init = CombatScreen(services);
+            init.enabled = false;
+            init.playerDataGenerator = TestPlayer(services);
+            CombatInitializerInjector injector = TestObject<CombatInitializerInjector>("CombatInitializerInjector");
+            injector.combatInitializer = init;
+            injector.testCombatData = BattleContent.Combats[0];
+        }
+
+        // OfflineCombatTester in the initializer's place, with the same inspector values, a test combat and player deck
+        static void BuildOfflineCombatTester()
+        {
+            GameObject services = Services(out _);
+            CombatInitializer init = CombatScreen(services);
+            init.enabled = false;
+            OfflineCombatTester tester = init.gameObject.AddComponent<OfflineCombatTester>();
+            foreach (FieldInfo field in typeof(OfflineCombatTester).GetFields(BindingFlags.Public | BindingFlags.Instance))
+                if (typeof(CombatInitializer).GetField(field.Name) is FieldInfo same && same.FieldType == field.FieldType)
+                    field.SetValue(tester, same.GetValue(init));
+            tester.playerDataGenerator = TestPlayer(services);
+            tester._TESTCOMBATDATA = BattleContent.Combats[0];
+            tester._TESTPLAYERDECKDATA = Content.StarterDecks[0];
+        }
+
+        // battle after battle: random maps, combats, decks of 15 at one level, both sides deploying by themselves
+        static void BuildAutomatedBattleTester()
+        {
+            GameObject services = Services(out UnitDictionary units);
+            AutomatedBattleTester tester = TestObject<AutomatedBattleTester>("AutomatedBattleTester");
+            using (Engine.AssetScope())
+            {
+                tester.combatScene = new GameObject("CombatScene", typeof(RectTransform));
+                CombatScreen(services, tester.combatScene);
+            }
+            tester.userDataGenerator = TestPlayer(services);
+            tester.tempDeckHolder = Build.Add<DeckData>(tester.gameObject, "AIDeck");
+            tester.unitLevel = 5;
+            AssetBundle map = AssetBundle.LoadFromFile(BattleContent.MapBundle);
+            tester.combatMapPool = new[] { (GameObject)map.LoadAsset(BattleContent.TerrainName, typeof(GameObject)) };
+            tester.battleDataPool = new[] { (GameObject)map.LoadAsset(BattleContent.MapName, typeof(GameObject)) };
+            tester.combatDataPool = BattleContent.Combats.ToArray();
+            tester.unitDictionary = units;
+            tester.genDataPool = Content.Generals.Select(g => g.gameObject).ToArray();
+        }
+
+        // two copies of one unit facing each other, locked on
+        static void BuildUnitTester()
+        {
+            Services(out _);
+            UnitTesterScript tester = TestObject<UnitTesterScript>("UnitTester");
+            tester.charUnitData = Content.Units[5];
+            tester.testDuration = 30f;
+        }
+
+        // the older initializer: the combat looked up by the player's current combat name (UserData.combatNameRef, set
+        // by a campaign battle's start), on a map already in the scene; the combat script waits in its dialogue state
+        static void BuildConJaNaiBattle()
+        {
+            GameObject services = Services(out _);
+            ConJaNaiBattleInitializer starter = TestObject<ConJaNaiBattleInitializer>("ConJaNaiBattleInitializer");
+            starter.playerDataGenerator = TestPlayer(services);
+            starter.combatData = starter.gameObject.AddComponent<CombatDataDictionary>();
+            starter.combatData.chapterList = new List<CombatDataDictionary.CombatChapter>
+            {
+                new CombatDataDictionary.CombatChapter { combatDataList = new List<CombatData>(BattleContent.Combats) },
+            };
+            AssetBundle bundle = AssetBundle.LoadFromFile(BattleContent.MapBundle);
+            GameObject map = UnityEngine.Object.Instantiate((GameObject)bundle.LoadAsset(BattleContent.MapName, typeof(GameObject)), starter.transform);
+            UnityEngine.Object.Instantiate((GameObject)bundle.LoadAsset(BattleContent.TerrainName, typeof(GameObject)), map.transform);
+            starter.combatScript = map.GetComponent<CombatBaseScript>();
+            starter.combatScript.enabled = false;
+            starter.simpleAI = (SimpleAILogic)starter.combatScript.p3Logic;
+        }
+
         static void BuildPvPTileData()
         {
             PvPTileData tile = TestObject<PvPTileData>("PvPTileData");
             tile.briefingScreen = Build.Add<BriefingScreen>(tile.gameObject, "BriefingScreen");
-            tile.curCombatData = ToolData.CombatData[0];
+            tile.curCombatData = BattleContent.Combats[0];
         }
     }
 
-    // What the tools load from Resources: decks in the old format (unit names), combat data, drop tables, map tiles.
+    // What the tools load from Resources: the battle content's combats (host/BattleContent.cs), their drop tables and
+    // map tiles in the form before TileDataModifierTool (combat references), two decks in the old form (unit names);
+    // the unit models in the bundle UnitTesterScript reads; the combats' test player deck (a starter deck).
     public static class ToolData
     {
-        public static readonly List<CombatData> CombatData = new List<CombatData>();
         static bool s_Registered;
 
         public static void Register()
@@ -245,48 +368,41 @@ namespace ArmorBlitz.Host
             if (s_Registered)
                 return;
             s_Registered = true;
+            BattleContent.Register();
             using (Engine.AssetScope())
             {
-                Resources.Register("DeckData/Zone 1 Decks", OldDeck("Zone1_Player", "G00001", "Scout Car", "Light Tank", "Medium Tank").gameObject);
-                Resources.Register("DeckData/Zone 1 Decks", OldDeck("Zone1_Enemy", "G00002", "Heavy Tank", "Tank Destroyer", "Field Howitzer").gameObject);
+                Resources.Register("DeckData/Zone 1 Decks", OldDeck("Zone1_Player", "G00001", "Scout Car", "Light Tank", "Medium Tank"));
+                Resources.Register("DeckData/Zone 1 Decks", OldDeck("Zone1_Reserve", "G00002", "Heavy Tank", "Tank Destroyer", "Field Howitzer"));
 
-                CombatDrop drops = new GameObject("Zone1_Drops").AddComponent<CombatDrop>();
-                drops.dropList = new List<CombatDrop.DropTableElement>
+                foreach (CombatData combat in BattleContent.Combats)
                 {
-                    new CombatDrop.DropTableElement { tableElementDes = "units", listOfDrops = new List<string> { "T00000002", "T00000003" }, dropChance = 30f },
-                    new CombatDrop.DropTableElement { tableElementDes = "items", listOfDrops = new List<string> { "100001", "200001" }, dropChance = 70f },
-                };
-                Resources.Register("DropTable", drops.gameObject);
+                    if (string.IsNullOrEmpty(combat.playerDeckName))
+                        combat.playerDeckName = Content.StarterDecks[0].name;
+                    Resources.Register("CombatData/Zone " + combat.chapterNum, combat.gameObject);
+                }
+                foreach (CombatDrop drops in BattleContent.Combats.Select(c => c.dropData).Distinct())
+                    Resources.Register("DropTable", drops.gameObject);
+                foreach (var (tileID, _, combats) in BattleContent.Tiles)
+                {
+                    TileData tile = new GameObject(tileID).AddComponent<TileData>();
+                    tile.combatData = combats.Select(name => BattleContent.Combats.Find(c => c.name == name)).ToList();
+                    Resources.Register("MapTileData", tile.gameObject);
+                }
 
-                CombatData.Add(Combat("Tutorial", "0_Tutorial Battle_1", 0, drops));
-                CombatData.Add(Combat("Zone 1", "1_Outskirts_1", 1, drops));
-                CombatData.Add(Combat("Zone 1", "1_Outskirts_2", 1, drops));
-
-                TileData tile = new GameObject("Tile_1_1").AddComponent<TileData>();
-                tile.combatData = new List<CombatData> { CombatData[1], CombatData[2] };
-                Resources.Register("MapTileData", tile.gameObject);
+                AssetBundle models = new AssetBundle();
+                foreach (UnitData unit in Content.Units)
+                    models.Add(unit.name + "_model", AssetBundle.LoadFromFile(unit.name).LoadAsset(unit.name + "_model", typeof(GameObject)));
+                AssetBundle.Register("unit_object_data", models);
             }
         }
 
-        static DeckData OldDeck(string name, string generalID, params string[] unitNames)
+        static GameObject OldDeck(string name, string generalID, params string[] unitNames)
         {
             DeckData deck = new GameObject(name).AddComponent<DeckData>();
             deck.generalName = generalID;
             deck.generalLevel = 1;
             deck.deckEntry = unitNames.Select(n => new DeckData.DeckEntry { unitID = n, levelNum = 1 }).ToList();
-            return deck;
-        }
-
-        static CombatData Combat(string folder, string name, int chapter, CombatDrop drops)
-        {
-            CombatData combat = new GameObject(name).AddComponent<CombatData>();
-            combat.mapName = name;
-            combat.chapterNum = chapter;
-            combat.playerDeckName = "Zone" + chapter + "_Player";
-            combat.enemyDeckName = "Zone" + chapter + "_Enemy";
-            combat.dropData = drops;
-            Resources.Register("CombatData/" + folder, combat.gameObject);
-            return combat;
+            return deck.gameObject;
         }
     }
 }

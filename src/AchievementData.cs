@@ -27,9 +27,23 @@ public class AchievementData {
         public string title;
         public Sprite icon;
 
-        //Player's lifetime count, and the tier the player is on.
-        public int totalDataCount;
-        public int playerProgress;
+        //Player's lifetime count (UserData's counter of this kind, which the save keeps), and the tier it has reached.
+        int storedCount;
+        public int totalDataCount
+        {
+            get { return lifetime_count(achievementType) ?? storedCount; }
+            set { storedCount = value; }
+        }
+
+        public int playerProgress
+        {
+            get
+            {
+                int tier = 0;
+                while (tier < System.Math.Min(tierLevels, requirements.Length) - 1 && totalDataCount >= requirements[tier]) tier++;
+                return tier;
+            }
+        }
 
         //One entry per tier.
         public int[] requirements = new int[0];
@@ -77,15 +91,26 @@ public class AchievementData {
         return retList;
     }
 
-    //Records the player's new lifetime count and moves the achievement up the tiers it has reached.
+    //Records the player's new lifetime count (the achievement is then on the tiers it has reached).
     public static void update_achievement(AchieveType type, int value)
     {
-        Achievements achievement = achievementRTD[(int)type];
-        achievement.totalDataCount = value;
+        achievementRTD[(int)type].totalDataCount = value;
+    }
 
-        while (achievement.playerProgress < achievement.tierLevels - 1 && achievement.totalDataCount >= achievement.latestRequirement())
+    //UserData's lifetime counter of that kind; null for a kind it does not count
+    static int? lifetime_count(AchieveType type)
+    {
+        switch (type)
         {
-            achievement.playerProgress++;
+            case AchieveType.CHARACTERS: return UserData.totalUnitCollectionCount;
+            case AchieveType.CONSTRUCTIONS: return UserData.totalConstructionCount;
+            case AchieveType.CURRENCY: return UserData.totalCurrencyCollected;
+            case AchieveType.EQUIPS: return UserData.totalItemCollectionCount;
+            case AchieveType.METAL: return UserData.totalMetalCollected;
+            case AchieveType.OIL: return UserData.totalOilCollected;
+            case AchieveType.TOTALBATTLES: return UserData.totalBattleVictory;
+            case AchieveType.UPGRADES: return UserData.totalUpgradeCount;
+            default: return null;
         }
     }
 }

@@ -221,6 +221,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 			if (state >= 3) {
 				slotSelectionBtn.interactable = true;
 				minutesSinceDeploy = (int)get_time_deployed ().TotalMinutes;
+				minuteCounter = minutesSinceDeploy;
 				if (state == 4 || state == 5) {
 					returnTime = CustomTimer.convert_to_system_struct(UserData.scoutingList [scoutSlot].dateReturn);
 					minutesToReturn = (int)(returnTime - CustomTimer.convert_to_system_struct (UserData.scoutingList [scoutSlot].dateDeployed)).TotalMinutes;

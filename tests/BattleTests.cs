@@ -70,31 +70,30 @@ public class BattleTests : IDisposable
         Device.Settle();
     }
 
-    // the border tile's battle, its prep window's start, and the tap that starts the fighting
+    // the border tile's battle, its prep window's start (the friend list comes from the server first), and the tap
+    // that starts the fighting
     static string StartBattle()
     {
         Device.Tap("Canvas/Overworld/Tiles/zone1_border");
         string prep = Device.Show();
         Device.Tap("Canvas/CombatPrep/StartButton");
-        Device.Wait(3f);
+        WaitFor("Canvas/CombatScreen/StartAnimation/PressToStart");
+        Device.Wait(2f);
         if (!AutomaticBattleRunner.runAutomaticBattle)
             Device.Tap("Canvas/CombatScreen/StartAnimation/PressToStart");
         Device.Wait(2f);
-        if (!Device.Show().Contains("Hand/")) { Console.WriteLine("DBG prep " + prep); Console.WriteLine("DBG now " + Device.Show()); foreach (var e in Debug.Errors) Console.WriteLine("DBG err " + e); }
         return prep;
     }
 
-    // A win is reported to the achievement and event managers (issue 10's, kept by the overworld): made here while the
-    // overworld does not hold them.
-    static void AchievementManagers()
+    // game time runs on until the element is up (or 20 s of real time have passed)
+    static void WaitFor(string path)
     {
-        if (MainNetworkManager.networkManager == null)
-            new GameObject("Network").AddComponent<MainNetworkManager>();
-        if (AchievementsLogNetworkManager.CurrentManager == null)
-            new GameObject("Achievements").AddComponent<AchievementsLogNetworkManager>();
-        if (AchievementEventNetworkManager.CurInstance == null)
-            new GameObject("Events").AddComponent<AchievementEventNetworkManager>();
-        Device.Settle();
+        DateTime giveUp = DateTime.UtcNow.AddSeconds(20);
+        while (Device.Find(path) == null && DateTime.UtcNow < giveUp)
+        {
+            Device.Wait(0.1f);
+            System.Threading.Thread.Sleep(5);
+        }
     }
 
     static CombatBaseScript Battle => CombatInitializer.combatScript;
@@ -126,11 +125,10 @@ public class BattleTests : IDisposable
         CharacterBaseBehavior scout = Assert.Single(Battle.Player1List);
         Assert.InRange(scout.transform.position.z, 10f, 22f);   // dropped at z 22, marching towards the enemy at -z
 
-        Device.Wait(20f);
-        Assert.True(scout == null || scout.transform.position.z < 20f);   // marched towards the enemy base
-        Assert.True(Battle.p3General.combatData.hp < Battle.p3General.combatData.maxHp
-                    || Battle.Player3List.TrueForAll(u => u.combatData.hp <= 0) || scout == null);
-        Assert.Empty(Debug.Errors);
+        Device.Wait(20f);                                       // units march and shoot by themselves
+        Assert.True(scout == null || scout.transform.position.z < 10f);
+        Assert.Contains(Battle.Player3List, u => u.combatData.hp < u.combatData.maxHp);
+        Assert.Empty(GameErrors.Now);
     }
 
     [Fact]
@@ -206,7 +204,6 @@ public class BattleTests : IDisposable
         AutomaticBattleRunner.runAutomaticBattle = true;        // starts without a tap
         PlayerLogic.autoDeplayUnit = true;                      // the player's cards go out by themselves
         int currency = UserData.currency.curResourceCount;
-        AchievementManagers();
         StartBattle();
         Device.Wait(120f);
 
@@ -238,7 +235,7 @@ public class BattleTests : IDisposable
     public void RunningOutOfTimeLosesTheBattleWithoutRewards()
     {
         Start(newPlayer: true);
-        int currency = UserData.currency.curResourceCount;
+        int currency = UserData.currency.curResourceCount, defeats = UserData.totalBattleDefeated;
         StartBattle();
         Device.Wait(305f);                                      // CombatBaseScript.battleTimer (300 s): the player's general falls
 
@@ -249,7 +246,7 @@ public class BattleTests : IDisposable
         Assert.Contains(Result + "Units/ResultCard(Clone)/Experience/Gain  \"+1\"", screen);   // 1% of the experience
         Assert.Equal(currency, UserData.currency.curResourceCount);
         Assert.Equal(0, UserData.tileClearList.Find(t => t.mapID == "zone1_border").clearProgress);
-        Assert.Equal(1, UserData.totalBattleDefeated);
+        Assert.Equal(defeats + 1, UserData.totalBattleDefeated);
     }
 
     [Fact]

@@ -103,7 +103,7 @@ public class CardTests : IDisposable
         screen = Deal("CollectionScreen/PreviousPage", "CollectionScreen/PreviousPage");
         Sees(screen, "CollectionScreen/Page  \"Page 1/3\"");
         Assert.DoesNotContain("PreviousPage", screen);
-        Assert.Empty(Debug.Errors);
+        Assert.Empty(GameErrors.Now);
     }
 
     [Fact]

@@ -87,6 +87,10 @@ public class FactoryTests : IDisposable
         return Device.Show();
     }
 
+    // the game logged no error and no button threw (an earlier test's network threads may still report its stopped server)
+    static void NoErrors() =>
+        Assert.Empty(GameErrors.Now);
+
     static DateTime SlotEnd() => CustomTimer.convert_to_system_struct(UserData.factorySlots[0].endTime);
 
     [Fact]
@@ -100,7 +104,7 @@ public class FactoryTests : IDisposable
         string tank = UserData.factorySlots[0].droppedTank;
         Assert.Contains(Content.FactoryDrops.dropList, tier => tier.listOfDrops.Contains(tank));
 
-        // a later visit shows the slot as the save has it
+        // a later visit (a fresh copy of the screen) shows the slot as UserData keeps it
         Device.Tap("Canvas/FactoryScreen/BackButton");
         Device.Wait(3f);
         Assert.Contains(Factory + "Slots/Slot1/State  \"CONSTRUCTING...\"", Visit("FactoryButton"));
@@ -112,6 +116,7 @@ public class FactoryTests : IDisposable
         Assert.Contains(Factory + "Slots/Slot1/State  \"AVAILABLE\"", Device.Show());
         Assert.Equal(reserve + 1, UserData.tankList.Count);
         Assert.Equal(tank, UserData.tankList[reserve].tankID);
+        NoErrors();
     }
 
     [Fact]
@@ -129,6 +134,7 @@ public class FactoryTests : IDisposable
         Assert.DoesNotContain("SkipConfirm", screen);
         Assert.Equal(50 - cost, UserData.cores.curResourceCount);
         Assert.Contains(mixpanel.Mixpanel.Events, e => e.name == "CoreSpendEvent" && e.properties["construction_skip_event"] != null);
+        NoErrors();
     }
 
     [Fact]
@@ -142,6 +148,7 @@ public class FactoryTests : IDisposable
         Assert.DoesNotContain(Factory + "Slots/Slot4/UnlockButton", screen);
         Assert.Equal(50 - FactoryScreens.SlotUnlockCost, UserData.cores.curResourceCount);
         Assert.Equal(ConstructionSlot.SlotState.NOTUSED, UserData.factorySlots[1].slotState);
+        NoErrors();
     }
 
     [Fact]
@@ -158,6 +165,7 @@ public class FactoryTests : IDisposable
         Device.Tap(Factory + "DropRates/CloseButton");
         Device.Wait(1f);
         Assert.DoesNotContain("DropRates/", Device.Show());
+        NoErrors();
     }
 
     [Fact]
@@ -177,6 +185,7 @@ public class FactoryTests : IDisposable
         Device.Tap(Factory + "AdPopup/WatchButton");
         Assert.Equal(end - TimeSpan.FromHours(GameData.AD_TIME_DECREASE), SlotEnd());
         Assert.True(CustomTimer.convert_to_system_struct(UserData.factorySlots[0].adAvailableTime) > CustomTimeManager.CurInstance.GetUTCTime());
+        NoErrors();
     }
 
     [Fact]
@@ -195,6 +204,7 @@ public class FactoryTests : IDisposable
         Assert.Contains("Canvas/Overworld/BoosterReveal/DoneButton  [button]  \"Done\"", screen);
         Device.Tap("Canvas/Overworld/BoosterReveal/DoneButton");
         Assert.DoesNotContain("BoosterReveal", Device.Show());
+        NoErrors();
     }
 
     [Fact]
@@ -205,6 +215,7 @@ public class FactoryTests : IDisposable
         Device.Tap("Canvas/ShopScreen/Products/Product1/BuyButton");
         Assert.Contains("Canvas/PopupSingle/Message  \"The purchase was not completed. Nothing was charged.\"", Device.Show());
         Assert.Equal(50, UserData.cores.curResourceCount);
+        NoErrors();
     }
 
     [Fact]
@@ -224,6 +235,7 @@ public class FactoryTests : IDisposable
         PushNotifications.Scheduled full = Assert.Single(PushNotifications.All);
         Assert.Equal("RESOURCE", full.channel);
         Assert.InRange((full.time - CustomTimeManager.CurInstance.GetUTCTime()).TotalHours, 7.9, 8.0);
+        NoErrors();
     }
 
     // ---- the rules the jobs rest on ----

@@ -247,6 +247,6 @@ public class NavigationTests : IDisposable
             Assert.Contains("Canvas/Overworld/Menu/RecycleButton", screen);
             Assert.DoesNotContain("RecycleScreen", screen);
         }
-        Assert.Empty(Debug.Errors);
+        Assert.Empty(GameErrors.Now);
     }
 }

@@ -99,7 +99,7 @@ public class StartTests : IDisposable
         Assert.Contains("Canvas/ResourceDisplay/Resources/Currency/Count  \"1000\"", screen);
         Assert.Contains("Canvas/Overworld/Secretary/Messages/SecretaryText(Clone)  \"Wren ", screen); // the deck's first unit
         Assert.DoesNotContain("CharacterSelection", screen);
-        Assert.Empty(Debug.Errors);
+        Assert.Empty(GameErrors.Now);
 
         // tapping the secretary answers
         Device.Tap("Canvas/Overworld/Secretary/Portrait");
@@ -113,7 +113,7 @@ public class StartTests : IDisposable
         Assert.Equal(new[] { "T00000002", "T00000004", "T00000005" },
             UserData.generals[UserData.mainDeckNum].equippedSaveData.ConvertAll(t => t.tankID).ToArray());
         Assert.Equal(1000, UserData.currency.curResourceCount);
-        Assert.Empty(Debug.Errors);
+        Assert.Empty(GameErrors.Now);
     }
 
     [Fact]

@@ -23,6 +23,9 @@ public class ToolTests : IDisposable
     public void Dispose()
     {
         Engine.Reset();
+        CombatInitializer.autoTestMode = false; // AutomatedBattleTester's
+        PlayerLogic.autoDeplayUnit = false;
+        UserData.detailedData = false;
         if (server != null)
         {
             server.Stop();
@@ -69,7 +72,7 @@ public class ToolTests : IDisposable
     public void TheTileToolTurnsCombatReferencesIntoNames()
     {
         Tools();
-        Assert.Equal("1 item(s)\n[0] Tile_1_1 TileData{combatData=null, combatDataNameList=[\"1_Outskirts_1\", \"1_Outskirts_2\"]}",
+        Assert.Equal("1 item(s)\n[0] zone1_border TileData{combatData=null, combatDataNameList=[\"1 Zone_battle_1_1\", \"1 Zone_battle_1_2\"]}",
             DevTools.Run("Tools/TileDataModifierTool TileDataModifierTool.convert_all_tile_data"));
     }
 
@@ -78,10 +81,10 @@ public class ToolTests : IDisposable
     {
         Tools();
         string combats = DevTools.Run("Tools/CombatDataConversionTool CombatDataConversionTool.update_map_name_storage");
-        Assert.StartsWith("3 item(s)\n[0] 0_Tutorial Battle_1 CombatData{mapName=\"0_Tutorial Battle_1\", chapterNum=0", combats);
-        Assert.Contains("\n[2] 1_Outskirts_2 ", combats);
+        Assert.StartsWith("2 item(s)\n[0] 1 Zone_battle_1_1 CombatData{mapName=\"Border Crossing\", chapterNum=1", combats);
+        Assert.Contains("\n[1] 1 Zone_battle_1_2 ", combats);
 
-        Assert.StartsWith("1 item(s)\n[0] Zone1_Drops CombatDrop{dropList=[DropTableElement{tableElementDes=\"units\"",
+        Assert.StartsWith("1 item(s)\n[0] Zone1_Drops CombatDrop{dropList=[DropTableElement{tableElementDes=\"unit\"",
             DevTools.Run("Tools/DropTableConversionTool DropTableConversionTool.update_all_drop_table"));
     }
 
@@ -144,7 +147,7 @@ public class ToolTests : IDisposable
         string parsed = Debug.Lines.Find(l => l.StartsWith("Parsed server time: "));
         DateTime serverTime = CustomTimeManager.ParseISO1806Time(parsed.Substring("Parsed server time: ".Length));
         Assert.InRange(serverTime, before, DateTime.UtcNow.AddSeconds(1));
-        Assert.Empty(Debug.Errors);
+        Assert.Empty(GameErrors.Now);
     }
 
     [Fact]
@@ -165,7 +168,7 @@ public class ToolTests : IDisposable
     {
         DevTools.LoadScene("JSONBehaviorTest");
         Assert.Contains("Output false", Debug.Lines);
-        Assert.Empty(Debug.Errors);
+        Assert.Empty(GameErrors.Now);
     }
 
     [Fact]
@@ -189,5 +192,84 @@ public class ToolTests : IDisposable
         Assert.Throws<ArgumentException>(() => DevTools.Run("Tools/UnitCreationTool UnitCreationTool.get_num_of_digits 5")); // private
         Assert.Throws<ArgumentException>(() => DevTools.Run("Tools/UnitCreationTool DeckData.convert_all_unit_data"));
         Assert.Throws<ArgumentException>(() => DevTools.Run("Tools/Nothing UnitCreationTool.get_unit_id"));
+    }
+
+    // ---- battle test scenes ----
+    const string Screen = "Canvas/CombatScreen/";
+
+    static void TapToStart()
+    {
+        Device.Wait(3f);
+        Device.Tap(Screen + "StartAnimation/PressToStart");
+        Device.Wait(2f);
+    }
+
+    [Fact]
+    public void TheInjectorStartsTheTestCombatThroughCombatInitializersTestBranch()
+    {
+        DevTools.LoadScene("CombatInitializerInjector");
+        Assert.Equal("G00001", UserData.generals[0].generalID); // the test player, made from the starter deck
+        TapToStart();
+
+        string screen = Device.Show();
+        Assert.Contains(Screen + "HUD/Hand/Medium Tank/Cost  \"4\"", screen);
+        Assert.Equal("1 Zone_battle_1_1", CombatInitializer.curData.name);
+        Assert.Equal(2, CombatInitializer.combatScript.Player3List.Count); // the enemy deck's two scout cars, deployed
+        Assert.Empty(GameErrors.Now);
+    }
+
+    [Fact]
+    public void TheOfflineTesterPlaysATestBattleToItsResult()
+    {
+        DevTools.LoadScene("OfflineCombatTester");
+        TapToStart();
+        Device.Drag(Screen + "HUD/Hand/Medium Tank", 640f, 200f);
+        Device.Wait(60f);
+
+        Assert.Equal(CombatBaseScript.GameState.COMBAT_END, OfflineCombatTester.combatScript.currentGameState);
+        string screen = Device.Show();
+        Assert.Contains(Screen + "Result/Currency/Amount  \"+32\"", screen);
+        Assert.Contains(Screen + "Result/Units/ResultCard(Clone)/Experience/Gain", screen);
+    }
+
+    [Fact]
+    public void TheAutomatedTesterStartsBattleAfterBattle()
+    {
+        DevTools.LoadScene("AutomatedBattleTester");
+        Assert.True(CombatInitializer.autoTestMode);
+        Assert.Contains("CombatScene(Clone)/HUD/Player/Army  \"15 Reserves Remain\"", Device.Show());
+        GameObject first = Device.Find("CombatScene(Clone)");
+
+        for (int i = 0; i < 240 && first != null; i++)
+            Device.Wait(1f);
+        Assert.True(first == null);                           // the first battle ended and cleaned up
+        Device.Wait(1f);
+        Assert.NotNull(Device.Find("CombatScene(Clone)"));    // and the next one began
+        Assert.Equal(2, Debug.Lines.FindAll(l => l == BattleContent.MapName).Count);
+    }
+
+    [Fact]
+    public void TheUnitTesterLetsTwoCopiesOfAUnitShootAtEachOther()
+    {
+        DevTools.LoadScene("UnitTesterScript");
+        UnitTesterScript tester = Device.Find("UnitTester").GetComponent<UnitTesterScript>();
+        Engine.RunSeconds(3f);
+
+        Assert.Equal(tester.char2Model, tester.char1Model.targetLockedOn);
+        Assert.True(tester.char2Model.damageTaken > 0);
+        Assert.Equal(1, tester.char2Model.combatData.hp); // a unit under test is hit down to 1 hp, never destroyed
+    }
+
+    [Fact]
+    public void TheConJaNaiInitializerSetsUpThePlayersCurrentCombat()
+    {
+        UserData.combatNameRef = "1 Zone_battle_1_1"; // as a campaign battle's start sets it
+        DevTools.LoadScene("ConJaNaiBattleInitializer");
+        ConJaNaiBattleInitializer starter = Device.Find("ConJaNaiBattleInitializer").GetComponent<ConJaNaiBattleInitializer>();
+
+        Assert.Equal("G00001", UserData.generals[0].generalID); // the combat's player deck
+        Assert.Equal("Zone1_Enemy_1", starter.simpleAI.testDeckData.name);
+        Assert.True(starter.combatScript.enabled);
+        Assert.Empty(GameErrors.Now);
     }
 }
