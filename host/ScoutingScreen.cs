@@ -112,7 +112,11 @@ namespace ArmorBlitz.Host
             GameObject items = Build.Node(bg, "Items");
             rewards.itemObj = new ObjectScalePopper[4];
             for (int i = 0; i < 4; i++)
-                rewards.itemObj[i] = Build.Image(items, "Item" + (i + 1), null, false).gameObject.AddComponent<ObjectScalePopper>();
+            {
+                Image item = Build.Image(items, "Item" + (i + 1), null, false);
+                Build.Tmp(item.gameObject, "Label", "found");
+                rewards.itemObj[i] = item.gameObject.AddComponent<ObjectScalePopper>();
+            }
             Call(bg, "CloseButton", "OK", rewards, nameof(ScoutingGetRewards.close_rewards));
             return rewards;
         }

@@ -40,10 +40,10 @@ public class OnlineServerTests : IDisposable
 
     static void WaitWhile(Func<bool> condition) => ServerTests.WaitWhile(condition);
     // Runs game frames while the condition holds, as the game's coroutines wait.
-    static void RunWhile(Func<bool> condition) => WaitWhile(() => { Engine.RunFrame(); return condition(); });
+    internal static void RunWhile(Func<bool> condition) => WaitWhile(() => { Engine.RunFrame(); return condition(); });
 
     // A player with a name and a main deck led by one tank, saved on the server (where others find them by name).
-    static void SavedPlayer(string email, string name, string tankID, int tankLevel)
+    internal static void SavedPlayer(string email, string name, string tankID, int tankLevel)
     {
         ServerTests.NewPlayer(email);
         UserData.userName = name;
@@ -81,7 +81,7 @@ public class OnlineServerTests : IDisposable
         return response.GetJSONData();
     }
 
-    static int SendFriendRequest(string name)
+    internal static int SendFriendRequest(string name)
     {
         WCFServerConnection.SendFriendRequest(name);
         WaitWhile(() => WCFServerConnection.requestResult == -1);

@@ -52,7 +52,7 @@ public class StartTests : IDisposable
     void StartServer() => server = ArmorBlitz.GameServer.Program.Start(port, Path.Combine(folder, "server"));
 
     // the scene and the session's flags gone, as when the game is closed
-    static void Restart()
+    internal static void Restart()
     {
         Engine.Reset();
         Device.Reset();
@@ -66,7 +66,7 @@ public class StartTests : IDisposable
     }
 
     // the game starts with its first scene
-    static string StartGame()
+    internal static string StartGame()
     {
         Restart();
         Application.LoadLevel(Scenes.UserLoading);
@@ -75,7 +75,7 @@ public class StartTests : IDisposable
     }
 
     // the first deck is chosen at first; another one is selected first
-    static string PickDeck(int deck)
+    internal static string PickDeck(int deck)
     {
         if (deck != 1)
             Device.Tap("Canvas/CharacterSelection/Deck" + deck + "/Deselected/SelectButton");
@@ -183,6 +183,7 @@ public class StartTests : IDisposable
         StartServer();
         StartGame();
         PickDeck(1);
+        Device.Tap("Canvas/Announcements/CloseButton"); // the day's news hold the map until closed
 
         Device.Key("Escape");
         Assert.Contains("Canvas/ExitMenu/CancelButton  [button]  \"Cancel\"", Device.Show());
