@@ -75,6 +75,14 @@ namespace ArmorBlitz.Host
             return Button<Button>(parent, name, label, onClick);
         }
 
+        // A button whose click calls target.method, as wired in the inspector: kept by a copy (InspectorClick).
+        public static Button Call(GameObject parent, string name, string label, Object target, string method)
+        {
+            Button button = Button(parent, name, label);
+            InspectorClick.Wire(button, target, method);
+            return button;
+        }
+
         // The same for a button class of the game (e.g. one that overrides OnPointerUp); its label is a TMP text.
         public static T Button<T>(GameObject parent, string name, string label, params UnityAction[] onClick) where T : Button
         {

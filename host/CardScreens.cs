@@ -38,8 +38,8 @@ namespace ArmorBlitz.Host
             army.deckCardHolder = Build.Node(screen, "Deck");
             army.collectionCardHolder = Build.Node(screen, "ReserveList");
             army.pageNumber = Build.Tmp(screen, "Page");
-            army.leftFlipButton = Press(screen, "PreviousPage", "<", army, nameof(ArmyEquipWindow.PageFlipLeft)).gameObject;
-            army.rightFlipButton = Press(screen, "NextPage", ">", army, nameof(ArmyEquipWindow.PageFlipRight)).gameObject;
+            army.leftFlipButton = Build.Call(screen, "PreviousPage", "<", army, nameof(ArmyEquipWindow.PageFlipLeft)).gameObject;
+            army.rightFlipButton = Build.Call(screen, "NextPage", ">", army, nameof(ArmyEquipWindow.PageFlipRight)).gameObject;
             InspectorArgClick.Wire(Build.Button(screen, "ReservesButton", "Reserves"), army, nameof(ArmyEquipWindow.initialize_list_view), false);
 
             // repair all destroyed tanks of the deck, after a confirmation with the costs
@@ -51,7 +51,7 @@ namespace ArmorBlitz.Host
             Build.Text(repair.repairConfirmWindow, "Message", "Repair all destroyed tanks of the deck?");
             repair.currencyResourceDisplay = Build.Tmp(repair.repairConfirmWindow, "Currency");
             repair.metalResourceDisplay = Build.Tmp(repair.repairConfirmWindow, "Metal");
-            repair.confirmRepairButton = Press(repair.repairConfirmWindow, "ConfirmButton", "Repair", repair, nameof(RepairAllCardButton.confirm_repair));
+            repair.confirmRepairButton = Build.Call(repair.repairConfirmWindow, "ConfirmButton", "Repair", repair, nameof(RepairAllCardButton.confirm_repair));
             InspectorClick.Wire(repair.confirmRepairButton, army, nameof(ArmyEquipWindow.reinitialize_current_screen));
             Close(repair.repairConfirmWindow, "CancelButton", "Cancel");
 
@@ -78,17 +78,17 @@ namespace ArmorBlitz.Host
             popup.smallCardDisplay = card.GetComponent<SmallCardDisplay>();
             if (army == null)
             {
-                popup.upgradeButton = Press(obj, "UpgradeButton", "Upgrade", popup, nameof(EquipPopupWindow.send_to_upgrade));
+                popup.upgradeButton = Build.Call(obj, "UpgradeButton", "Upgrade", popup, nameof(EquipPopupWindow.send_to_upgrade));
             }
             else
             {
-                Press(obj, "DetailsButton", "Details", army, nameof(ArmyEquipWindow.initialize_tank_window)).Closes(obj);
+                Build.Call(obj, "DetailsButton", "Details", army, nameof(ArmyEquipWindow.initialize_tank_window)).Closes(obj);
                 army.addCardButton = Build.Button(obj, "SwapButton", "Swap");
                 InspectorArgClick.Wire(army.addCardButton, army, nameof(ArmyEquipWindow.initialize_list_view), true);
                 army.addCardButton.Closes(obj);
                 army.cardNotAvailableMsg = Build.Tmp(obj, "NoReserves", "No reserve tanks to swap in.").gameObject;
-                popup.removeButton = Press(obj, "RemoveButton", "Remove", army, nameof(ArmyEquipWindow.remove_card)).Closes(obj);
-                popup.repairButton = Press(obj, "RepairButton", "Repair", army, nameof(ArmyEquipWindow.repair_selected_card)).Closes(obj);
+                popup.removeButton = Build.Call(obj, "RemoveButton", "Remove", army, nameof(ArmyEquipWindow.remove_card)).Closes(obj);
+                popup.repairButton = Build.Call(obj, "RepairButton", "Repair", army, nameof(ArmyEquipWindow.repair_selected_card)).Closes(obj);
                 popup.metalRepairCost = Build.Tmp(obj, "MetalCost").gameObject;
                 popup.currencyRepairCost = Build.Tmp(obj, "CurrencyCost").gameObject;
             }
@@ -131,9 +131,9 @@ namespace ArmorBlitz.Host
             details.abilityDisplayActive = Ability(obj, "ActiveAbility");
             details.abilityDisplayPassive = Ability(obj, "PassiveAbility");
 
-            Button lockButton = Press(obj, "LockButton", "Lock", details, nameof(TankDetails.toggle_unit_lock));
+            Button lockButton = Build.Call(obj, "LockButton", "Lock", details, nameof(TankDetails.toggle_unit_lock));
             details.unitLockedDisplay = lockButton.gameObject.AddComponent<Image>();
-            details.upradeButton = Press(obj, "UpgradeButton", "Upgrade", details, nameof(TankDetails.send_to_upgrade));
+            details.upradeButton = Build.Call(obj, "UpgradeButton", "Upgrade", details, nameof(TankDetails.send_to_upgrade));
 
             // the item slots: the upgrade count is the slot button's label
             GameObject slots = Build.Node(obj, "ItemSlots");
@@ -165,7 +165,7 @@ namespace ArmorBlitz.Host
             details.itemMenu = menu;
             details.duplicateItemWarning = Notice(obj, "DuplicateItemWarning", "This tank already carries an item of that kind.");
             // closing shows the cards again as they are now (lock, items)
-            Press(obj, "CloseButton", "Close", army, nameof(ArmyEquipWindow.reinitialize_current_screen)).Closes(obj);
+            Build.Call(obj, "CloseButton", "Close", army, nameof(ArmyEquipWindow.reinitialize_current_screen)).Closes(obj);
             return details;
         }
 
@@ -192,15 +192,15 @@ namespace ArmorBlitz.Host
             popup.emptySlotSprite = Build.Sprite("empty_slot");
             if (equipped)
             {
-                popup.unequipButton = Press(obj, "UnequipButton", "Unequip", details, nameof(TankDetails.unequip_item)).gameObject;
+                popup.unequipButton = Build.Call(obj, "UnequipButton", "Unequip", details, nameof(TankDetails.unequip_item)).gameObject;
             }
             else
             {
-                popup.equipButton = Press(obj, "EquipButton", "Equip", details, nameof(TankDetails.equip_item)).gameObject;
-                popup.replaceButton = Press(obj, "ReplaceButton", "Replace", details, nameof(TankDetails.replace_item)).gameObject;
+                popup.equipButton = Build.Call(obj, "EquipButton", "Equip", details, nameof(TankDetails.equip_item)).gameObject;
+                popup.replaceButton = Build.Call(obj, "ReplaceButton", "Replace", details, nameof(TankDetails.replace_item)).gameObject;
             }
-            popup.upgradeButton = Press(obj, "UpgradeButton", "Upgrade", popup, nameof(ItemPopup.open_upgrade_window)).gameObject;
-            Press(obj, "CloseButton", "Close", scale, nameof(TargetScaleModifier.toggle_popup));
+            popup.upgradeButton = Build.Call(obj, "UpgradeButton", "Upgrade", popup, nameof(ItemPopup.open_upgrade_window)).gameObject;
+            Build.Call(obj, "CloseButton", "Close", scale, nameof(TargetScaleModifier.toggle_popup));
             return popup;
         }
 
@@ -234,7 +234,7 @@ namespace ArmorBlitz.Host
             window.upgradeAchievedColor = Color.yellow;
             window.notAchievedColor = Color.gray;
             window.successRates = (int[])EmblemSuccessRates.Clone();
-            window.upgradeButton = Press(obj, "UpgradeButton", "Upgrade", window, nameof(EmblemUpgradeWindow.upgrade_attempt));
+            window.upgradeButton = Build.Call(obj, "UpgradeButton", "Upgrade", window, nameof(EmblemUpgradeWindow.upgrade_attempt));
             Close(obj, "CloseButton", "Close");
             return window;
         }
@@ -248,8 +248,8 @@ namespace ArmorBlitz.Host
             collection.smallCard = Content.CardButton;
             collection.pageNumber = Build.Tmp(screen, "Page");
             collection.grid = Build.Node(screen, "Cards");
-            collection.leftFlipButton = Press(screen, "PreviousPage", "<", collection, nameof(CollectionScreenInitialize.PageFlipLeft)).gameObject;
-            collection.rightFlipButton = Press(screen, "NextPage", ">", collection, nameof(CollectionScreenInitialize.PageFlipRight)).gameObject;
+            collection.leftFlipButton = Build.Call(screen, "PreviousPage", "<", collection, nameof(CollectionScreenInitialize.PageFlipLeft)).gameObject;
+            collection.rightFlipButton = Build.Call(screen, "NextPage", ">", collection, nameof(CollectionScreenInitialize.PageFlipRight)).gameObject;
             collection.popup = CardPopup(screen, ctx.swapper, null).GetComponent<EquipPopupWindow>();
         }
 
@@ -279,7 +279,7 @@ namespace ArmorBlitz.Host
             upgrade.potentialGain = Build.Tmp(screen, "Gain");
             upgrade.popupXP = Build.Tmp(screen, "XP");
             upgrade.popupCurrency = Build.Tmp(screen, "Cost");
-            upgrade.upgradeButton = Press(screen, "UpgradeButton", "Upgrade", upgrade, nameof(UpgradeScreen.kill_cards));
+            upgrade.upgradeButton = Build.Call(screen, "UpgradeButton", "Upgrade", upgrade, nameof(UpgradeScreen.kill_cards));
             upgrade.buttonText = upgrade.upgradeButton.GetComponentInChildren<TextMeshProUGUI>();
             upgrade.notEnoughResourcePopup = Notice(screen, "NotEnoughCurrency", "Not enough currency for this upgrade.");
             upgrade.upgradeAnim = UpgradeAnimation(screen, upgrade);
@@ -327,7 +327,7 @@ namespace ArmorBlitz.Host
                 display.unitRaritySprites = Build.Sprites("card_rarity_", 5);
                 anim.cards.Add(card);
             }
-            Press(obj, "ContinueButton", "Continue", anim, nameof(UpgradingAnimation.speed_up));
+            Build.Call(obj, "ContinueButton", "Continue", anim, nameof(UpgradingAnimation.speed_up));
             return anim;
         }
 
@@ -339,8 +339,8 @@ namespace ArmorBlitz.Host
             recycle.itemDisplayPrefab = Content.ItemIcon;
             recycle.totalBlueprints = Build.Tmp(screen, "Blueprints");
             recycle.armyItemCount = Build.Tmp(screen, "ItemCount");
-            Press(screen, "UnitsButton", "Units", recycle, nameof(RecycleWindow.display_unit_list));
-            Press(screen, "ItemsButton", "Items", recycle, nameof(RecycleWindow.display_item_list));
+            Build.Call(screen, "UnitsButton", "Units", recycle, nameof(RecycleWindow.display_unit_list));
+            Build.Call(screen, "ItemsButton", "Items", recycle, nameof(RecycleWindow.display_item_list));
             // units and items share the grid (the unit pages clear it, and so does the item list)
             recycle.tankPageDisplay = Pages(screen, "Cards");
             recycle.cardHolder = recycle.tankPageDisplay.gridRef;
@@ -353,7 +353,7 @@ namespace ArmorBlitz.Host
 
             GameObject confirm = Build.Node(screen, "ConfirmSale", false);
             recycle.confirmPrompt = Build.Tmp(confirm, "Message");
-            Press(confirm, "ConfirmButton", "Sell", recycle, nameof(RecycleWindow.confirm_sale)).Closes(confirm);
+            Build.Call(confirm, "ConfirmButton", "Sell", recycle, nameof(RecycleWindow.confirm_sale)).Closes(confirm);
             Close(confirm, "CancelButton", "Cancel");
             recycle.sellButton = Build.Button(screen, "SellButton", "Sell");
             InspectorArgClick.Wire(recycle.sellButton, confirm, nameof(GameObject.SetActive), true);
@@ -370,8 +370,8 @@ namespace ArmorBlitz.Host
             pages.tankReservesCount = Build.Tmp(screen, "Reserves");
             pages.pageNumber = Build.Tmp(screen, "Page");
             pages.gridRef = Build.Node(screen, gridName);
-            pages.leftFlipButton = Press(screen, "PreviousPage", "<", pages, nameof(TankPageDisplay.PageFlipLeft)).gameObject;
-            pages.rightFlipButton = Press(screen, "NextPage", ">", pages, nameof(TankPageDisplay.PageFlipRight)).gameObject;
+            pages.leftFlipButton = Build.Call(screen, "PreviousPage", "<", pages, nameof(TankPageDisplay.PageFlipLeft)).gameObject;
+            pages.rightFlipButton = Build.Call(screen, "NextPage", ">", pages, nameof(TankPageDisplay.PageFlipRight)).gameObject;
             return pages;
         }
 
@@ -413,12 +413,6 @@ namespace ArmorBlitz.Host
             return s_Sparkle;
         }
 
-        static Button Press(GameObject parent, string name, string label, Object target, string method)
-        {
-            Button button = Build.Button(parent, name, label);
-            InspectorClick.Wire(button, target, method);
-            return button;
-        }
 
         static Button Close(GameObject window, string name, string label) => Build.Button(window, name, label).Closes(window);
 

@@ -65,20 +65,20 @@ namespace ArmorBlitz.Host
             slot.inUseSilhouette = Build.Image(obj, "Silhouette").gameObject;
             slot.timerDisplay = Build.Text(obj, "Timer");
 
-            Button start = Press(obj, "BuildButton", "Build", slot, nameof(ConstructionSlot.initiate_construction));
+            Button start = Build.Call(obj, "BuildButton", "Build", slot, nameof(ConstructionSlot.initiate_construction));
             InspectorArgClick.Wire(start, options, nameof(GameObject.SetActive), true);
             slot.startConstButton = start.gameObject;
-            slot.constCompleteButton = Press(obj, "CollectButton", "Collect", slot, nameof(ConstructionSlot.factory_slot_reset)).gameObject;
-            slot.unlockSlotButton = Press(obj, "UnlockButton", "Unlock", slot, nameof(ConstructionSlot.unlock_slot)).gameObject;
+            slot.constCompleteButton = Build.Call(obj, "CollectButton", "Collect", slot, nameof(ConstructionSlot.factory_slot_reset)).gameObject;
+            slot.unlockSlotButton = Build.Call(obj, "UnlockButton", "Unlock", slot, nameof(ConstructionSlot.unlock_slot)).gameObject;
             slot.unlockResDisplay = Build.Text(obj, "UnlockCost", SlotUnlockCost + " cores").gameObject;
             slot.slotUnlockCost = SlotUnlockCost;
 
-            Button skip = Press(obj, "SkipButton", "Skip", slot, nameof(ConstructionSlot.skip_const_init));
+            Button skip = Build.Call(obj, "SkipButton", "Skip", slot, nameof(ConstructionSlot.skip_const_init));
             slot.coreReqDisplay = Build.Text(skip.gameObject, "Cores");
             slot.skipBuildTime = skip.gameObject;
             slot.constConfirmWindow = confirm;
             // its label (first child) shows the time until the next ad while the button is not interactable
-            slot.adBUttonPopup = Press(obj, "AdButton", "", slot, nameof(ConstructionSlot.initialize_ad_popup));
+            slot.adBUttonPopup = Build.Call(obj, "AdButton", "", slot, nameof(ConstructionSlot.initialize_ad_popup));
             slot.adPopup = ad;
             slot.maxCardLimit = reserveFull;
             slot.constructionOptionWindow = options;
@@ -106,8 +106,8 @@ namespace ArmorBlitz.Host
             options.advMetalReq = Build.Text(advanced, "Metal");
             options.advCurrencyReq = Build.Text(advanced, "Currency");
 
-            Press(obj, "BuildButton", "Build", factory, nameof(ConstructionWindow.start_reg_construction));
-            Press(obj, "DropRatesButton", "Drop rates", DropRates(main), nameof(DropTableDisplay.initialize_display));
+            Build.Call(obj, "BuildButton", "Build", factory, nameof(ConstructionWindow.start_reg_construction));
+            Build.Call(obj, "DropRatesButton", "Drop rates", DropRates(main), nameof(DropTableDisplay.initialize_display));
             Close(obj, "CloseButton", "Close");
             return options;
         }
@@ -125,7 +125,7 @@ namespace ArmorBlitz.Host
             display.blackShade = shade;
             Build.Text(obj, "Title", "Drop rates");
             display.parentGrid = Build.Node(obj, "Rows");
-            Press(obj, "CloseButton", "Close", display, nameof(DropTableDisplay.close_display));
+            Build.Call(obj, "CloseButton", "Close", display, nameof(DropTableDisplay.close_display));
             return display;
         }
 
@@ -134,7 +134,7 @@ namespace ArmorBlitz.Host
             GameObject obj = Build.Node(main, "SkipConfirm", false);
             ConstructionConfirmWindow confirm = obj.AddComponent<ConstructionConfirmWindow>();
             confirm.skipConfirmWindowText = Build.Tmp(obj, "Message");
-            confirm.skipUIPress = Press(obj, "ConfirmButton", "Skip", confirm, nameof(ConstructionConfirmWindow.confirm_construction_skip));
+            confirm.skipUIPress = Build.Call(obj, "ConfirmButton", "Skip", confirm, nameof(ConstructionConfirmWindow.confirm_construction_skip));
             Closes(confirm.skipUIPress, obj);
             Close(obj, "CancelButton", "Cancel");
             return confirm;
@@ -147,8 +147,8 @@ namespace ArmorBlitz.Host
             UnityAdsSystem ads = obj.AddComponent<UnityAdsSystem>();
             ads.constructionWindow = factory;
             Build.Text(obj, "Message", "Watch an ad to take " + GameData.AD_TIME_DECREASE + " hour off this construction?");
-            Press(obj, "WatchButton", "Watch ad", ads, nameof(UnityAdsSystem.show_ad));
-            Press(obj, "CloseButton", "No thanks", ads, nameof(UnityAdsSystem.close_ad_popup));
+            Build.Call(obj, "WatchButton", "Watch ad", ads, nameof(UnityAdsSystem.show_ad));
+            Build.Call(obj, "CloseButton", "No thanks", ads, nameof(UnityAdsSystem.close_ad_popup));
             return obj;
         }
 
@@ -237,12 +237,6 @@ namespace ArmorBlitz.Host
 
         // ---- shared parts ----
 
-        static Button Press(GameObject parent, string name, string label, Object target, string method)
-        {
-            Button button = Build.Button(parent, name, label);
-            InspectorClick.Wire(button, target, method);
-            return button;
-        }
 
         // the button also closes the window (after its other calls)
         static void Closes(Button button, GameObject window) => InspectorArgClick.Wire(button, window, nameof(GameObject.SetActive), false);

@@ -7,7 +7,7 @@
 //   the event window (AchievementEventManager, AchievementEventScoreDisplay), the lifetime achievements
 //   (AchievementDisplayLink) and the daily ones (AchievementsInitializer), and the announcements (AnnouncementSystem).
 // The screens are templates copied on each visit and the list entries copies of prefabs: their buttons are wired
-// with inspector calls that a copy keeps (InspectorClick, InspectorBoolClick). The event window is copied from its
+// with inspector calls that a copy keeps (InspectorClick, InspectorArgClick). The event window is copied from its
 // template each time it opens, so that its Start shows the event's progress of that moment.
 using System.Collections.Generic;
 using System.Text;
@@ -92,10 +92,10 @@ namespace ArmorBlitz.Host
             list.noFriendDisplay = Build.Text(listObj, "NoFriends", "No friends yet: search for a player by name.").gameObject;
             list.friendListHolder = Build.Node(listObj, "Friends");
             list.friendDisplayPrefab = FriendPrefab();
-            list.leftButtonObj = Click(listObj, "PreviousPage", "<", list, nameof(FriendListWindow.page_flip_left)).gameObject;
-            list.rightButtonObj = Click(listObj, "NextPage", ">", list, nameof(FriendListWindow.page_flip_right)).gameObject;
+            list.leftButtonObj = Build.Call(listObj, "PreviousPage", "<", list, nameof(FriendListWindow.page_flip_left)).gameObject;
+            list.rightButtonObj = Build.Call(listObj, "NextPage", ">", list, nameof(FriendListWindow.page_flip_right)).gameObject;
             friends.friendListWindow = list;
-            Click(screen, "RefreshButton", "Refresh", friends, nameof(FriendWindow.initialize_friend_data));
+            Build.Call(screen, "RefreshButton", "Refresh", friends, nameof(FriendWindow.initialize_friend_data));
 
             // the search: a name typed into the field, then sent
             GameObject searchObj = Build.Node(screen, "Search");
@@ -106,7 +106,7 @@ namespace ArmorBlitz.Host
             TypedText typed = field.gameObject.AddComponent<TypedText>();
             typed.text = search.nameInput;
             InspectorClick.Wire(field, typed, nameof(TypedText.begin_typing));
-            Click(searchObj, "SendButton", "Send request", search, nameof(FriendSearchWindow.send_friend_request));
+            Build.Call(searchObj, "SendButton", "Send request", search, nameof(FriendSearchWindow.send_friend_request));
             search.requestSuccessPopup = Message(searchObj, "Sent", "Friend request sent.");
             search.userNotExistPopup = Message(searchObj, "NoSuchPlayer", "No player goes by that name.");
             search.friendExistsPopup = Message(searchObj, "AlreadyFriends", "That player is already your friend.");
@@ -122,17 +122,17 @@ namespace ArmorBlitz.Host
             Build.Text(requestsObj, "Title", "Friend requests");
             pending.displayHolder = Build.Node(requestsObj, "List");
             pending.pendingReqWinPrefab = RequestPrefab();
-            InspectorBoolClick.Wire(Build.Button(requestsObj, "CloseButton", "Close"), requestsObj, nameof(GameObject.SetActive), false);
+            InspectorArgClick.Wire(Build.Button(requestsObj, "CloseButton", "Close"), requestsObj, nameof(GameObject.SetActive), false);
             friends.pendingReqWindow = pending;
             Button requests = Build.Button(screen, "RequestsButton", "Requests");
-            InspectorBoolClick.Wire(requests, requestsObj, nameof(GameObject.SetActive), true);
+            InspectorArgClick.Wire(requests, requestsObj, nameof(GameObject.SetActive), true);
             InspectorClick.Wire(requests, pending, nameof(PendingRequestWindow.initialize_request_window));
             requests.gameObject.AddComponent<FriendIdentityIcon>().displayIcon = Build.Text(requests.gameObject, "New", "new").gameObject;
 
             GameObject delete = Build.Node(screen, "DeletePopup", false);
             Build.Text(delete, "Message", "Remove this friend?");
-            Click(delete, "ConfirmButton", "Remove", friends, nameof(FriendWindow.confirm_friend_delete));
-            InspectorBoolClick.Wire(Build.Button(delete, "CancelButton", "Cancel"), delete, nameof(GameObject.SetActive), false);
+            Build.Call(delete, "ConfirmButton", "Remove", friends, nameof(FriendWindow.confirm_friend_delete));
+            InspectorArgClick.Wire(Build.Button(delete, "CancelButton", "Cancel"), delete, nameof(GameObject.SetActive), false);
             friends.friendDeletePopup = delete;
         }
 
@@ -159,7 +159,7 @@ namespace ArmorBlitz.Host
                 friend.lastPlayedCanvas = lastLogin.AddComponent<TransformSlider>();
                 friend.loginDisplay = lastLogin;
                 friend.dateStamp = Build.Tmp(lastLogin, "Time");
-                friend.deleteButton = Click(card, "DeleteButton", "Remove", friend, nameof(FriendDisplay.initialize_delete_req));
+                friend.deleteButton = Build.Call(card, "DeleteButton", "Remove", friend, nameof(FriendDisplay.initialize_delete_req));
                 friend.friendSelection = Build.Button(card, "TakeButton", "Take along"); // for battles only
                 card.AddComponent<GridPlaceName>().prefix = "Friend";
                 s_Friend = card;
@@ -179,8 +179,8 @@ namespace ArmorBlitz.Host
                 display.userName = Build.Tmp(request, "Name");
                 display.dateDisplay = Build.Tmp(request, "Date");
                 display.smallCardDisplay = SmallCard(request, "Tank");
-                Click(request, "AcceptButton", "Accept", display, nameof(PendingRequestDisplay.accept_friend_data));
-                Click(request, "RejectButton", "Reject", display, nameof(PendingRequestDisplay.reject_friend_data));
+                Build.Call(request, "AcceptButton", "Accept", display, nameof(PendingRequestDisplay.accept_friend_data));
+                Build.Call(request, "RejectButton", "Reject", display, nameof(PendingRequestDisplay.reject_friend_data));
                 request.AddComponent<GridPlaceName>().prefix = "Request";
                 s_Request = request;
             }
@@ -226,8 +226,8 @@ namespace ArmorBlitz.Host
                 sale.currencyCost = Build.Tmp(card, "CurrencyCost");
                 // one overlay over the card and its buy button
                 sale.inactiveOverlay = sale.inactiveBuyOverlay = Build.Text(card, "Researched", "Researched").gameObject;
-                Click(card, "InfoButton", "Info", sale, nameof(ResearchLabCardInitializer.InfoPress));
-                Click(card, "BuyButton", "Research", sale, nameof(ResearchLabCardInitializer.BuyPress));
+                Build.Call(card, "InfoButton", "Info", sale, nameof(ResearchLabCardInitializer.InfoPress));
+                Build.Call(card, "BuyButton", "Research", sale, nameof(ResearchLabCardInitializer.BuyPress));
                 card.AddComponent<GridPlaceName>().prefix = "Tank";
                 s_ResearchCard = card;
             }
@@ -261,7 +261,7 @@ namespace ArmorBlitz.Host
             info.penetration = Build.Tmp(obj, "Penetration");
             info.abilityDisplayActive = Ability(obj, "ActiveAbility");
             info.abilityDisplayPassive = Ability(obj, "PassiveAbility");
-            Click(obj, "CloseButton", "Close", info, nameof(ResearchLabCardInfo.Close));
+            Build.Call(obj, "CloseButton", "Close", info, nameof(ResearchLabCardInfo.Close));
             return info;
         }
 
@@ -374,7 +374,7 @@ namespace ArmorBlitz.Host
                 gift.currencySpriteRef = Build.Sprite("currency");
                 gift.coreSpriteRef = Build.Sprite("cores");
                 gift.blueSpriteRef = Build.Sprite("blueprint");
-                InspectorBoolClick.Wire(Build.Button(slot, "CollectButton", "Collect"), gift, nameof(MailBoxGiftSlotObj.collect_mail_item), true);
+                InspectorArgClick.Wire(Build.Button(slot, "CollectButton", "Collect"), gift, nameof(MailBoxGiftSlotObj.collect_mail_item), true);
                 slot.AddComponent<GridPlaceName>().prefix = "Mail";
                 s_MailSlot = slot;
             }
@@ -506,7 +506,7 @@ namespace ArmorBlitz.Host
             levels.achievementPrefab = AchievementPrefab();
             levels.topBoundary = Mark(template, "Top", 1000f).transform;
             levels.botBoundary = Mark(template, "Bottom", -1000f).transform;
-            InspectorBoolClick.Wire(Build.Button(template, "CloseButton", "Close"), template, nameof(GameObject.SetActive), false);
+            InspectorArgClick.Wire(Build.Button(template, "CloseButton", "Close"), template, nameof(GameObject.SetActive), false);
 
             GameObject shown = null;
             Build.Button(menu, "EventButton", "Event", () =>
@@ -636,20 +636,12 @@ namespace ArmorBlitz.Host
 
         // ---- helpers ----
 
-        // a button calling a method of a component (kept by copies of a template or prefab)
-        static Button Click(GameObject parent, string name, string label, Object target, string method)
-        {
-            Button button = Build.Button(parent, name, label);
-            InspectorClick.Wire(button, target, method);
-            return button;
-        }
-
         // a message that stays up until its OK (kept by copies)
         static GameObject Message(GameObject parent, string name, string text)
         {
             GameObject popup = Build.Node(parent, name, false);
             Build.Text(popup, "Message", text);
-            InspectorBoolClick.Wire(Build.Button(popup, "OkButton", "OK"), popup, nameof(GameObject.SetActive), false);
+            InspectorArgClick.Wire(Build.Button(popup, "OkButton", "OK"), popup, nameof(GameObject.SetActive), false);
             return popup;
         }
 
@@ -669,29 +661,6 @@ namespace ArmorBlitz.Host
             GameObject mark = Build.Node(parent, name);
             mark.transform.position = new Vector3(0f, y, 0f);
             return mark;
-        }
-    }
-
-    // A button's inspector call with a bool argument (Unity's persistent call with a bool), e.g. GameObject.SetActive
-    // or MailBoxGiftSlotObj.collect_mail_item: kept by a copy, as InspectorClick is (host/Screens.cs).
-    public class InspectorBoolClick : MonoBehaviour
-    {
-        public Object target;
-        public string method;
-        public bool argument;
-
-        public static void Wire(Button button, Object target, string method, bool argument)
-        {
-            InspectorBoolClick click = button.gameObject.AddComponent<InspectorBoolClick>();
-            click.target = target;
-            click.method = method;
-            click.argument = argument;
-        }
-
-        void Awake()
-        {
-            System.Action<bool> call = (System.Action<bool>)System.Delegate.CreateDelegate(typeof(System.Action<bool>), target, method);
-            GetComponent<Button>().onClick.AddListener(() => call(argument));
         }
     }
 

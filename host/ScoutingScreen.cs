@@ -75,9 +75,9 @@ namespace ArmorBlitz.Host
             page.tankReservesCount = Build.Tmp(obj, "Reserves");
             page.pageNumber = Build.Tmp(obj, "Page");
             page.gridRef = Build.Node(obj, "Cards");
-            page.leftFlipButton = Call(obj, "PreviousPage", "<", page, nameof(TankPageDisplay.PageFlipLeft)).gameObject;
-            page.rightFlipButton = Call(obj, "NextPage", ">", page, nameof(TankPageDisplay.PageFlipRight)).gameObject;
-            Call(obj, "CloseButton", "Close", select, nameof(ScoutingTankSelection.deactivate_screen));
+            page.leftFlipButton = Build.Call(obj, "PreviousPage", "<", page, nameof(TankPageDisplay.PageFlipLeft)).gameObject;
+            page.rightFlipButton = Build.Call(obj, "NextPage", ">", page, nameof(TankPageDisplay.PageFlipRight)).gameObject;
+            Build.Call(obj, "CloseButton", "Close", select, nameof(ScoutingTankSelection.deactivate_screen));
             return select;
         }
 
@@ -117,7 +117,7 @@ namespace ArmorBlitz.Host
                 Build.Tmp(item.gameObject, "Label", "found");
                 rewards.itemObj[i] = item.gameObject.AddComponent<ObjectScalePopper>();
             }
-            Call(bg, "CloseButton", "OK", rewards, nameof(ScoutingGetRewards.close_rewards));
+            Build.Call(bg, "CloseButton", "OK", rewards, nameof(ScoutingGetRewards.close_rewards));
             return rewards;
         }
 
@@ -136,7 +136,7 @@ namespace ArmorBlitz.Host
                 slot.AddComponent<IndexedName>();
 
                 unit.selectTankText = Build.Tmp(slot, "Status");
-                unit.emptyPortraitSelection = Call(slot, "ChooseButton", "Choose a tank", unit, nameof(ScoutingUnitHandler.select_scout_from_tanklist));
+                unit.emptyPortraitSelection = Build.Call(slot, "ChooseButton", "Choose a tank", unit, nameof(ScoutingUnitHandler.select_scout_from_tanklist));
 
                 unit.unlockSlotButton = Build.Button(slot, "UnlockButton", "Unlock");
                 unit.unlockSlotButton.gameObject.SetActive(false);
@@ -167,8 +167,8 @@ namespace ArmorBlitz.Host
                 unit.durability = Build.Tmp(details, "Durability");
                 unit.dps = Build.Tmp(details, "Dps");
                 unit.description = Build.Tmp(details, "Description");
-                unit.deployButton = Call(details, "DeployButton", "Deploy", unit, nameof(ScoutingUnitHandler.handle_deploy_button));
-                unit.slotSelectionBtn = Call(details, "JournalButton", "Journal", unit, nameof(ScoutingUnitHandler.select_slot));
+                unit.deployButton = Build.Call(details, "DeployButton", "Deploy", unit, nameof(ScoutingUnitHandler.handle_deploy_button));
+                unit.slotSelectionBtn = Build.Call(details, "JournalButton", "Journal", unit, nameof(ScoutingUnitHandler.select_slot));
                 unit.slotSelectionBtn.interactable = false;
 
                 unit.deployWindow = Window(slot, "DeployWindow", "Send this tank out scouting?", unit, nameof(ScoutingUnitHandler.deploy_card), out _);
@@ -189,8 +189,8 @@ namespace ArmorBlitz.Host
             GameObject window = Build.Node(parent, name, false);
             TargetScaleModifier popup = window.AddComponent<TargetScaleModifier>();
             Build.Tmp(window, "Message", message);
-            confirm = Call(window, "ConfirmButton", "OK", target, method);
-            Call(window, "CancelButton", "Cancel", popup, nameof(TargetScaleModifier.toggle_popup));
+            confirm = Build.Call(window, "ConfirmButton", "OK", target, method);
+            Build.Call(window, "CancelButton", "Cancel", popup, nameof(TargetScaleModifier.toggle_popup));
             return window;
         }
 
@@ -236,22 +236,11 @@ namespace ArmorBlitz.Host
             return s_Sparkle;
         }
 
-        // a button whose click calls target.method (a persistent call)
-        static Button Call(GameObject parent, string name, string label, Object target, string method)
-        {
-            Button button = Build.Button(parent, name, label);
-            Call(button.gameObject, target, method);
-            return button;
-        }
-
         static void Call(GameObject button, Object target, string method)
         {
             InspectorClick.Wire(button.GetComponent<Button>(), target, method);
         }
     }
-
-    // InspectorClick under the name host/BattleContent.cs wires its ability bubble with
-    public class ButtonCall : InspectorClick { }
 
     // Names a copy of a slot or card prefab after its place ("Slot1".., "Card1"..), so that the device can tell them apart.
     public class IndexedName : MonoBehaviour

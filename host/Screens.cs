@@ -30,7 +30,7 @@ namespace ArmorBlitz.Host
             GameObject Screen(string name)
             {
                 GameObject screen = Build.Node(canvas, name, false);
-                InspectorClick.Wire(Build.Button(screen, "BackButton", "Back"), menu, nameof(menu.switch_to_ov_screen));
+                Build.Call(screen, "BackButton", "Back", menu, nameof(menu.switch_to_ov_screen));
                 return screen;
             }
 
