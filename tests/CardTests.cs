@@ -3,61 +3,18 @@
 // starter deck: Scout Car, Light Tank, Medium Tank), gives it the cards and items its job needs, and a restart loads
 // the save back from the server. Paths are from the canvas.
 using System;
-using System.IO;
 using System.Linq;
-using ArmorBlitz.GameServer;
 using ArmorBlitz.Host;
 using UnityEngine;
 using Xunit;
 
-public class CardTests : IDisposable
+public class CardTests : GameSession
 {
     const string Details = "ArmyScreen/TankDetails/";
-    readonly string folder = Path.Combine(Path.GetTempPath(), "ArmorBlitzCardTests", Guid.NewGuid().ToString("N"));
-    readonly string oldServerUrl, oldPlayer, oldDataPath;
-    readonly SoapServer server;
-
-    public CardTests()
+    public CardTests() : base("cards@localhost")
     {
-        oldServerUrl = Environment.GetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING);
-        oldPlayer = Environment.GetEnvironmentVariable(CognitoSignIn.PlayerSetting);
-        oldDataPath = Environment.GetEnvironmentVariable(Application.DataPathVariable);
-        server = ArmorBlitz.GameServer.Program.Start(ServerTests.FreePort(), Path.Combine(folder, "server"));
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, server.Url);
-        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, "cards@localhost");
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(folder, "device"));
-        Scenes.Register();
-        StartGame();
+        StartTests.StartGame();
         Tap("CharacterSelection/Deck1/Selected/ConfirmButton");
-    }
-
-    public void Dispose()
-    {
-        Restart();
-        server.Stop();
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, oldServerUrl);
-        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, oldPlayer);
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, oldDataPath);
-        WCFServerConnection.inputURL = string.Empty;
-        CustomTimeManager.CurInstance.SetServerTime(DateTime.UtcNow);
-        try { Directory.Delete(folder, true); } catch (IOException) { }
-    }
-
-    // the scene and the session's flags gone, as StartTests restarts
-    static void Restart()
-    {
-        Engine.Reset();
-        Device.Reset();
-        UserData.gameStartSignal = UserData.resetData = UserData.loggedIn = UserData.userDataLoaded = false;
-        UserData.characterSelectionStarted = UserData.characterSelectionComplete = false;
-    }
-
-    // the game starts again and loads the save from the server
-    static void StartGame()
-    {
-        Restart();
-        Application.LoadLevel(Scenes.UserLoading);
-        Device.Settle();
     }
 
     // taps in order, then what the screen shows
@@ -120,7 +77,7 @@ public class CardTests : IDisposable
         Sees(Deal("ArmyScreen/DuplicatePopup/OkButton", "ArmyScreen/ReserveList/Card2"), "ArmyScreen/Deck/Card5/Info/Name  \"Heavy Tank\"");
         Sees(Deal("ArmyScreen/Deck/Card2", "ArmyScreen/CardPopup/RemoveButton"), "ArmyScreen/Deck/Card2/Info/Name  \"Medium Tank\"");
 
-        StartGame();
+        StartTests.StartGame();
         Assert.Equal(new[] { "T00000001", "T00000003", "T00000006", "T00000004" }, DeckIDs());
         Assert.Equal(new[] { "T00000001", "T00000002" }, ReserveIDs());
     }
@@ -133,7 +90,7 @@ public class CardTests : IDisposable
         Sees(Deal("ArmyScreen/ReservesButton", "ArmyScreen/ReserveList/Card1"), Details + "Name  \"Heavy Tank\"");
         Sees(Deal(Details + "LockButton", Details + "CloseButton"), "ArmyScreen/ReserveList/Card1/Info/Lock/Label  \"Locked\"");
 
-        StartGame();
+        StartTests.StartGame();
         Assert.True(UserData.tankList[0].locked);
         Sees(Open("RecycleButton"), "RecycleScreen/Cards/Card1  [button, not interactable]");
     }
@@ -183,7 +140,7 @@ public class CardTests : IDisposable
             "UpgradeScreen/MainCard/Info/Level  \"Lv. 2\"", "UpgradeScreen/Experience  \"51/");
         Assert.Equal(940, UserData.currency.curResourceCount);
 
-        StartGame();
+        StartTests.StartGame();
         Assert.Equal(new[] { "T00000005" }, ReserveIDs());
         Assert.Equal((2, 51), (UserData.tankList[0].level, UserData.tankList[0].experience));
         Assert.Equal(940, UserData.currency.curResourceCount);
@@ -271,7 +228,7 @@ public class CardTests : IDisposable
         Tap("PopupSingle/ConfirmButton");
         Assert.Equal(60, UserData.maxCardLimit);
 
-        StartGame();
+        StartTests.StartGame();
         Assert.Equal((60, 0), (UserData.maxCardLimit, UserData.cores.curResourceCount));
     }
 
@@ -305,7 +262,7 @@ public class CardTests : IDisposable
         Assert.Single(UserData.DefensiveItems[0].itemAttributes);
         Sees(Device.Show(), Details + "ItemPopup/Upgrades  \"+1\"", Details + "EmblemUpgrade/Chance  \"80%\"");
 
-        StartGame();
+        StartTests.StartGame();
         Assert.Equal(1, UserData.DefensiveItems[0].upgradeCount);
     }
 }

@@ -3,65 +3,20 @@
 // through the host's device. Timers read the game's clock (CustomTimeManager), which the tests move on with its own
 // seeding (SetServerTime) instead of waiting.
 using System;
-using System.IO;
-using ArmorBlitz.GameServer;
 using ArmorBlitz.Host;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-public class FactoryTests : IDisposable
+public class FactoryTests : GameSession
 {
     const string Factory = "Canvas/FactoryScreen/Factory/";
-    readonly string folder = Path.Combine(Path.GetTempPath(), "ArmorBlitzFactoryTests", Guid.NewGuid().ToString("N"));
-    readonly string oldServerUrl, oldPlayer, oldDataPath;
-    readonly SoapServer server;
-
-    public FactoryTests()
-    {
-        oldServerUrl = Environment.GetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING);
-        oldPlayer = Environment.GetEnvironmentVariable(CognitoSignIn.PlayerSetting);
-        oldDataPath = Environment.GetEnvironmentVariable(Application.DataPathVariable);
-        server = ArmorBlitz.GameServer.Program.Start(ServerTests.FreePort(), Path.Combine(folder, "server"));
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, server.Url);
-        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, "builder@localhost");
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(folder, "device"));
-        AppStoreBilling.Reset();
-        Advertisement.Reset();
-        PushNotifications.Reset();
-        mixpanel.Mixpanel.Reset();
-        Scenes.Register();
-        NewPlayer();
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        Device.Reset();
-        server.Stop();
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, oldServerUrl);
-        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, oldPlayer);
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, oldDataPath);
-        WCFServerConnection.inputURL = string.Empty;
-        UserData.gameStartSignal = false;
-        CustomTimeManager.CurInstance.SetServerTime(DateTime.UtcNow);
-        AppStoreBilling.Reset();
-        Advertisement.Reset();
-        try { Directory.Delete(folder, true); } catch (IOException) { }
-    }
 
     // a new player (500 oil, 500 metal, 1000 currency, 50 cores) picks the first starter deck and comes to the overworld
-    static void NewPlayer()
+    public FactoryTests() : base("builder@localhost")
     {
-        Engine.Reset();
-        Device.Reset();
-        UserData.gameStartSignal = false;
-        UserData.userDataLoaded = false;
-        UserData.characterSelectionStarted = false;
-        UserData.characterSelectionComplete = false;
-        Application.LoadLevel(Scenes.UserLoading);
-        Device.Settle();
-        Device.Tap("Canvas/CharacterSelection/Deck1/Selected/ConfirmButton");
+        StartTests.StartGame();
+        StartTests.PickDeck(1);
     }
 
     // the game's clock moves on by that many hours

@@ -3,46 +3,20 @@
 // moves the game's clock (CustomTimeManager's seeding, as the server's time at login does) from a fixed start T0.
 // A restart loads the save back from the server.
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using ArmorBlitz.GameServer;
 using ArmorBlitz.Host;
 using UnityEngine;
 using Xunit;
 
-public class ScoutingTests : IDisposable
+public class ScoutingTests : GameSession
 {
     const string S = "Canvas/ScoutingScreen/", Slot1 = "Slots/Slot1/";
     static readonly DateTime T0 = new DateTime(2030, 3, 4, 10, 0, 0, DateTimeKind.Utc);
-    readonly string folder = Path.Combine(Path.GetTempPath(), "ArmorBlitzScoutingTests", Guid.NewGuid().ToString("N"));
-    readonly string oldServerUrl, oldPlayer, oldDataPath;
-    readonly SoapServer server;
-
-    public ScoutingTests()
+    public ScoutingTests() : base("scout@localhost")
     {
-        oldServerUrl = Environment.GetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING);
-        oldPlayer = Environment.GetEnvironmentVariable(CognitoSignIn.PlayerSetting);
-        oldDataPath = Environment.GetEnvironmentVariable(Application.DataPathVariable);
-        server = ArmorBlitz.GameServer.Program.Start(ServerTests.FreePort(), Path.Combine(folder, "server"));
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, server.Url);
-        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, "scout@localhost");
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(folder, "device"));
-        Scenes.Register();
         StartTests.StartGame();
         StartTests.PickDeck(1);
-    }
-
-    public void Dispose()
-    {
-        StartTests.Restart();
-        server.Stop();
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, oldServerUrl);
-        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, oldPlayer);
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, oldDataPath);
-        WCFServerConnection.inputURL = string.Empty;
-        CustomTimeManager.CurInstance.SetServerTime(DateTime.UtcNow);
-        try { Directory.Delete(folder, true); } catch (IOException) { }
     }
 
     // the game's clock at T0 + minutes

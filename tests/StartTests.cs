@@ -1,55 +1,13 @@
 // Issue 4: the start. The host's scenes (UserLoadingScene, OverworldScene) and content, the sign-in and the save on the
 // game server stand-in (started in-process on a free loopback port), played through the host's device (show, tap).
 // A "restart" drops the scene and the session's flags, as a new process starts without them.
-using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using ArmorBlitz.GameServer;
 using ArmorBlitz.Host;
 using UnityEngine;
 using Xunit;
 
-public class StartTests : IDisposable
+public class StartTests : GameSession
 {
-    readonly string folder = Path.Combine(Path.GetTempPath(), "ArmorBlitzStartTests", Guid.NewGuid().ToString("N"));
-    readonly int port = FreePort();
-    readonly string oldServerUrl, oldPlayer, oldDataPath;
-    SoapServer server;
-
-    public StartTests()
-    {
-        oldServerUrl = Environment.GetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING);
-        oldPlayer = Environment.GetEnvironmentVariable(CognitoSignIn.PlayerSetting);
-        oldDataPath = Environment.GetEnvironmentVariable(Application.DataPathVariable);
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, "http://127.0.0.1:" + port + "/");
-        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, "tester@localhost");
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(folder, "device"));
-        Scenes.Register();
-    }
-
-    public void Dispose()
-    {
-        Restart();
-        server?.Stop();
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, oldServerUrl);
-        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, oldPlayer);
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, oldDataPath);
-        WCFServerConnection.inputURL = string.Empty;
-        CustomTimeManager.CurInstance.SetServerTime(DateTime.UtcNow);
-        try { Directory.Delete(folder, true); } catch (IOException) { }
-    }
-
-    static int FreePort()
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int free = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return free;
-    }
-
-    void StartServer() => server = ArmorBlitz.GameServer.Program.Start(port, Path.Combine(folder, "server"));
+    public StartTests() : base("tester@localhost", startServer: false) { }
 
     // the scene and the session's flags gone, as when the game is closed
     internal static void Restart()
