@@ -258,6 +258,16 @@ namespace ArmorBlitz.Host
             return screen.transform.Find("CombatInitializer").GetComponent<CombatInitializer>();
         }
 
+        // what a battle's result screen reports to, as in the game's overworld: the server's network managers (no event
+        // running), the player signed in as the developers' test user (AchievementEventTester's)
+        static void ResultServices(GameObject services)
+        {
+            UserData.userEmail = "EDITOR_TEST";
+            services.AddComponent<MainNetworkManager>();
+            services.AddComponent<AchievementsLogNetworkManager>();
+            services.AddComponent<AchievementEventNetworkManager>();
+        }
+
         // the player's side made from a starter deck, as the editor's tests did
         static TempUserDataGenerator TestPlayer(GameObject parent, string name = "TestPlayer")
         {
@@ -275,6 +285,7 @@ namespace ArmorBlitz.Host
         static void BuildCombatInitializerInjector()
         {
             GameObject services = Services(out _);
+            ResultServices(services);
             CombatInitializer init = CombatScreen(services);
             init.enabled = false;
             init.playerDataGenerator = TestPlayer(services);
@@ -287,6 +298,7 @@ namespace ArmorBlitz.Host
         static void BuildOfflineCombatTester()
         {
             GameObject services = Services(out _);
+            ResultServices(services);
             CombatInitializer init = CombatScreen(services);
             init.enabled = false;
             OfflineCombatTester tester = init.gameObject.AddComponent<OfflineCombatTester>();
@@ -329,10 +341,24 @@ namespace ArmorBlitz.Host
         }
 
         // the older initializer: the combat looked up by the player's current combat name (UserData.combatNameRef, set
-        // by a campaign battle's start), on a map already in the scene; the combat script waits in its dialogue state
+        // with CombatInitializer.curData by a campaign battle's start; the first combat if none was), on a map already in
+        // the scene whose sides are wired in the inspector to the battle's HUD, cameras and result screen (the game's
+        // combat screen, its own initializer off) as CombatInitializer wires them at run time; no start animation
         static void BuildConJaNaiBattle()
         {
             GameObject services = Services(out _);
+            ResultServices(services);
+            if (string.IsNullOrEmpty(UserData.combatNameRef))
+                UserData.combatNameRef = BattleContent.Combats[0].name;
+            CombatInitializer.curData = BattleContent.Combats.Find(c => c.name == UserData.combatNameRef); // set with it
+            CombatInitializer ui = CombatScreen(services);
+            ui.enabled = false;
+            ui.combatPrepAnimation.gameObject.SetActive(false);
+            ui.combatAudioController.play_ref_audio(0); // the scene's battle music, which the result screen stops
+            ui.canvasResult.curCombatData = CombatInitializer.curData;
+            CombatInitializer.combatSceneObj = ui.transform.parent.gameObject;
+            CombatInitializer.uiCamAcc = ui.uiCam;
+
             ConJaNaiBattleInitializer starter = TestObject<ConJaNaiBattleInitializer>("ConJaNaiBattleInitializer");
             starter.playerDataGenerator = TestPlayer(services);
             starter.combatData = starter.gameObject.AddComponent<CombatDataDictionary>();
@@ -341,11 +367,27 @@ namespace ArmorBlitz.Host
                 new CombatDataDictionary.CombatChapter { combatDataList = new List<CombatData>(BattleContent.Combats) },
             };
             AssetBundle bundle = AssetBundle.LoadFromFile(BattleContent.MapBundle);
-            GameObject map = UnityEngine.Object.Instantiate((GameObject)bundle.LoadAsset(BattleContent.MapName, typeof(GameObject)), starter.transform);
+            GameObject map = UnityEngine.Object.Instantiate((GameObject)bundle.LoadAsset(BattleContent.MapName, typeof(GameObject)), ui.transform.parent);
             UnityEngine.Object.Instantiate((GameObject)bundle.LoadAsset(BattleContent.TerrainName, typeof(GameObject)), map.transform);
-            starter.combatScript = map.GetComponent<CombatBaseScript>();
-            starter.combatScript.enabled = false;
-            starter.simpleAI = (SimpleAILogic)starter.combatScript.p3Logic;
+            CombatBaseScript combat = starter.combatScript = map.GetComponent<CombatBaseScript>();
+            combat.enabled = false;
+            combat.combatStatusUICam = ui.combatInfoCam.gameObject;
+            combat.combatResultUI = ui.canvasResult;
+            combat.combatUI = ui.canvasObjLibrary.gameObject;
+            combat.rangeFinder = ui.rangeDisplay;
+            starter.simpleAI = (SimpleAILogic)combat.p3Logic;
+            starter.simpleAI.meteorPrefab = ui.meteorDropPrefab;
+            PlayerLogic player = (PlayerLogic)combat.p1Logic;
+            (player.itemDictionary, player.dropIndicator, player.uiCam) = (ui.itemDictionary, ui.dropIndicator, ui.uiCam);
+            (player.abilitySlot0, player.abilitySlot1) = (ui.canvasObjLibrary.abilitySlot0, ui.canvasObjLibrary.abilitySlot1);
+            player.cardSpawnPos = ui.canvasObjLibrary.cardSpawnPos;
+            foreach (var (side, info) in new[] { (combat.p1Logic, ui.canvasObjLibrary.p1Info), (combat.p3Logic, ui.canvasObjLibrary.p3Info) })
+            {
+                (side.playerGeneral, side.generalPortrait, side.infoDisplay) = (info.generalStatus, info.generalImage, info.playerInfo);
+                side.infoDisplay.playerLogic = side;
+                (side.unitDictionary, side.generalDictionary) = (ui.gameDataLibrary.unitDictionary, ui.gameDataLibrary.genDictionary);
+                (side.combatInfoCam, side.generalHPBar) = (ui.combatInfoCam, ui.generalInfoDisplay);
+            }
         }
 
         static void BuildPvPTileData()

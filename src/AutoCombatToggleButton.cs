@@ -94,6 +94,7 @@ public class AutoCombatToggleButton : MonoBehaviour
 		    battleSpeed = 1;
 		}
 		
+		Time.timeScale = battleSpeed;
 		battleSpeedButtonText.text = "x" + battleSpeed;       
 	}
 }

@@ -200,7 +200,7 @@ public class CombatResultScreen : MonoBehaviour {
 			if (GameData.unlockAllTiles) {
 				OVDialogueTrigger.set_dialogue_message (curCombatData.postBattleEventID);
 				OVDialogueTrigger.chapterNumber = CombatInitializer.currentChapterToLoad;
-			}else if (UserData.tileClearList [curMapProgressIndex].clearProgress < GameData.curCombatIndex) {
+			}else if (curMapProgressIndex >= 0 && UserData.tileClearList [curMapProgressIndex].clearProgress < GameData.curCombatIndex) {
 				
 				UserData.MapSaveProgress mapTempSave = UserData.tileClearList [curMapProgressIndex];
 				mapTempSave.clearProgress = GameData.curCombatIndex;

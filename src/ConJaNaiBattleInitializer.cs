@@ -15,6 +15,7 @@ public class ConJaNaiBattleInitializer : MonoBehaviour {
         playerDataGenerator.create_user_data();
 
         simpleAI.testDeckData = curCombat.EnemyDeck.GetComponent<DeckData>();
+        combatScript.initialize_combat_script();
 
         combatScript.enabled = true;
         

@@ -2,72 +2,36 @@
 // prep and combat screen: host/BattleScreens.cs, host/BattleContent.cs) with the game server stand-in started in-process,
 // played through the host's device (tap, drag, wait); then the rules the battles rest on.
 using System;
-using System.IO;
-using ArmorBlitz.GameServer;
 using ArmorBlitz.Host;
 using UnityEngine;
 using Xunit;
 
-public class BattleTests : IDisposable
+public class BattleTests : GameSession
 {
     const string Hud = "Canvas/CombatScreen/HUD/";
     const string Result = "Canvas/CombatScreen/Result/";
-    readonly string folder = Path.Combine(Path.GetTempPath(), "ArmorBlitzBattleTests", Guid.NewGuid().ToString("N"));
-    readonly string oldServerUrl, oldPlayer, oldDataPath;
-    readonly SoapServer server;
-
-    public BattleTests()
+    public BattleTests() : base("commander@localhost")
     {
-        oldServerUrl = Environment.GetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING);
-        oldPlayer = Environment.GetEnvironmentVariable(CognitoSignIn.PlayerSetting);
-        oldDataPath = Environment.GetEnvironmentVariable(Application.DataPathVariable);
-        server = ArmorBlitz.GameServer.Program.Start(ServerTests.FreePort(), Path.Combine(folder, "server"));
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, server.Url);
-        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, "commander@localhost");
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(folder, "device"));
-        Scenes.Register();
         PlayerLogic.autoDeplayUnit = false;
         AutomaticBattleRunner.runAutomaticBattle = false;
         AutoCombatToggleButton.battleSpeed = 1;
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
-        Start(); // the scene and the session's flags gone
-        server.Stop();
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, oldServerUrl);
-        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, oldPlayer);
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, oldDataPath);
-        WCFServerConnection.inputURL = string.Empty;
+        base.Dispose();
         PlayerLogic.autoDeplayUnit = false;
         AutomaticBattleRunner.runAutomaticBattle = false;
         AutoCombatToggleButton.battleSpeed = 1;
         Time.timeScale = 1f;
-        try { Directory.Delete(folder, true); } catch (IOException) { }
     }
 
     // the game from its first scene: a new player picks the first starter deck (Scout Car 2, Light Tank 3,
-    // Medium Tank 4), a returning one comes straight to the overworld
-    static void Start(bool newPlayer = false)
+    // Medium Tank 4)
+    static void NewPlayer()
     {
-        Engine.Reset();
-        Device.Reset();
-        UserData.gameStartSignal = false;
-        UserData.userDataLoaded = false;
-        UserData.characterSelectionStarted = false;
-        UserData.characterSelectionComplete = false;
-        if (!newPlayer)
-            return;
-        Application.LoadLevel(Scenes.UserLoading);
-        Device.Settle();
-        Device.Tap("Canvas/CharacterSelection/Deck1/Selected/ConfirmButton");
-    }
-
-    static void Returning()
-    {
-        Start();
-        Application.LoadLevel(Scenes.UserLoading);
-        Device.Settle();
+        StartTests.StartGame();
+        StartTests.PickDeck(1);
     }
 
     // the border tile's battle, its prep window's start (the friend list comes from the server first), and the tap
@@ -103,7 +67,7 @@ public class BattleTests : IDisposable
     [Fact]
     public void ATileStartsABattleForOilAndADraggedCardDeploysAUnitThatMarchesAndFights()
     {
-        Start(newPlayer: true);
+        NewPlayer();
         string prep = StartBattle();
         Assert.Contains("Canvas/CombatPrep/Battle  \"Border Crossing\"", prep);
         Assert.Contains("Canvas/CombatPrep/EnemyGeneral  \"Novak\"", prep);
@@ -134,13 +98,14 @@ public class BattleTests : IDisposable
     [Fact]
     public void PauseStopsTheBattleTheSpeedAndAutoButtonsAnswerAndLeavingReturnsToTheMap()
     {
-        Start(newPlayer: true);
+        NewPlayer();
         StartBattle();
-        Device.Tap(Hud + "SpeedButton");
-        Assert.Contains(Hud + "SpeedButton  [button]  \"x2\"", Device.Show());
         Device.Tap(Hud + "AutoButton");                        // auto deploy is not unlocked (autoButtonEnabled)
         Assert.Contains(Hud + "AutoButton/AutoHint2(Clone)  \"is not available yet\"", Device.Show());
         Assert.False(PlayerLogic.autoDeplayUnit);
+        Device.Tap(Hud + "SpeedButton");
+        Assert.Contains(Hud + "SpeedButton  [button]  \"x2\"", Device.Show());
+        Assert.Equal(2f, Time.timeScale);                      // the battle runs at x2 at once
 
         Device.Tap(Hud + "PauseButton");
         float timer = CombatBaseScript.battleTimer;
@@ -166,7 +131,7 @@ public class BattleTests : IDisposable
     [Fact]
     public void TheGeneralsStrikeIsDraggedOntoTheEnemyAndHitsIt()
     {
-        Start(newPlayer: true);
+        NewPlayer();
         UserData.generals[0].equippedAbilityRef[0] = 0;        // the general's first ability (no equip screen in the game)
         StartBattle();
         Device.Wait(5f);                                        // the strike's first charge-up; the scouts attack the general
@@ -185,7 +150,7 @@ public class BattleTests : IDisposable
     [Fact]
     public void AUnitsAbilityIsTappedAndItsBuffEndsInGameTime()
     {
-        Start(newPlayer: true);
+        NewPlayer();
         StartBattle();
         Device.Drag(Hud + "Hand/Medium Tank", 680f, 150f);      // with its Rally, ready 4 s after it lands
         Device.Wait(5f);
@@ -200,7 +165,7 @@ public class BattleTests : IDisposable
     [Fact]
     public void AnAutomaticBattleIsWonItsRewardsShownAndSaved()
     {
-        Start(newPlayer: true);
+        NewPlayer();
         AutomaticBattleRunner.runAutomaticBattle = true;        // starts without a tap
         PlayerLogic.autoDeplayUnit = true;                      // the player's cards go out by themselves
         int currency = UserData.currency.curResourceCount;
@@ -223,7 +188,7 @@ public class BattleTests : IDisposable
         Device.Wait(2f);
         Assert.Contains("Canvas/Overworld/Tiles/zone1_border", Device.Show());
 
-        Returning();                                            // the save came back from the server
+        StartTests.StartGame();                                 // the save came back from the server
         Assert.Equal(118, UserData.generals[0].experience);
         Assert.Equal(currency + 32, UserData.currency.curResourceCount);
         Assert.Equal(1, UserData.tileClearList.Find(t => t.mapID == "zone1_border").clearProgress);
@@ -234,7 +199,7 @@ public class BattleTests : IDisposable
     [Fact]
     public void RunningOutOfTimeLosesTheBattleWithoutRewards()
     {
-        Start(newPlayer: true);
+        NewPlayer();
         int currency = UserData.currency.curResourceCount, defeats = UserData.totalBattleDefeated;
         StartBattle();
         Device.Wait(305f);                                      // CombatBaseScript.battleTimer (300 s): the player's general falls
@@ -252,7 +217,7 @@ public class BattleTests : IDisposable
     [Fact]
     public void WithoutEnoughOilTheBattleDoesNotStart()
     {
-        Start(newPlayer: true);
+        NewPlayer();
         UserData.oil.curResourceCount = 9;
         Device.Tap("Canvas/Overworld/Tiles/zone1_border");
         Device.Tap("Canvas/CombatPrep/StartButton");

@@ -26,6 +26,8 @@ public class ToolTests : IDisposable
         CombatInitializer.autoTestMode = false; // AutomatedBattleTester's
         PlayerLogic.autoDeplayUnit = false;
         UserData.detailedData = false;
+        (UserData.userEmail, UserData.combatNameRef) = (null, null); // the test scenes' test user and combat
+        (GameData.curTileID, GameData.curCombatIndex) = (null, 0);
         if (server != null)
         {
             server.Stop();
@@ -158,9 +160,13 @@ public class ToolTests : IDisposable
 
         Assert.Contains("Data fetch test success!", Debug.Lines);
         Assert.Equal("ANZAC", AchievementEventTester.EventInfo.eventID);
-        Assert.Equal(5, AchievementEventTester.EventInfo.achievementEntry.Count);
-        // the tester's progress condition is not one of the running event's: each update is refused
-        Assert.Equal(20, Debug.Lines.FindAll(l => l == "{\"success\":false,\"message\":\"the event has no condition SCORE_REQUIREMENT\"}").Count);
+        Assert.Equal(2, AchievementEventTester.EventInfo.clearConditionDictionary["SCORE_REQUIREMENT"].eventEntries.Count);
+        Assert.Equal(new[] { "BADGES", "SCORE_REQUIREMENT" }, AchievementEventTester.EventTracker.progressEntries.ConvertAll(p => p.conditionID));
+        // twenty updates of 250: the score's levels are reached at 1000 and 5000
+        List<string> answers = Debug.Lines.FindAll(l => l.StartsWith("{\"success\":true,\"eventResponses\""));
+        Assert.Equal(20, answers.Count);
+        Assert.Contains("\"curValue\":1000,\"curLevel\":1}", answers[3]);
+        Assert.Contains("\"conditionID\":\"SCORE_REQUIREMENT\",\"curValue\":5000,\"curLevel\":2}", answers[19]);
     }
 
     [Fact]
@@ -218,18 +224,45 @@ public class ToolTests : IDisposable
         Assert.Empty(GameErrors.Now);
     }
 
-    [Fact]
-    public void TheOfflineTesterPlaysATestBattleToItsResult()
+    // the offline tester's battle, won: a medium tank against the enemy's two scout cars
+    static string WinOfflineBattle(Action beforeTheWin = null)
     {
         DevTools.LoadScene("OfflineCombatTester");
         TapToStart();
+        beforeTheWin?.Invoke();
         Device.Drag(Screen + "HUD/Hand/Medium Tank", 640f, 200f);
-        Device.Wait(60f);
-
+        Device.Wait(63f);
         Assert.Equal(CombatBaseScript.GameState.COMBAT_END, OfflineCombatTester.combatScript.currentGameState);
-        string screen = Device.Show();
+        return Device.Show();
+    }
+
+    [Fact]
+    public void TheOfflineTesterPlaysATestBattleToItsResult()
+    {
+        StartServer();
+        string screen = WinOfflineBattle();
+
+        Assert.Contains(Screen + "Result/Victory/Label  \"Victory!\"", screen);
         Assert.Contains(Screen + "Result/Currency/Amount  \"+32\"", screen);
-        Assert.Contains(Screen + "Result/Units/ResultCard(Clone)/Experience/Gain", screen);
+        Assert.Contains(Screen + "Result/Units/ResultCard(Clone)/Experience/Gain  \"+118\"", screen);
+        Assert.Matches("Result/(NewUnit|NewItem)/Name", screen);             // the combat's drop
+        Assert.Contains(Screen + "Result/ExitButton  [button]  \"Back to the map\"", screen);
+        Assert.Equal(1032, UserData.currency.curResourceCount);
+        Assert.NotNull(System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(serverFolder, "state.json")))["players"]["EDITOR_TEST"]["save"]);
+        Assert.Empty(GameErrors.Now);
+    }
+
+    [Fact]
+    public void AWinOnTheCampaignTileBeingPlayedRaisesItsProgress()
+    {
+        StartServer();
+        WinOfflineBattle(() =>
+        {
+            UserData.tileClearList.Add(new UserData.MapSaveProgress { mapID = "zone1_border", clearProgress = 0 });
+            (GameData.curTileID, GameData.curCombatIndex) = ("zone1_border", 1);
+        });
+        Assert.Equal(1, UserData.tileClearList[0].clearProgress);
+        Assert.Empty(GameErrors.Now);
     }
 
     [Fact]
@@ -261,15 +294,32 @@ public class ToolTests : IDisposable
     }
 
     [Fact]
-    public void TheConJaNaiInitializerSetsUpThePlayersCurrentCombat()
+    public void TheConJaNaiInitializerStartsThePlayersCurrentCombat()
     {
-        UserData.combatNameRef = "1 Zone_battle_1_1"; // as a campaign battle's start sets it
+        UserData.combatNameRef = "1 Zone_battle_1_2"; // as a campaign battle's start sets it
         DevTools.LoadScene("ConJaNaiBattleInitializer");
         ConJaNaiBattleInitializer starter = Device.Find("ConJaNaiBattleInitializer").GetComponent<ConJaNaiBattleInitializer>();
 
         Assert.Equal("G00001", UserData.generals[0].generalID); // the combat's player deck
-        Assert.Equal("Zone1_Enemy_1", starter.simpleAI.testDeckData.name);
-        Assert.True(starter.combatScript.enabled);
+        Assert.Equal("Zone1_Enemy_2", starter.simpleAI.testDeckData.name);
+        Assert.Equal(CombatBaseScript.GameState.COMBAT, starter.combatScript.currentGameState);
+        Assert.Contains(Screen + "HUD/Hand/Medium Tank/Cost  \"4\"", Device.Show());
+        Assert.Empty(starter.combatScript.Player1List);
+        Device.Drag(Screen + "HUD/Hand/Medium Tank", 640f, 200f);
+        Engine.RunSeconds(1f);
+        Assert.Equal("T00000003_model(Clone)", Assert.Single(starter.combatScript.Player1List).name); // deployed from the hand
         Assert.Empty(GameErrors.Now);
+    }
+
+    [Fact]
+    public void AnUnknownCurrentCombatLeavesTheConJaNaiBattleUnstarted()
+    {
+        UserData.combatNameRef = "9 Zone_battle_9_9";
+        DevTools.LoadScene("ConJaNaiBattleInitializer");
+        ConJaNaiBattleInitializer starter = Device.Find("ConJaNaiBattleInitializer").GetComponent<ConJaNaiBattleInitializer>();
+
+        Assert.Null(starter.combatData.find_combat_data(UserData.combatNameRef));
+        Assert.Equal(CombatBaseScript.GameState.DIALOGUE, starter.combatScript.currentGameState);
+        Assert.Contains(GameErrors.Now, e => e.Contains("NullReferenceException"));
     }
 }

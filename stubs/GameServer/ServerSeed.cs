@@ -2,6 +2,7 @@
 // only stored state, read by the channels and editable in state.json. IDs are the game content's (units T0000000N,
 // items 100001/200001/300001, resources OIL/METAL/CURRENCY/CORES/BLUEPRINT).
 //   event            the running event: eventInfo as the client reads it (GDEventInfo), five INCREMENTAL "BADGES" levels
+//                    (first: the client's score), two of the score condition SCORE_REQUIREMENT
 //   dropTables       tableID -> weighted entries {itemType 0 unit|1 item|3 resource, itemID, minValue, maxValue, weight}
 //   loginCalendar    the daily login rewards, one per day of a 7-day cycle (DROPTABLE/DAILY_CALENDAR)
 //   research         the research shop: slots per player list and the catalogue it is drawn from (BLUE_PRINT)
@@ -30,7 +31,9 @@ namespace ArmorBlitz.GameServer
                  {"title":"Silver Badge","description":"Earn 15 badges","catImgID":"achievement_fallback","clearCondition":0,"conditionID":"BADGES","incReq":15,"rewardType":1,"rewardID":"100001","rewardValue":1},
                  {"title":"Gold Badge","description":"Earn 40 badges","catImgID":"achievement_fallback","clearCondition":0,"conditionID":"BADGES","incReq":40,"rewardType":4,"rewardID":"EVENT_CRATE","overrideDisplay":false,"imageOverride":"","quantityOverride":1},
                  {"title":"Platinum Badge","description":"Earn 80 badges","catImgID":"achievement_fallback","clearCondition":0,"conditionID":"BADGES","incReq":80,"rewardType":3,"rewardID":"CORES","rewardValue":50},
-                 {"title":"Anzac Legend","description":"Earn 150 badges","catImgID":"achievement_fallback","clearCondition":0,"conditionID":"BADGES","incReq":150,"rewardType":0,"rewardID":"T00000004","rewardValue":1}]}
+                 {"title":"Anzac Legend","description":"Earn 150 badges","catImgID":"achievement_fallback","clearCondition":0,"conditionID":"BADGES","incReq":150,"rewardType":0,"rewardID":"T00000004","rewardValue":1},
+                 {"title":"Marksman","description":"Score 1000 points","catImgID":"achievement_fallback","clearCondition":0,"conditionID":"SCORE_REQUIREMENT","incReq":1000,"rewardType":3,"rewardID":"OIL","rewardValue":200},
+                 {"title":"Ace Gunner","description":"Score 5000 points","catImgID":"achievement_fallback","clearCondition":0,"conditionID":"SCORE_REQUIREMENT","incReq":5000,"rewardType":1,"rewardID":"200001","rewardValue":1}]}
                 """);
             Add("dropTables", """
                 {"SUPPLY_CRATE":[{"itemType":3,"itemID":"OIL","minValue":100,"maxValue":300,"weight":40},
