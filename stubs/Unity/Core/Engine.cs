@@ -37,10 +37,12 @@ namespace UnityEngine
             try
             {
                 Time.frameCount++;
-                Time.deltaTime = Step * Time.timeScale;
-                Time.unscaledDeltaTime = Step;
+                // sped up (timeScale > 1), the device draws frames faster, so that a frame never covers more than
+                // Step of game time (shots would fly past what they hit)
+                Time.unscaledDeltaTime = Step / Math.Max(1f, Time.timeScale);
+                Time.deltaTime = Time.unscaledDeltaTime * Time.timeScale;
                 Time.s_Time += Time.deltaTime;
-                Time.s_Unscaled += Step;
+                Time.s_Unscaled += Time.unscaledDeltaTime;
                 Hook(BeforeUpdate);
 
                 Behaviour[] list = s_Behaviours.ToArray();
