@@ -25,6 +25,7 @@ public class ToolTests : IDisposable
         Engine.Reset();
         CombatInitializer.autoTestMode = false; // AutomatedBattleTester's
         PlayerLogic.autoDeplayUnit = false;
+        AutoCombatToggleButton.battleSpeed = 1;
         UserData.detailedData = false;
         (UserData.userEmail, UserData.combatNameRef) = (null, null); // the test scenes' test user and combat
         (GameData.curTileID, GameData.curCombatIndex) = (null, 0);
@@ -263,6 +264,15 @@ public class ToolTests : IDisposable
         });
         Assert.Equal(1, UserData.tileClearList[0].clearProgress);
         Assert.Empty(GameErrors.Now);
+    }
+
+    [Fact]
+    public void AtDoubleSpeedTheTestBattleIsWonAsWell()
+    {
+        StartServer();
+        string screen = WinOfflineBattle(() => Device.Tap(Screen + "HUD/SpeedButton"));
+        Assert.Equal(2, AutoCombatToggleButton.battleSpeed);
+        Assert.Contains(Screen + "Result/Victory/Label  \"Victory!\"", screen);
     }
 
     [Fact]
