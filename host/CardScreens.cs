@@ -400,8 +400,8 @@ namespace ArmorBlitz.Host
             back.method = method;
         }
 
-        // a burst of sparkles (the upgrade effects), gone after a while
-        static GameObject Sparkle()
+        // a burst of sparkles (the upgrade and reward effects), gone after a while
+        internal static GameObject Sparkle()
         {
             if (s_Sparkle != null)
                 return s_Sparkle;

@@ -13,7 +13,7 @@ namespace ArmorBlitz.Host
 {
     public static partial class Scenes
     {
-        static GameObject s_ScoutSlot, s_ScoutCard, s_JournalEntry, s_Sparkle;
+        static GameObject s_ScoutSlot, s_ScoutCard, s_JournalEntry;
 
         static partial void BuildScoutingScreen(ScreenContext ctx)
         {
@@ -89,8 +89,8 @@ namespace ArmorBlitz.Host
             rewards.victoryJingle = obj.AddComponent<AudioSource>();
             rewards.woosh = obj.AddComponent<AudioSource>();
             rewards.itemImpact = obj.AddComponent<AudioSource>();
-            rewards.portraitParticles = SparklePrefab();
-            rewards.itemParticles = SparklePrefab();
+            rewards.portraitParticles = CardScreens.Sparkle();
+            rewards.itemParticles = CardScreens.Sparkle();
 
             GameObject bg = Build.Node(obj, "Panel", false);
             rewards.blackBG = bg.AddComponent<PopupHandler>();
@@ -221,19 +221,6 @@ namespace ArmorBlitz.Host
             using (Engine.AssetScope())
                 s_JournalEntry = Build.Tmp(null, "Entry").gameObject;
             return s_JournalEntry;
-        }
-
-        // a burst of sparkles, gone after a while
-        static GameObject SparklePrefab()
-        {
-            if (s_Sparkle != null)
-                return s_Sparkle;
-            using (Engine.AssetScope())
-            {
-                s_Sparkle = Build.Node(null, "Sparkles");
-                s_Sparkle.AddComponent<TimedObjectDestructor>().timeOut = 0.5f;
-            }
-            return s_Sparkle;
         }
 
         static void Call(GameObject button, Object target, string method)
