@@ -71,6 +71,7 @@ namespace ArmorBlitz.Host
             Build.Text(rent.windowDisplay, "Title", "Take a friend's tank along?");
             rent.cardPrefabHolder = Build.Node(rent.windowDisplay, "Friends");
             rent.friendCardPrefab = FriendCardPrefab();
+            rent.friendCardPrefab.GetComponentInChildren<InspectorArgClick>(true).target = rentObj; // taking a tank closes it too
             Build.Button(rent.windowDisplay, "SkipButton", "Go alone", rent.skip_friend_select, Build.SetActive(rentObj, false));
             prep.friendTankRentWindow = rent;
             return prep;
@@ -100,6 +101,7 @@ namespace ArmorBlitz.Host
                 friend.deleteButton = Build.Button(card, "DeleteButton", "Delete");
                 friend.friendSelection = Build.Button(card, "TakeButton", "Take along");
                 InspectorClick.Wire(friend.friendSelection, friend, nameof(FriendDisplay.take_friend_to_battle));
+                InspectorArgClick.Wire(friend.friendSelection, null, nameof(GameObject.SetActive), false);
                 s_FriendCard = card;
             }
             return s_FriendCard;

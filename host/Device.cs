@@ -28,9 +28,9 @@ namespace ArmorBlitz.Host
 
         public static void Quit() => QuitRequested = true;
 
-        // the game is waiting on the game server
-        public static bool Busy =>
-            WCFServerConnection.LogInInProgress || WCFServerConnection.LoadInProgress || WCFServerConnection.SaveInProgress;
+        // the game is waiting on the game server: its own operations (login, save, friends, leaderboard) or a channel's request
+        public static bool Busy => WCFServerConnection.RequestInFlight
+            || (MainNetworkManager.networkManager != null && MainNetworkManager.networkManager.CheckActiveRequest());
 
         public static void Reset()
         {
@@ -49,7 +49,7 @@ namespace ArmorBlitz.Host
                 if (Busy)
                 {
                     idle = 0;
-                    Thread.Sleep(2);
+                    Thread.Sleep((int)(Engine.Step * 1000f)); // game time keeps to real time while the server answers
                 }
                 else
                 {

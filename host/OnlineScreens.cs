@@ -387,15 +387,16 @@ namespace ArmorBlitz.Host
             GameObject window = Build.Node(ctx.canvas, "Leaderboard", false);
             PVELB_UIController board = window.AddComponent<PVELB_UIController>();
             board.sceneObjAcc = ctx.swapper;
-            // its battles are the map's (host/BattleScreens.cs), started through the map's battle prep
+            // its battle is the ladder's (mapName INFINITE_LADDER: CombatInitializer draws the enemies from the combat
+            // screen's tank tiers at the portal's level), on the map's field (host/BattleScreens.cs), started through
+            // the map's battle prep
             TileController map = ctx.overworld.GetComponentInChildren<TileController>(true);
-            board.combatData = new List<CombatData>();
+            board.combatData = new List<CombatData> { LadderCombat() };
             if (map != null)
-            {
-                foreach (CombatDataDictionary.CombatChapter chapter in map.combatDataDictionary.chapterList)
-                    board.combatData.AddRange(chapter.combatDataList);
                 board.combatPrepWindow = map.combatPrepWindow;
-            }
+            CombatInitializer combat = ctx.swapper.uiScreenSwapper.combatScreen.GetComponentInChildren<CombatInitializer>(true);
+            if (combat != null)
+                combat.tankTierList = LadderTiers();
 
             GameObject ladder = Build.Node(window, "Ladder");
             board.windowAnimation = new[] { ladder.AddComponent<TransformSlider>() };
@@ -426,6 +427,40 @@ namespace ArmorBlitz.Host
             Build.Button(window, "CloseButton", "Close", board.close_screen);
 
             Build.Button(menu, "LeaderboardButton", "Leaderboard", Build.SetActive(window, true));
+        }
+
+        static CombatData s_Ladder;
+
+        // the ladder's combat and its boss's deck (its units are drawn for each battle)
+        static CombatData LadderCombat()
+        {
+            if (s_Ladder != null)
+                return s_Ladder;
+            using (Engine.AssetScope())
+            {
+                DeckData boss = new GameObject("Ladder_Enemy").AddComponent<DeckData>();
+                (boss.generalName, boss.generalLevel) = ("G00002", 1);
+                boss.modifiedDeckData = new DeckData.DeckDataRevamp { genName = "G00002", genLevel = 1, unitIDList = new List<DeckData.UnitEntry>() };
+                AssetBundle.LoadFromFile("deckdata").Add(boss.name, boss.gameObject);
+                s_Ladder = new GameObject("Ladder").AddComponent<CombatData>();
+                (s_Ladder.mapName, s_Ladder.chapterNum, s_Ladder.enemyDeckName) = ("INFINITE_LADDER", 1, boss.name);
+                (s_Ladder.mapObjectName, s_Ladder.mapPackageName) = (BattleContent.MapName, BattleContent.MapBundle);
+            }
+            return s_Ladder;
+        }
+
+        // the ladder's units by tier (1-5) and class: light, medium, heavy, tank destroyer, artillery (Content.Units has
+        // one or two of each, the same in every tier)
+        static List<CombatInitializer.TankTierOrg> LadderTiers()
+        {
+            List<CombatInitializer.TankTierOrg> tiers = new List<CombatInitializer.TankTierOrg>();
+            for (int tier = 1; tier <= 5; tier++)
+                tiers.Add(new CombatInitializer.TankTierOrg
+                {
+                    lightTankList = new List<string> { "T00000001", "T00000002" }, mediumTankList = new List<string> { "T00000003" },
+                    heavyTankList = new List<string> { "T00000004" }, tdList = new List<string> { "T00000005" }, artyList = new List<string> { "T00000006" },
+                });
+            return tiers;
         }
 
         static GameObject s_RankSlot;

@@ -23,8 +23,8 @@ public class NetworkErrorHandler : MonoBehaviour {
 
     public void reattempt_connection()
     {
-        WCFServerConnection.AttemptReconnection();
         networkErr = false;
+        WCFServerConnection.AttemptReconnection();
         enabled = true;
     }
 }

@@ -63,6 +63,10 @@ public static class WCFServerConnection {
     public static TimeSpan PVELB_remainingTime = TimeSpan.Zero;
     public static volatile int PVELB_leaderBoardReward = 0;
 
+    //Operations sent and not yet done (their workers still running)
+    static int requestsInFlight = 0;
+    public static bool RequestInFlight { get { return Volatile.Read(ref requestsInFlight) > 0; } }
+
     public static void InitializeServerEP()
     {
         string serverURL = Environment.GetEnvironmentVariable(SERVER_URL_SETTING);
@@ -418,6 +422,7 @@ public static class WCFServerConnection {
 
     static void start_worker(ThreadStart work)
     {
+        Interlocked.Increment(ref requestsInFlight);
         Thread worker = new Thread(() =>
         {
             try
@@ -427,6 +432,10 @@ public static class WCFServerConnection {
             catch (Exception e)
             {
                 Debug.LogError(e);
+            }
+            finally
+            {
+                Interlocked.Decrement(ref requestsInFlight);
             }
         });
         worker.IsBackground = true;

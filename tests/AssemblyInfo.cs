@@ -2,9 +2,10 @@
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 // The errors the game logged in this test: a network thread of an earlier test, whose server has stopped, may still
-// report its refused connection here.
+// report its refused connection here; and the login calendar logs the server's refusal of a second claim on one day
+// (GDLoginCalendarNetworkManager.cs:35) at each later start of that day.
 static class GameErrors
 {
     public static System.Collections.Generic.List<string> Now =>
-        UnityEngine.Debug.Errors.FindAll(e => !e.Contains("CommunicationException"));
+        UnityEngine.Debug.Errors.FindAll(e => !e.Contains("CommunicationException") && !e.Contains("today's login reward was already given"));
 }

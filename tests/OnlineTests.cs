@@ -3,47 +3,25 @@
 // mailbox, the leaderboard, the research lab, the login calendar, the event window, the achievements, the
 // announcements and the network error's retry. The server's own answers are OnlineServerTests'.
 using System;
-using System.IO;
-using ArmorBlitz.GameServer;
 using ArmorBlitz.Host;
 using UnityEngine;
 using Xunit;
 
-public class OnlineTests : IDisposable
+public class OnlineTests : GameSession
 {
-    readonly string folder = Path.Combine(Path.GetTempPath(), "ArmorBlitzOnlineTests", Guid.NewGuid().ToString("N"));
-    readonly int port = ServerTests.FreePort();
-    readonly string oldServerUrl, oldPlayer, oldDataPath;
-    SoapServer server;
-
-    public OnlineTests()
+    public OnlineTests() : base(null) // each test's players sign in by name (Play)
     {
-        oldServerUrl = Environment.GetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING);
-        oldPlayer = Environment.GetEnvironmentVariable(CognitoSignIn.PlayerSetting);
-        oldDataPath = Environment.GetEnvironmentVariable(Application.DataPathVariable);
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, "http://127.0.0.1:" + port + "/");
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, Path.Combine(folder, "device"));
-        Scenes.Register();
-        StartServer();
         WCFServerConnection.InitializeServerEP();
         AchievementPopup.popupQueue.Clear();
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
-        ServerTests.WaitWhile(() => WCFServerConnection.SaveInProgress); // a save still going out reaches this server
-        StartTests.Restart();
+        ServerTests.WaitWhile(() => WCFServerConnection.RequestInFlight); // a save or login still going out ends in this test
         UserData.blueprint = new UserData.ResourceTracker(); // a new player's data (TempUserDataGenerator) keeps the last ones
-        server.Stop();
-        Environment.SetEnvironmentVariable(WCFServerConnection.SERVER_URL_SETTING, oldServerUrl);
-        Environment.SetEnvironmentVariable(CognitoSignIn.PlayerSetting, oldPlayer);
-        Environment.SetEnvironmentVariable(Application.DataPathVariable, oldDataPath);
-        WCFServerConnection.inputURL = string.Empty;
-        CustomTimeManager.CurInstance.SetServerTime(DateTime.UtcNow);
-        try { Directory.Delete(folder, true); } catch (IOException) { }
+        PlayerLogic.friendTankData = null; // a battle left before its end keeps its rented tank
+        base.Dispose();
     }
-
-    void StartServer() => server = ArmorBlitz.GameServer.Program.Start(port, Path.Combine(folder, "server"));
 
     // Runs frames (in real time: the server answers on other threads) until it is done.
     static void Until(Func<bool> done) => OnlineServerTests.RunWhile(() => !done());
@@ -317,6 +295,108 @@ public class OnlineTests : IDisposable
         Until(() => Device.Find("Canvas/Announcements") == null);
         Assert.True(UnityEngine.Object.FindObjectOfType<MapMovementControl>().enabled);
         Assert.DoesNotContain("Canvas/Announcements", Play("news@test"));
+    }
+
+    const string Hand = "Canvas/CombatScreen/HUD/Hand/";
+
+    // The battle's start tapped, the hand's cards dragged onto the player's side as the resource allows, then game time
+    // until the result screen.
+    static string Fight(params string[] cards)
+    {
+        Until(() => Device.Find("Canvas/CombatScreen/StartAnimation/PressToStart") != null);
+        Device.Wait(2f);
+        Device.Tap("Canvas/CombatScreen/StartAnimation/PressToStart");
+        foreach (string card in cards)
+        {
+            Device.Wait(4f);
+            Device.Drag(Hand + card, 640f, 200f);
+        }
+        for (int i = 0; i < 60 && Device.Find("Canvas/CombatScreen/Result/ExitButton") == null; i++)
+            Device.Wait(2f);
+        return Device.Show();
+    }
+
+    // alice (a general at level 4 with one heavy tank), whose friend is bob with a tank destroyer at that level
+    static void AliceFriendOfBob(int tankLevel)
+    {
+        OnlineServerTests.SavedPlayer("bob@test", "bob", "T00000005", tankLevel);
+        RequestFrom("alice@test", "alice", "bob");
+        (UserData.userEmail, UserData.userName) = ("bob@test", "bob");
+        WCFServerConnection.ConfirmFriendRequest("alice");
+        Until(() => !string.IsNullOrEmpty(WCFServerConnection.friendConfirmID));
+        Play("alice@test");
+    }
+
+    [Fact]
+    public void AFriendsTankIsRentedAfterTheBattlePrepAndFightsAlong()
+    {
+        AliceFriendOfBob(3);
+        Device.Tap("Canvas/Overworld/Tiles/zone1_border");
+        string screen = TapFor("Canvas/CombatPrep/StartButton", "Canvas/FriendTankRent/Window/Friends/FriendTank(Clone)");
+        Sees(screen, "FriendTankRent/Window/Friends/FriendTank(Clone)/Friend  \"bob\"",
+            "FriendTankRent/Window/Friends/FriendTank(Clone)/Unit  \"Tank Destroyer\"", "FriendTankRent/Window/Friends/FriendTank(Clone)/Level  \"3\"");
+
+        screen = TapFor("Canvas/FriendTankRent/Window/Friends/FriendTank(Clone)/TakeButton", "Canvas/CombatScreen/HUD/Player/Army");
+        Sees(screen, "CombatScreen/HUD/Player/Army  \"2 Reserves Remain\"",
+            "CombatScreen/Map_Plains(Clone)/Player/HPBar(Clone)/Details/Name  \"Lv. 3 Tank Destroyer\"");
+        Assert.DoesNotContain("FriendTankRent", screen);
+        Assert.Equal(490, UserData.oil.curResourceCount);
+        Assert.Single(UserData.generals[0].equippedSaveData); // rented, not kept
+    }
+
+    [Fact]
+    public void AFriendsTankFifteenLevelsAboveTheGeneralIsNotOfferedAndTheBattleStartsAtOnce()
+    {
+        AliceFriendOfBob(19);
+        Device.Tap("Canvas/Overworld/Tiles/zone1_border");
+        string screen = TapFor("Canvas/CombatPrep/StartButton", "Canvas/CombatScreen/HUD/Player/Army");
+        Assert.Contains("Canvas/CombatScreen/HUD/Player/Army  \"1 Reserves Remain\"", screen);
+        Assert.Null(PlayerLogic.friendTankData);
+    }
+
+    [Fact]
+    public void ALeaderboardBattleWonRaisesThePlayersPointsAndPortal()
+    {
+        Play("climber@test");
+        UserData.generals[0].equippedSaveData.Clear(); // a veteran's deck
+        foreach (string tank in new[] { "T00000002", "T00000003", "T00000004", "T00000004" })
+            UserData.generals[0].equippedSaveData.Add(UserData.create_new_tank(tank, 20));
+        Device.Tap("Canvas/Overworld/Menu/LeaderboardButton");
+        Assert.Contains("Canvas/Leaderboard/Ladder/Score  \"Current Score: 0\"", Device.Show());
+        Device.Tap("Canvas/Leaderboard/Ladder/BattleButton");
+        Sees(Device.Show(), "CombatPrep/EnemyGeneral  \"Ortega\"", "CombatPrep/EnemyLevel  \"Lv.2\"", "CombatPrep/OilCost  \"x15\"");
+        string screen = TapFor("Canvas/CombatPrep/StartButton", "Canvas/CombatScreen/HUD/Enemy/Army"); // no friends: straight on
+        Assert.Contains("Canvas/CombatScreen/HUD/Enemy/Army  \"15 Enemies Remain\"", screen); // drawn from the tank tiers
+
+        screen = Fight("Light Tank", "Medium Tank", "Heavy Tank", "Heavy Tank");
+        Sees(screen, "CombatScreen/Result/Victory/Label  \"Victory!\"", "CombatScreen/Result/Blueprints/Amount  \"+2\"",
+            "CombatScreen/Result/Badges/Amount  \"+3\"");
+        Device.Tap("Canvas/CombatScreen/Result/ExitButton");
+        Device.Wait(2f);
+        Device.Tap("Canvas/Overworld/Menu/LeaderboardButton");
+        Sees(Device.Show(), "Leaderboard/Ladder/Score  \"Current Score: 104\"", "Leaderboard/Ladder/Portal  \"Portal of Chaos #2\"",
+            "Leaderboard/Ladder/Rank  \"Rank No: 5\""); // 100 + 2 x 2 points, below the four seeded players
+        Assert.Empty(GameErrors.Now);
+    }
+
+    [Fact]
+    public void ABattleWonRaisesTheEventsBadgesAndALevelsRewardComesByMail()
+    {
+        Play("badges@test");
+        AchievementEventNetworkManager.CurInstance.UpdateAchievementData("BADGES", 4); // earlier wins
+        Until(() => AchievementEventNetworkManager.EventTracker.progressEntries[0].curValue == 4);
+        Device.Tap("Canvas/Overworld/Tiles/zone1_border");
+        Device.Tap("Canvas/CombatPrep/StartButton");
+
+        Assert.Contains("Canvas/CombatScreen/Result/Badges/Amount  \"+1\"", Fight("Scout Car", "Light Tank", "Medium Tank"));
+        Until(() => UserData.mailBoxData.Exists(m => m.msgTitle == "Bronze Badge"));
+        Assert.Contains("Canvas/AchievementBanner/Banner/Title  \"Mission Complete: Bronze Badge\"", Device.Show());
+        Device.Tap("Canvas/CombatScreen/Result/ExitButton");
+        Device.Wait(2f);
+        string screen = TapFor("Canvas/Overworld/Menu/EventButton", "Canvas/Event/Levels/Entry5");
+        Sees(screen, "Event/Badges/Count  \"5\"", "Event/Levels/Entry1/Progress  \"Complete!\"");
+        screen = TapFor("Canvas/Overworld/Menu/MailButton", "Canvas/MailBox/Mail/Mail2");
+        Sees(screen, "MailBox/Mail/Mail2/Title  \"Bronze Badge\"", "MailBox/Mail/Mail2/Amount  \"500\"");
     }
 
     [Fact]
