@@ -18,7 +18,7 @@ namespace ArmorBlitz.Host
     public static partial class Scenes
     {
         // ---- the overworld map: tiles and the battle prep ----
-        static partial void BuildOverworldMap(ScreenContext ctx)
+        static void BuildOverworldMap(ScreenContext ctx)
         {
             BattleContent.Register();
             GameObject services = ctx.services;
@@ -108,7 +108,7 @@ namespace ArmorBlitz.Host
         }
 
         // ---- the combat screen ----
-        static partial void BuildCombatScreen(ScreenContext ctx)
+        static void BuildCombatScreen(ScreenContext ctx)
         {
             BattleContent.Register();
             GameObject screen = ctx.screen;

@@ -12,14 +12,6 @@ using Object = UnityEngine.Object;
 
 namespace ArmorBlitz.Host
 {
-    public static partial class Scenes
-    {
-        static partial void BuildArmyScreen(ScreenContext ctx) => CardScreens.Army(ctx);
-        static partial void BuildCollectionScreen(ScreenContext ctx) => CardScreens.Collection(ctx);
-        static partial void BuildUpgradeScreen(ScreenContext ctx) => CardScreens.Upgrade(ctx);
-        static partial void BuildRecycleScreen(ScreenContext ctx) => CardScreens.Recycle(ctx);
-    }
-
     public static class CardScreens
     {
         // the emblem upgrade's success rate (%) at each upgrade count, before the fail stacks are added

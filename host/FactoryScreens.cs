@@ -16,13 +16,6 @@ using Object = UnityEngine.Object;
 
 namespace ArmorBlitz.Host
 {
-    public static partial class Scenes
-    {
-        static partial void BuildFactoryScreen(ScreenContext ctx) => FactoryScreens.Factory(ctx);
-        static partial void BuildShopScreen(ScreenContext ctx) => FactoryScreens.Shop(ctx);
-        static partial void BuildOverworldShop(ScreenContext ctx) => FactoryScreens.Overworld(ctx);
-    }
-
     public static class FactoryScreens
     {
         public const int SlotCount = 5;        // ConstructionWindow.create_new_factory_data(5, 1): one open, four locked

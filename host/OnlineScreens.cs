@@ -19,13 +19,6 @@ using Object = UnityEngine.Object;
 
 namespace ArmorBlitz.Host
 {
-    public static partial class Scenes
-    {
-        static partial void BuildFriendScreen(ScreenContext ctx) => OnlineScreens.Friends(ctx);
-        static partial void BuildResearchScreen(ScreenContext ctx) => OnlineScreens.Research(ctx);
-        static partial void BuildOverworldOnline(ScreenContext ctx) => OnlineScreens.Overworld(ctx);
-    }
-
     public static class OnlineScreens
     {
         // ---- content ----

@@ -183,9 +183,6 @@ namespace ArmorBlitz.Host
             NetworkError(canvas, services);
         }
 
-        // the overworld's screens and their switch (host/Screens.cs), built between the overworld and the popups
-        static partial void BuildScreens(GameObject canvas, GameObject overworld, GameObject services);
-
         static CustomBarModifier ExperienceBar(GameObject parent)
         {
             GameObject bar = Build.Node(parent, "ExperienceBar");

@@ -15,7 +15,7 @@ namespace ArmorBlitz.Host
     {
         static GameObject s_ScoutSlot, s_ScoutCard, s_JournalEntry;
 
-        static partial void BuildScoutingScreen(ScreenContext ctx)
+        static void BuildScoutingScreen(ScreenContext ctx)
         {
             GameObject screen = ctx.screen;
             ScoutingSystem system = screen.AddComponent<ScoutingSystem>();

@@ -1,7 +1,7 @@
 // The overworld's screens and their switch (issue 5): SceneObjectSwapperAccScript and its UIScreenSwapper on the
 // canvas, the TransitionDoors and the LoadingScreen, the screen template roots (inactive: each visit shows a fresh
 // copy of one, under the canvas), the menu buttons; then each screen's and the overworld's own builders
-// (host/ScreenHooks.cs).
+// (given a ScreenContext).
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -12,8 +12,8 @@ namespace ArmorBlitz.Host
     {
         static GameObject s_LoadingTip;
 
-        // the hook that BuildOverworld calls between the overworld and the popups
-        static partial void BuildScreens(GameObject canvas, GameObject overworld, GameObject services)
+        // built by BuildOverworld between the overworld and the popups
+        static void BuildScreens(GameObject canvas, GameObject overworld, GameObject services)
         {
             // on the canvas, which stays up and holds the screens' copies: CombatResultScreen finds the switch on its parent
             UIScreenSwapper swapper = canvas.AddComponent<UIScreenSwapper>();
@@ -34,7 +34,6 @@ namespace ArmorBlitz.Host
                 return screen;
             }
 
-            // (a hook not yet written is dropped with its arguments: the templates are made first)
             swapper.armyScreen = Screen("ArmyScreen");
             swapper.collectionScreen = Screen("CollectionScreen");
             swapper.upgradeScreen = Screen("UpgradeScreen");
@@ -47,15 +46,15 @@ namespace ArmorBlitz.Host
             // combat is left through its own result screen
             swapper.combatScreen = Build.Node(canvas, "CombatScreen", false);
 
-            BuildArmyScreen(Context(swapper.armyScreen));
-            BuildCollectionScreen(Context(swapper.collectionScreen));
-            BuildUpgradeScreen(Context(swapper.upgradeScreen));
-            BuildRecycleScreen(Context(swapper.recycleScreen));
-            BuildFactoryScreen(Context(swapper.factoryScreen));
-            BuildShopScreen(Context(swapper.rmtScreen));
-            BuildFriendScreen(Context(swapper.friendScreen));
+            CardScreens.Army(Context(swapper.armyScreen));
+            CardScreens.Collection(Context(swapper.collectionScreen));
+            CardScreens.Upgrade(Context(swapper.upgradeScreen));
+            CardScreens.Recycle(Context(swapper.recycleScreen));
+            FactoryScreens.Factory(Context(swapper.factoryScreen));
+            FactoryScreens.Shop(Context(swapper.rmtScreen));
+            OnlineScreens.Friends(Context(swapper.friendScreen));
             BuildScoutingScreen(Context(swapper.scoutingScreen));
-            BuildResearchScreen(Context(swapper.researchScreen));
+            OnlineScreens.Research(Context(swapper.researchScreen));
             BuildCombatScreen(Context(swapper.combatScreen));
 
             // the menu (the upgrade and combat screens are reached from inside other screens)
@@ -71,8 +70,8 @@ namespace ArmorBlitz.Host
 
             ScreenContext ov = Context(overworld);
             BuildOverworldMap(ov);
-            BuildOverworldShop(ov); // after the map: the resource wells stand on its TileController
-            BuildOverworldOnline(ov);
+            FactoryScreens.Overworld(ov); // after the map: the resource wells stand on its TileController
+            OnlineScreens.Overworld(ov);
         }
 
         // The doors meet at the middle of the screen (camera half-height 5) and open off its top and bottom edges.
