@@ -302,7 +302,7 @@ public class CombatResultScreen : MonoBehaviour {
 		UserData.TankSaveData tankTempSave = new UserData.TankSaveData();
 		tankTempSave.level = UserData.generals[UserData.mainDeckNum].level;
 		int preExp = UserData.generals [UserData.mainDeckNum].experience;
-		tankTempSave.experience = (UserData.generals[UserData.mainDeckNum].experience + curCombatData.GetEXP(enemyGeneralLevel));
+		tankTempSave.experience = (UserData.generals[UserData.mainDeckNum].experience + (int)(curCombatData.GetEXP(enemyGeneralLevel) * expRatio));
 		UserData.GeneralData generalTempSave = UserData.generals [UserData.mainDeckNum];
 
 		if (UserData.generals [UserData.mainDeckNum].level < GameData.MAXLEVEL) {

@@ -291,6 +291,7 @@ public class ConstructionSlot : MonoBehaviour
 		initialize_slot(UserData.factorySlots[mySlotCtr], mySlotCtr);
 		UnitData tmpUnit = UnitDictionary.unitDictionaryRef.get_unit_data(UserData.factorySlots[mySlotCtr].droppedTank);
 		ArmorBlitzAnalytics.send_custom_event_analytics("CoreSpendEvent", "construction_skip_event", "tier " + tmpUnit.myData.rarity);
+		AmazonCognitoServices.SavePlayerData(true);
 	}
 
     //Speedup Func

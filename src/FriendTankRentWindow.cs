@@ -64,6 +64,7 @@ public class FriendTankRentWindow : MonoBehaviour {
         CombatResultScreen.battleName = CombatInitializer.curData.name;
 
         sceneSwapper.switch_to_combat_scene();
+        AmazonCognitoServices.SavePlayerData(true);
 	}
 
     public void skip_friend_select() {

@@ -190,6 +190,7 @@ public class RecycleWindow : CardManageWindow
         blueprintLower = 0;
         blueprintUpper = 0;
         display_unit_list();
+        AmazonCognitoServices.SavePlayerData(true);
     }
 
     public void display_item_list()
@@ -296,6 +297,7 @@ public class RecycleWindow : CardManageWindow
 		
 		UserData.add_resource(UserData.ResourceType.Currency, currencyCount, true);
         display_item_list();
+        AmazonCognitoServices.SavePlayerData(true);
     }
 
     // Start is called before the first frame update

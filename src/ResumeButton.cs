@@ -7,7 +7,7 @@ public class ResumeButton : Button {
 
     public override void OnPointerUp(PointerEventData eventData)
     {
-        Time.timeScale = 1f;
+        Time.timeScale = AutoCombatToggleButton.battleSpeed;
         UserData.gamePaused = false;
         transform.parent.parent.gameObject.SetActive(false);
     }

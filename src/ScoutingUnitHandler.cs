@@ -159,7 +159,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 		totalExperienceGain = 0;
 		minutesToDeath = -1;
 		minutesToReturn = -1;
-		returning = state == 4;
+		returning = false;
 		minutesSinceDeploy = 0;
 
 		screenSwapper = reference.gameObject.GetComponent<UIScreenSwapper> ();
@@ -361,6 +361,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 
 		returnTime = CustomTimeManager.CurInstance.GetUTCTime () + returnInterval;
 		UserData.scoutingList [scoutSlot].dateReturn = CustomTimer.convert_to_my_structure (returnTime);
+		minutesToReturn = (int)(returnTime - CustomTimer.convert_to_system_struct (UserData.scoutingList [scoutSlot].dateDeployed)).TotalMinutes;
 
 		update_state (4);
 		assign_button_status ();
@@ -594,7 +595,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 
 	void Update () {
 		if (state == 0) {
-			unlockSlotButton.interactable = UserData.currency.curResourceCount > unlockCost;
+			unlockSlotButton.interactable = UserData.currency.curResourceCount >= unlockCost;
 		}
 
 		//begin update state machine
@@ -616,6 +617,15 @@ public class ScoutingUnitHandler : MonoBehaviour {
 		if (state == 4) {
 			description.text = "Arrival Time:";
 			timeSpanDisplay.update_time (CustomTimer.convert_to_system_struct(UserData.scoutingList [scoutSlot].dateReturn) - CustomTimeManager.CurInstance.GetUTCTime ());
+			//events go on until the scout is back, as create_events rolls them
+			get_time_deployed ();
+			for (; minuteCounter <= minutesSinceDeploy && !returning && minutesToDeath < 0; minuteCounter++) {
+				JournalEntry newEvent = add_journal_entry (new_event (minuteCounter));
+				if (ScoutingSystem.SCOUT_CURRENTSLOT == scoutSlot) {
+					scoutingSystemRef.scoutingJournal.display_new_event (newEvent);
+				}
+				update_damage ();
+			}
 			if (DateTime.Compare (CustomTimeManager.CurInstance.GetUTCTime (), returnTime) > 0) {
 				update_state (5);
 

@@ -67,6 +67,7 @@ public class SmallCardEquip : MonoBehaviour {
 			UserData.add_resource(UserData.ResourceType.Currency, -RepairAllCardButton.get_repair_currency_cost(unitDatRef, tempSaveData), true);
 			UserData.add_resource(UserData.ResourceType.Metal, -RepairAllCardButton.get_repair_metal_cost(unitDatRef, tempSaveData), true);
 		}
+		AmazonCognitoServices.SavePlayerData(true);
 	}
 
 	public void card_selection()

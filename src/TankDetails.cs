@@ -286,6 +286,7 @@ public class TankDetails : MonoBehaviour
         }
         itemMenu.initialize_item_window(0);
         initialize_window(deckRefSave, cardRefSave);
+        AmazonCognitoServices.SavePlayerData(true);
     }
 
     private bool check_duplicate_item()
@@ -334,6 +335,7 @@ public class TankDetails : MonoBehaviour
 
             itemMenu.initialize_item_window(0);
             initialize_window(deckRefSave, cardRefSave);
+            AmazonCognitoServices.SavePlayerData(true);
         }
         else
         {
@@ -361,6 +363,7 @@ public class TankDetails : MonoBehaviour
             tankSave.items[equipSlotRef] = ItemMenu.itemIcon.remove_item_reference();
             itemMenu.initialize_item_window(0);
             initialize_window(deckRefSave, cardRefSave);
+            AmazonCognitoServices.SavePlayerData(true);
         }
         else
         {

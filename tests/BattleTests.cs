@@ -115,6 +115,7 @@ public class BattleTests : GameSession
         Device.Tap(Hud + "PauseMenu/Panel/ResumeButton");
         Device.Wait(5f);
         Assert.DoesNotContain("PauseMenu", Device.Show());
+        Assert.Equal(2f, Time.timeScale);                      // resumed at the speed shown
         Assert.True(CombatBaseScript.battleTimer < timer - 4f);
 
         Device.Tap(Hud + "PauseButton");
@@ -201,6 +202,7 @@ public class BattleTests : GameSession
     {
         NewPlayer();
         int currency = UserData.currency.curResourceCount, defeats = UserData.totalBattleDefeated;
+        int experience = UserData.generals[0].experience;
         StartBattle();
         Device.Wait(305f);                                      // CombatBaseScript.battleTimer (300 s): the player's general falls
 
@@ -212,6 +214,7 @@ public class BattleTests : GameSession
         Assert.Equal(currency, UserData.currency.curResourceCount);
         Assert.Equal(0, UserData.tileClearList.Find(t => t.mapID == "zone1_border").clearProgress);
         Assert.Equal(defeats + 1, UserData.totalBattleDefeated);
+        Assert.Equal(experience + 1, UserData.generals[0].experience);   // the general's 1% as well, as shown
     }
 
     [Fact]

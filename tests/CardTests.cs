@@ -189,6 +189,8 @@ public class CardTests : GameSession
         Tap("RecycleScreen/Cards/Item1", "RecycleScreen/SellButton", "RecycleScreen/ConfirmSale/ConfirmButton");
         Assert.Empty(UserData.MobilityItems);
         Assert.Equal(1700, UserData.currency.curResourceCount);
+        StartTests.StartGame();                                 // a restart loads the sale back from the server
+        Assert.Equal(1700, UserData.currency.curResourceCount);
     }
 
     [Fact]

@@ -90,16 +90,16 @@ public class ScoutingTests : GameSession
         string screen = Visit();
         Sees(screen, S + "Slots/Slot2/UnlockButton  [button, not interactable]  \"Unlock\"", "Slot2/UnlockButton/Cost  \"5000\"");
 
-        UserData.currency.curResourceCount = 6000;
+        UserData.currency.curResourceCount = 5000;              // exactly the cost
         Engine.RunFrame();
         Tap("Slots/Slot2/UnlockButton");
         screen = Tap("Slots/Slot2/UnlockWindow/ConfirmButton");
         Sees(screen, "Slot2/Status  \"Select a Unit for Scouting\"", "Slot2/ChooseButton  [button]");
-        Assert.Equal(1000, UserData.currency.curResourceCount);
+        Assert.Equal(0, UserData.currency.curResourceCount);
 
         StartTests.StartGame();
         Assert.Equal((int)GameData.ScoutingState.AVAILABLE, UserData.scoutingList[1].state);
-        Assert.Equal(1000, UserData.currency.curResourceCount);
+        Assert.Equal(0, UserData.currency.curResourceCount);
     }
 
     [Fact]
@@ -184,6 +184,20 @@ public class ScoutingTests : GameSession
         screen = Tap(Slot1 + "Details/JournalButton");
         Sees(screen, Slot1 + "Details/DeployButton  [button]  \"Get\"", Slot1 + "Details/Description  \"Returned!\"");
         Assert.Equal("I'm back at base! Come and see what I found.", Journal(screen).Last());
+    }
+
+    [Fact]
+    public void AReturnedScoutsFindsAreTheSameKeptOpenAsReopened()
+    {
+        string[] kept = Journal(Returned());                   // events go on during the way back
+        ScoutingUnitHandler scout = Scout();
+        int[] totals = { scout.totalOilFound, scout.totalMetalFound, scout.totalCurrencyFound, scout.totalDamageTaken, scout.totalItemsFound };
+        Tap("BackButton");
+        Device.Wait(3f);
+        Visit();
+        Assert.Equal(kept, Journal(Tap(Slot1 + "Details/JournalButton")));
+        scout = Scout();
+        Assert.Equal(totals, new[] { scout.totalOilFound, scout.totalMetalFound, scout.totalCurrencyFound, scout.totalDamageTaken, scout.totalItemsFound });
     }
 
     [Fact]
