@@ -62,6 +62,7 @@ namespace ArmorBlitz.Host
             Build.Button(prep.notEnoughOilWindow, "OkButton", "OK", Build.SetActive(prep.notEnoughOilWindow, false));
             Build.Button(obj, "StartButton", "Start", prep.start_battle);
             Build.Button(obj, "CloseButton", "Close", prep.close_window);
+            Build.Button(obj, "AbilitiesButton", "Abilities", Build.SetActive(AbilityWindow(obj, prep), true));
 
             // the rental stays on the canvas (its OnEnable asks the server for friends, then starts the battle)
             GameObject rentObj = Build.Node(ctx.canvas, "FriendTankRent", false);
@@ -75,6 +76,43 @@ namespace ArmorBlitz.Host
             Build.Button(rent.windowDisplay, "SkipButton", "Go alone", rent.skip_friend_select, Build.SetActive(rentObj, false));
             prep.friendTankRentWindow = rent;
             return prep;
+        }
+
+        // the main general's abilities (AbilityEquipWindow): a button for each (its name), the popup of the one picked
+        // (AbilityGetPopup) with the equip into slot 1 or 2, and what the two slots hold
+        static GameObject AbilityWindow(GameObject prepObj, CombatPrepWindow prep)
+        {
+            GameObject obj = Build.Node(prepObj, "Abilities", false);
+            AbilityEquipWindow window = obj.AddComponent<AbilityEquipWindow>();
+            window.genData = prep;
+            window.equippedAbilityDisplay = new[] { Build.Tmp(obj, "Slot1"), Build.Tmp(obj, "Slot2") };
+            GameObject list = Build.Node(obj, "List");
+            window.abilityButtons = new AbilityUnlockScript[AbilityEquipWindow.buttonUnlock.Length];
+            for (int i = 0; i < window.abilityButtons.Length; i++)
+            {
+                Button button = Build.Button(list, "Ability" + (i + 1), "");
+                AbilityPopupActivator activator = button.gameObject.AddComponent<AbilityPopupActivator>();
+                activator.abilityRef = i;
+                activator.whatThisDoes = "Shows the general's ability " + (i + 1) + ", to equip it";
+                button.onClick.AddListener(() => window.select_ability(activator));
+                window.abilityButtons[i] = button.gameObject.AddComponent<AbilityUnlockScript>();
+                window.abilityButtons[i].abilitySlotRef = i + 1;
+            }
+
+            GameObject popupObj = Build.Node(obj, "AbilityPopup", false);
+            AbilityGetPopup popup = popupObj.AddComponent<AbilityGetPopup>();
+            popup.equipData = window;
+            popup.genData = prep;
+            popup.abilityName = Build.Tmp(popupObj, "Name");
+            popup.abilityDesc = Build.Tmp(popupObj, "Description");
+            popup.icon = Build.Image(popupObj, "Icon");
+            popup.cost = Build.Tmp(popupObj, "Cost");
+            Build.Button(popupObj, "EquipSlot1", "Equip in slot 1", () => window.equip_ability(0));
+            Build.Button(popupObj, "EquipSlot2", "Equip in slot 2", () => window.equip_ability(1));
+            Build.Button(popupObj, "CloseButton", "Close", Build.SetActive(popupObj, false));
+            window.abilityPopup = popup;
+            Build.Button(obj, "CloseButton", "Close", Build.SetActive(obj, false));
+            return obj;
         }
 
         static GameObject s_FriendCard;

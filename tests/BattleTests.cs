@@ -130,10 +130,23 @@ public class BattleTests : GameSession
     }
 
     [Fact]
-    public void TheGeneralsStrikeIsDraggedOntoTheEnemyAndHitsIt()
+    public void TheGeneralsStrikeIsEquippedFromThePrepWindowKeptAndDraggedOntoTheEnemyAndHitsIt()
     {
+        const string Abilities = "Canvas/CombatPrep/Abilities/";
         NewPlayer();
-        UserData.generals[0].equippedAbilityRef[0] = 0;        // the general's first ability (no equip screen in the game)
+        Device.Tap("Canvas/Overworld/Tiles/zone1_border");
+        Device.Tap("Canvas/CombatPrep/AbilitiesButton");
+        Device.Tap(Abilities + "List/Ability1");
+        Assert.Contains(Abilities + "AbilityPopup/Name  \"Artillery Strike\"", Device.Show());
+        Device.Tap(Abilities + "AbilityPopup/EquipSlot2");
+        Device.Tap(Abilities + "List/Ability1");
+        Device.Tap(Abilities + "AbilityPopup/EquipSlot1");    // it moves from slot 2 to slot 1
+        string screen = Device.Show();
+        Assert.Contains(Abilities + "Slot1  \"Artillery Strike\"", screen);
+        Assert.Contains(Abilities + "Slot2  \"Empty\"", screen);
+
+        StartTests.StartGame();                                 // the save came back from the server
+        Assert.Equal(new[] { 0, -1 }, UserData.generals[0].equippedAbilityRef);
         StartBattle();
         Device.Wait(5f);                                        // the strike's first charge-up; the scouts attack the general
         Assert.Contains(Hud + "Ability1/Charges  \"Charges: 2/2\"", Device.Show());
