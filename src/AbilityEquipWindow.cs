@@ -43,15 +43,10 @@ public class AbilityEquipWindow : MonoBehaviour
         abilityPopup.initialize(selectedAbility);
     }
 
-    //the popup's equip buttons: slot 0 or 1; an ability moves out of the other slot
+    //the popup's equip buttons: slot 0 or 1
     public void equip_ability(int slot)
     {
-        int[] equippedAbilityRef = UserData.generals[UserData.mainDeckNum].equippedAbilityRef;
-        if (equippedAbilityRef[1 - slot] == selectedAbility)
-        {
-            equippedAbilityRef[1 - slot] = -1;
-        }
-        equippedAbilityRef[slot] = selectedAbility;
+        UserData.generals[UserData.mainDeckNum].equippedAbilityRef[slot] = selectedAbility;
         AmazonCognitoServices.SavePlayerData(true);
 
         abilityPopup.gameObject.SetActive(false);

@@ -138,9 +138,7 @@ public class BattleTests : GameSession
         Device.Tap("Canvas/CombatPrep/AbilitiesButton");
         Device.Tap(Abilities + "List/Ability1");
         Assert.Contains(Abilities + "AbilityPopup/Name  \"Artillery Strike\"", Device.Show());
-        Device.Tap(Abilities + "AbilityPopup/EquipSlot2");
-        Device.Tap(Abilities + "List/Ability1");
-        Device.Tap(Abilities + "AbilityPopup/EquipSlot1");    // it moves from slot 2 to slot 1
+        Device.Tap(Abilities + "AbilityPopup/EquipSlot1");
         string screen = Device.Show();
         Assert.Contains(Abilities + "Slot1  \"Artillery Strike\"", screen);
         Assert.Contains(Abilities + "Slot2  \"Empty\"", screen);
