@@ -254,6 +254,7 @@ namespace ArmorBlitz.Host
             GameObject canvas = prefab == null ? Build.Root("Canvas") : null;
             GameObject screen = prefab ?? Build.Node(canvas, "CombatScreen");
             SceneObjectSwapperAccScript swapper = services.AddComponent<SceneObjectSwapperAccScript>();
+            swapper.uiScreenSwapper = services.AddComponent<UIScreenSwapper>(); // the result screen's exit: no overworld to swap in
             BuildCombatScreen(new ScreenContext { screen = screen, canvas = canvas, services = services, swapper = swapper });
             return screen.transform.Find("CombatInitializer").GetComponent<CombatInitializer>();
         }

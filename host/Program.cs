@@ -26,6 +26,7 @@ namespace ArmorBlitz.Host
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
             Debug.Echo = Environment.GetEnvironmentVariable("ARMORBLITZ_LOG") == "1";
+            UnityEngine.Random.InitState(Environment.TickCount); // as Unity does, from the clock: each start rolls anew
 
             Scenes.Register();
             Application.LoadLevel(Scenes.UserLoading);

@@ -1,5 +1,5 @@
 using System;
-using System.Diagnostics;
+using UnityEngine;
 using System.Globalization;
 
 //Stands in for the game's missing CustomTimeManager, written from its callers.
@@ -17,7 +17,7 @@ public class CustomTimeManager {
     private object timeLock = new object();
     private bool serverTimeSet = false;
     private DateTime serverTimeAtLogin;
-    private Stopwatch timeSinceLogin = new Stopwatch();
+    private float loginRealtime;
 
     public DateTime GetUTCTime()
     {
@@ -28,7 +28,7 @@ public class CustomTimeManager {
                 return DateTime.UtcNow;
             }
 
-            return serverTimeAtLogin + timeSinceLogin.Elapsed;
+            return serverTimeAtLogin + TimeSpan.FromSeconds(Time.realtimeSinceStartup - loginRealtime);
         }
     }
 
@@ -38,7 +38,7 @@ public class CustomTimeManager {
         lock (timeLock)
         {
             serverTimeAtLogin = DateTime.SpecifyKind(serverTime, DateTimeKind.Utc);
-            timeSinceLogin.Restart();
+            loginRealtime = Time.realtimeSinceStartup;
             serverTimeSet = true;
         }
     }

@@ -75,6 +75,15 @@ public class FactoryTests : GameSession
     }
 
     [Fact]
+    public void TheDevicesWaitRunsTheBuildsTimer()
+    {
+        Build();
+        Device.Wait((float)(SlotEnd() - CustomTimeManager.CurInstance.GetUTCTime()).TotalSeconds + 1f);
+        Assert.Contains(Factory + "Slots/Slot1/CollectButton  [button]  \"Collect\"", Device.Show());
+        NoErrors();
+    }
+
+    [Fact]
     public void SkippingABuildSpendsTheCoresItShows()
     {
         string screen = Build();

@@ -147,5 +147,7 @@ public class StartTests : GameSession
         Assert.Contains("Canvas/ExitMenu/CancelButton  [button]  \"Cancel\"", Device.Show());
         Device.Key("Escape");
         Assert.DoesNotContain("ExitMenu", Device.Show());
+        Device.Key("Escape"); // and opens it again
+        Assert.Contains("Canvas/ExitMenu/CancelButton  [button]  \"Cancel\"", Device.Show());
     }
 }

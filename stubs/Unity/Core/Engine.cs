@@ -45,7 +45,7 @@ namespace UnityEngine
                 Time.s_Unscaled += Time.unscaledDeltaTime;
                 Hook(BeforeUpdate);
 
-                Behaviour[] list = s_Behaviours.ToArray();
+                Behaviour[] list = s_Behaviours.FindAll(b => b.m_EnabledState).ToArray(); // enabled during this frame: first Update next frame
                 foreach (Behaviour b in list)
                     if (b.m_EnabledState && !b.m_Started) CallStart(b);
                 foreach (Behaviour b in list)
