@@ -347,7 +347,8 @@ namespace ArmorBlitz.Host
         // combat screen, its own initializer off) as CombatInitializer wires them at run time; no start animation
         static void BuildConJaNaiBattle()
         {
-            GameObject services = Services(out _);
+            GameObject services = Services(out UnitDictionary units);
+            units.initialize_game_loading(); // the result screen's drop looks units up here (the login does it in the game)
             ResultServices(services);
             if (string.IsNullOrEmpty(UserData.combatNameRef))
                 UserData.combatNameRef = BattleContent.Combats[0].name;

@@ -222,7 +222,7 @@ public class ScoutingJournal : MonoBehaviour
 
     public void display_new_event(ScoutingUnitHandler.JournalEntry newEvent)
     {
-        if (newEvent.content.text != string.Empty)
+        if (newEvent.content.text != string.Empty && scoutingSlotRef != null)
         {
             add_to_journal(newEvent);
         }

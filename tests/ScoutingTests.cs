@@ -190,6 +190,7 @@ public class ScoutingTests : GameSession
     public void AReturnedScoutsFindsAreTheSameKeptOpenAsReopened()
     {
         string[] kept = Journal(Returned());                   // events go on during the way back
+        Assert.Empty(GameErrors.Now);                           // finds made before the journal was first opened
         ScoutingUnitHandler scout = Scout();
         int[] totals = { scout.totalOilFound, scout.totalMetalFound, scout.totalCurrencyFound, scout.totalDamageTaken, scout.totalItemsFound };
         Tap("BackButton");
