@@ -152,7 +152,7 @@ namespace ArmorBlitz.Host
             CharacterBaseBehavior unit = model.GetComponent<CharacterBaseBehavior>();
             unit.attackNode.muzzle = Child(model, "Muzzle", new Vector3(0f, 1.5f, 2f));
             unit.attackNode.projectile = s_Shell;
-            Child(model, "effect_glowplane", Vector3.zero).AddComponent<Renderer>();
+            Child(model, "effect_glowplane", Vector3.zero).AddComponent<MeshRenderer>();
         }
 
         // the unit ability's bubble over the unit: a button the player taps (AbilityIndicator.use_ability)
@@ -198,7 +198,7 @@ namespace ArmorBlitz.Host
                 muzzle = new[] { Child(turret, "Muzzle", new Vector3(0f, 0f, 2f)) },
                 projectile = shell,
             });
-            Child(go, "effect_glowplane", Vector3.zero).AddComponent<Renderer>();
+            Child(go, "effect_glowplane", Vector3.zero).AddComponent<MeshRenderer>();
             return go;
         }
 
@@ -405,7 +405,7 @@ namespace ArmorBlitz.Host
             GameObject go = Build.Node(null, "GeneralInfo");
             GeneralCombatInfo info = go.AddComponent<GeneralCombatInfo>();
             GameObject hp = Build.Node(go, "HP");
-            hp.AddComponent<Renderer>();
+            hp.AddComponent<MeshRenderer>();
             info.hpDisplay = hp.AddComponent<CustomBarModifier>();
             info.nameLevelDisplay = Build.Add<TextMesh>(go, "Name");
             info.damageText = new[] { FloatingText(go, "Damage0"), FloatingText(go, "Damage1") };
@@ -428,7 +428,7 @@ namespace ArmorBlitz.Host
 
         public static SmallCardLevelUpEffect LevelUpEffect(GameObject go)
         {
-            go.AddComponent<Renderer>();
+            go.AddComponent<MeshRenderer>();
             SmallCardLevelUpEffect effect = go.AddComponent<SmallCardLevelUpEffect>();
             effect.progressBar = go.AddComponent<CustomBarModifier>();
             effect.barChangeRate = 1f;

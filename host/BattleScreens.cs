@@ -341,7 +341,7 @@ namespace ArmorBlitz.Host
             obj.transform.position = at;
             GeneralStatusWindow status = obj.AddComponent<GeneralStatusWindow>();
             GameObject hp = Build.Node(obj, "GeneralHP");
-            hp.AddComponent<Renderer>();
+            hp.AddComponent<MeshRenderer>();
             status.hpBar = hp.AddComponent<CustomBarModifier>();
             PlayerInfoDisplay info = obj.AddComponent<PlayerInfoDisplay>();
             info.detailedText = player;

@@ -371,7 +371,7 @@ namespace ArmorBlitz.Host
         static CustomBarModifier Bar(GameObject parent, string name)
         {
             GameObject bar = Build.Node(parent, name);
-            bar.AddComponent<Renderer>();
+            bar.AddComponent<MeshRenderer>();
             return bar.AddComponent<CustomBarModifier>();
         }
 

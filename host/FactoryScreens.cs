@@ -216,7 +216,7 @@ namespace ArmorBlitz.Host
             well.metalResIcon = Build.Sprite("metal_icon");
             well.curResIcon = Build.Sprite("currency_icon");
             GameObject bar = Build.Node(wellObj, "Fill");
-            bar.AddComponent<Renderer>();
+            bar.AddComponent<MeshRenderer>();
             well.barProgress = bar.AddComponent<CustomBarModifier>();
             GameObject timer = Build.Node(wellObj, "Timer");
             timer.AddComponent<TextMeshProUGUI>();

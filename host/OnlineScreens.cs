@@ -597,7 +597,7 @@ namespace ArmorBlitz.Host
                 display.rewardIcon = Build.Image(obj, "Reward");
                 display.rewardCount = Build.Tmp(obj, "RewardCount");
                 GameObject bar = Build.Node(obj, "Bar");
-                bar.AddComponent<Renderer>();
+                bar.AddComponent<MeshRenderer>();
                 display.bar = bar.AddComponent<CustomBarModifier>();
                 obj.AddComponent<GridPlaceName>().prefix = "Entry";
                 s_Achievement = display;

@@ -186,7 +186,7 @@ namespace ArmorBlitz.Host
         static CustomBarModifier ExperienceBar(GameObject parent)
         {
             GameObject bar = Build.Node(parent, "ExperienceBar");
-            bar.AddComponent<Renderer>();
+            bar.AddComponent<MeshRenderer>();
             return bar.AddComponent<CustomBarModifier>();
         }
 

@@ -70,7 +70,7 @@ public class AchievementsInitializer : MonoBehaviour
         display.title.text = achievement["title"].Value;
         display.description.text = achievement["description"].Value;
         display.playersProgress.text = completed ? "Completed" : progress + "/" + requirement;
-        display.bar.testVal = (float)progress / (float)requirement;
+        display.bar.testVal = requirement > 0 ? (float)progress / (float)requirement : 0f;
 
         //Daily achievements show no reward, as a completed lifetime achievement (AchievementDisplayLink)
         display.rewardIcon.color = new Color();

@@ -98,7 +98,7 @@ public class AnnouncementSystem : MonoBehaviour
         if (File.Exists(fileName))
         {
             int day = System.Convert.ToInt32(File.ReadAllText(fileName));
-            if (day != System.DateTime.UtcNow.Day)
+            if (day != (int)(System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerDay))
             {
                 return true;
             }
@@ -109,7 +109,7 @@ public class AnnouncementSystem : MonoBehaviour
 
     private void DontShowAgain()
     {
-        int currentDay = System.DateTime.UtcNow.Day;
+        int currentDay = (int)(System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerDay);
         File.WriteAllText(fileName, currentDay.ToString());
     }
 }

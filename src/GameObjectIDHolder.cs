@@ -1,6 +1,8 @@
 using UnityEngine;
 
 public class GameObjectIDHolder : MonoBehaviour {
+    public string gameObjectID;
+
     private int get_num_of_digits(int num) {
         int numOfDigits = 0;
         while (num != 0) {
@@ -15,7 +17,7 @@ public class GameObjectIDHolder : MonoBehaviour {
         string objID = objectType.ToString();
 
         int idDigits = get_num_of_digits(idRef);
-        for (int i = 0; 0 < i; i++) {
+        for (int i = idDigits; i < 4; i++) {
             objID = objID + "0";
         }
 
@@ -23,5 +25,6 @@ public class GameObjectIDHolder : MonoBehaviour {
         for (; idRef != 0; idRef /= 10) {
             objID = objID + (idRef % 10);
         }
+        gameObjectID = objID;
     }
 }

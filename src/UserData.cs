@@ -670,6 +670,7 @@ public class UserData
             tempData.items[i].itemID = "000000";
         }
 
+        tankList.Add(tempData);
     }
 
     public static void equip_tanks(int tankToEquip, int deckRef)
@@ -935,10 +936,10 @@ public class UserData
                 reader.WriteLine("false");
 
                 reader.WriteLine("#DEVELOPER");
-                reader.WriteLine("true");
+                reader.WriteLine("false");
 
                 reader.WriteLine("#BARVIEW");
-                reader.WriteLine("true");
+                reader.WriteLine("false");
 
                 reader.WriteLine("#"); //ending
                 UserData.clickDropEnabled = false; //default value
@@ -1482,6 +1483,8 @@ public class UserData
                         {
                             tempTank.items[k] = new ItemData() { itemID = "000000" };
                         }
+                        else
+                            tempTank.items[k] = create_new_item(itemIDRef);
                     }
                     else
                     {

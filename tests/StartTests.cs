@@ -133,6 +133,26 @@ public class StartTests : GameSession
 
         Assert.True(UserData.add_tank_to_collection(UserData.create_new_tank("T00000004", 1), false, false));
         Assert.True(UserData.CheckTankObtained("T00000004"));
+
+        int reserves = UserData.tankList.Count;
+        UserData.add_tanks("T00000005", 3); // a tank of a given level
+        Assert.Equal(reserves + 1, UserData.tankList.Count);
+        Assert.Equal(3, UserData.tankList[reserves].level);
+    }
+
+    [Fact]
+    public void ASaveWithAnOldFormatItemInADeckTankLoadsAndSavesAgain()
+    {
+        StartServer();
+        StartGame();
+        PickDeck(1);
+
+        SimpleJSON.JSONNode save = SimpleJSON.JSON.Parse(UserData.convert_save_file_S_JSON());
+        save["deckList"][UserData.mainDeckNum]["deckTankList"][0]["itemSlot0"] = "100001"; // the slot as an item ID alone
+        UserData.load_save_file_JSON(save.ToString());
+
+        Assert.Equal("100001", UserData.generals[UserData.mainDeckNum].equippedSaveData[0].items[0].itemID);
+        Assert.Contains("\"itemSlot2.00\":{\"itemID\":\"100001\"", UserData.convert_save_file_S_JSON());
     }
 
     [Fact]

@@ -332,4 +332,12 @@ public class ToolTests : IDisposable
         Assert.Equal(CombatBaseScript.GameState.DIALOGUE, starter.combatScript.currentGameState);
         Assert.Contains(GameErrors.Now, e => e.Contains("NullReferenceException"));
     }
+
+    [Fact]
+    public void TheObjectIDHolderKeepsAPaddedID()
+    {
+        GameObjectIDHolder holder = new GameObject("Tank").AddComponent<GameObjectIDHolder>();
+        holder.set_game_object_ID('T', 12);
+        Assert.Equal("T0021", holder.gameObjectID); // four digits, the last first
+    }
 }

@@ -73,6 +73,8 @@ namespace UnityEngine
         public Color color { get => m_Color; set => m_Color = value; }
     }
 
+    public class MeshRenderer : Renderer { }
+
     public class ParticleSystemRenderer : Renderer { }
 
     public class Texture : Object
