@@ -101,7 +101,9 @@ namespace ArmorBlitz.Host
         // ---- animation ----
         static Animation Clips(GameObject go, params (string name, float length, WrapMode wrap)[] clips)
         {
-            Animation anim = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
+            Animation anim = go.GetComponent<Animation>();
+            if (anim == null)
+                anim = go.AddComponent<Animation>();
             foreach (var (name, length, wrap) in clips)
                 anim.AddClip(new AnimationClip(name, length, wrap), name);
             return anim;

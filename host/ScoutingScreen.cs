@@ -203,7 +203,9 @@ namespace ArmorBlitz.Host
             {
                 GameObject card = Object.Instantiate(Content.SmallCard);
                 card.name = "SmallCard";
-                SmallCardButtonBehavior behavior = card.GetComponent<SmallCardButtonBehavior>() ?? card.AddComponent<SmallCardButtonBehavior>();
+                SmallCardButtonBehavior behavior = card.GetComponent<SmallCardButtonBehavior>();
+                if (behavior == null)
+                    behavior = card.AddComponent<SmallCardButtonBehavior>();
                 if (card.GetComponent<Button>() == null)
                     card.AddComponent<Button>();
                 Call(card, behavior, nameof(SmallCardButtonBehavior.button_press_action));
