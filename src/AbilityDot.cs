@@ -78,7 +78,7 @@ public class AbilityDot : AOEBlast
             {
                 if (healList[i] == null)
                 {
-                    healList.Remove(healList[i]);
+                    healList.Remove(healList[i--]);
                 }
                 else
                 {

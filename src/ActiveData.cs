@@ -54,6 +54,7 @@ public class StationaryTurret : CharacterBaseBehavior
         // misc attribute initialize
         combatData.armorAddPer = armor;
         combatData.accuracy = accuracy;
+        combatData.evasion = evasion;
         combatData.reloadTime = fireDelay;
         combatData.turnSpeed = turnSpeed;
         combatData.range = atkRange/2;

@@ -52,7 +52,7 @@ public class ArcedTrackingPropulsion : BasePropulsion
 		{
 			Vector3 aheadVector = targetPosition - transform.position;
 			Quaternion look = Quaternion.LookRotation(aheadVector);
-			transform.rotation = Quaternion.Slerp(transform.rotation, look, 5 * Mathf.Deg2Rad * Time.time);
+			transform.rotation = Quaternion.Slerp(transform.rotation, look, 5 * Mathf.Deg2Rad * Time.deltaTime);
 			transform.Translate(finalSpeed * Vector3.forward * Time.deltaTime);
 		}
 	}

@@ -271,6 +271,7 @@ public class BasicAttack : BehaviorNode {
         myTarget = baseCharacter.targetLockedOn;
 
         aimSequenceInitialized = false;
+        resetSequence = false;
 
         currentAttackPhase = 0;
 

@@ -25,7 +25,7 @@ public class CameraControls : MonoBehaviour
 
 	Vector3 bottomLeftLimit;
 	Vector3 topRightLimit;
-	float sensitivityCheck = Screen.width/10f;
+	float sensitivityCheck { get { return Screen.width/10f; } }
 
 	public Transform upperRightMapLimit;
 	public Transform lowerLeftMapLimit;
@@ -110,7 +110,7 @@ public class CameraControls : MonoBehaviour
 			} else {
 				if (residueMoveSpeed > 0) {
 					residueMoveSpeed -= decelerationRate * Time.deltaTime;
-					transform.Translate (moveDirStore.normalized * residueMoveSpeed * Time.deltaTime, Space.World);
+					cameraAcc.transform.Translate (moveDirStore.normalized * residueMoveSpeed * Time.deltaTime, Space.World);
 				}
 			}
 			update_limits ();

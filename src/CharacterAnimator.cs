@@ -71,7 +71,7 @@ public class CharacterAnimator : MonoBehaviour {
     {
         if (animatorRef != null)
         {
-            return (animatorRef.GetCurrentAnimatorStateInfo(0).normalizedTime > 1.0f && !animatorRef.IsInTransition(0));
+            return !(animatorRef.GetCurrentAnimatorStateInfo(0).normalizedTime > 1.0f && !animatorRef.IsInTransition(0));
         }
         else
         {

@@ -66,7 +66,7 @@ public class CharacterBaseBehavior : MonoBehaviour
     [HideInInspector]
     public List<DecisionNode> nonBlockingBehavior;
     public bool updateReady = true;
-    List<DecisionNode> currentlyActiveBehavior;
+    List<DecisionNode> currentlyActiveBehavior = new List<DecisionNode>();
     // =============================================
     //
     //      AI Node List
@@ -324,7 +324,7 @@ public class CharacterBaseBehavior : MonoBehaviour
             {
                 for (int i = 0; i < nonBlockingBehavior[nonBlockCtr].nodeConditions.Length; i++)
                 {
-                    if (!nonBlockingBehavior[nonBlockCtr].nodeConditions[i])
+                    if (!nonBlockingBehavior[nonBlockCtr].nodeConditions[i].check_condition())
                     {
                         checkFailed = true;
                         break;
@@ -336,6 +336,7 @@ public class CharacterBaseBehavior : MonoBehaviour
                     currentlyActiveBehavior.Add(nonBlockingBehavior[nonBlockCtr]);
                 }
             }
+            nonBlockCtr = (nonBlockCtr + 1) % nonBlockingBehavior.Count;
             yield return null;
         }
     }

@@ -83,9 +83,9 @@ public class DamageCalculator : MonoBehaviour
                 characterBehavior.combatData.hp = characterBehavior.combatData.maxHp;
             }
         }
-        else if (warheadData.missEffect != null)
+        else
         {
-            Instantiate(warheadData.missEffect, transform.position, Quaternion.identity);
+            if (warheadData.missEffect != null) Instantiate(warheadData.missEffect, transform.position, Quaternion.identity);
             characterBehavior.damageTaken = -1;
         }
     }
@@ -175,7 +175,7 @@ public class DamageCalculator : MonoBehaviour
         float calFinalArmor = 1 - ((float)calArmor / 100);
         if (calFinalArmor < 0 || damageVal < 0)
         {
-            calFinalArmor = 0;
+            calFinalArmor = damageVal < 0 ? 1 : 0;
         }
         int calFinalDamage = (int)(1 * damageVal * calFinalArmor);
 

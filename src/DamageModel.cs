@@ -33,7 +33,7 @@ public class DamageModel : MonoBehaviour {
 		bool validHit = true;
 
 		//Makes sure that the game object this hits is the same as the target chosen
-		if (curCollision.collider.gameObject == target.gameObject)
+		if (target != null && curCollision.collider.gameObject == target.gameObject)
 		{
 			//If this shot is able to hit the target it removes hp based on the weapons damage
 			if (validHit)
@@ -70,7 +70,7 @@ public class DamageModel : MonoBehaviour {
 	public virtual void Update()
 	{
 		//Moves the projectile forwards via its vector3
-      transform.Translate(movementDir * 20 * Time.deltaTime);
+      transform.Translate(movementDir * projectileVelocity * Time.deltaTime);
 
 		//Destroys bullet if it has not hit anything within a set time limit
 		if (bulletTracker < Time.time)

@@ -31,6 +31,7 @@ public class DamageProjectileEffect : BaseProjectileEffect
 
     public override void hit_effect(List<CharacterBaseBehavior> potentialTargets)
     {
+        bool targetHit = false;
         for (int i = 0; i < potentialTargets.Count; i++)
             {
             if (!calculatedTarget.Contains(potentialTargets[i]))
@@ -38,6 +39,7 @@ public class DamageProjectileEffect : BaseProjectileEffect
                 if(potentialTargets[i].playerOwner == owner.HitData.targetRef)
                 {
                     calculatedTarget.Add(potentialTargets[i]);
+                    targetHit = true;
 
                     //chance to miss missile not implemented
                     int missChance = Random.Range(0, 101);
@@ -58,7 +60,7 @@ public class DamageProjectileEffect : BaseProjectileEffect
                     }
                 }
             }
-            if (!penetration)
+            if (!penetration && targetHit)
             {
                 i = potentialTargets.Count;
             }

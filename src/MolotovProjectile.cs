@@ -105,7 +105,7 @@ public class MolotovProjectile : AOEBlast
             {
                 //Removes target from defendList if null
                 if (defendList[count] == null)
-                    defendList.Remove(defendList[count]);
+                    defendList.Remove(defendList[count--]);
                 else
                 {
                     DamageCalculator dmgCalc = defendList[count].GetComponent<DamageCalculator>();

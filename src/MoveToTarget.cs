@@ -6,7 +6,7 @@ public class MoveToTarget : BehaviorNode {
 
     private bool rotate_to_target()
     {
-        if (Mathf.Abs(Vector3.Angle(baseCharacter.transform.forward, baseCharacter.targetLockedOn.transform.position - baseCharacter.transform.position)) == 0)
+        if (Mathf.Abs(Vector3.Angle(baseCharacter.transform.forward, baseCharacter.targetLockedOn.transform.position - baseCharacter.transform.position)) <= 1)
         {
             return true;
         }
@@ -15,7 +15,7 @@ public class MoveToTarget : BehaviorNode {
         Vector3 targetPosition = baseCharacter.targetLockedOn.transform.position - baseCharacter.transform.position;
         Quaternion rotation = Quaternion.LookRotation(targetPosition.normalized);
 
-        baseCharacter.transform.rotation = Quaternion.Slerp(baseCharacter.transform.rotation, rotation, (baseCharacter.combatData.turnSpeed * Mathf.PI/180) * Time.time);
+        baseCharacter.transform.rotation = Quaternion.Slerp(baseCharacter.transform.rotation, rotation, (baseCharacter.combatData.turnSpeed * Mathf.PI/180) * Time.deltaTime);
         return false;
     }
 

@@ -22,7 +22,7 @@ public class SearchBehavior : BehaviorNode {
     {
         while (true)
         {
-            while (baseCharacter.targetQueue.Count < 3)
+            if (baseCharacter.targetQueue.Count < 3)
             {
                
                 for (int i = 0; i < baseCharacter.targetListHolder.Count; i++)

@@ -34,7 +34,7 @@ public class SecondaryAttack : BehaviorNode
         {
             //set new target
             Vector3 originPos = turret.transform.position;
-            originPos.y = 0;
+            originPos.y = myTarget.transform.position.y;
             Vector3 forwardVector = turret.transform.forward;
             forwardVector.y = 0;
 
@@ -178,7 +178,7 @@ public class SecondaryAttack : BehaviorNode
             }
 
             //If lost, replace
-            else if (baseCharacter.targetQueue[unitCtr].combatData.hp <= 0)
+            else if (baseCharacter.targetQueue[unitCtr] == null || baseCharacter.targetQueue[unitCtr].combatData.hp <= 0)
             {
                 baseCharacter.targetQueue.RemoveAt(unitCtr);
                 unitCtr = UnityEngine.Random.Range(0, baseCharacter.targetQueue.Count);

@@ -172,6 +172,7 @@ public class VariableAttackBehavior : MonoBehaviour
         StopAllCoroutines();
         validAtkList = new Queue<AttackVariable>(); //Whatever attack queued will be cleared the instant this is called
         characterRef.variableAtkActive = false;
+        attackValid = true;
     }
 
 

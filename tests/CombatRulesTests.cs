@@ -5,6 +5,7 @@
 // Random is seeded.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using ArmorBlitz.Host;
 using UnityEngine;
 using Xunit;
@@ -55,11 +56,27 @@ public class CombatRulesTests : IDisposable
         }
         Random.InitState(seed);
         int hp = target.combatData.hp;
+        Fire(shooter, target);
+        return hp - target.combatData.hp;
+    }
+
+    // the shooter's shell from its muzzle at the target, a second to fly
+    static void Fire(CharacterBaseBehavior shooter, CharacterBaseBehavior target)
+    {
         GameObject muzzle = shooter.attackNode.muzzle;
         Object.Instantiate(shooter.attackNode.projectile, muzzle.transform.position, muzzle.transform.rotation)
             .GetComponent<BaseWarhead>().initialize_projectile(target, shooter, 1f);
         Engine.RunSeconds(1f);
-        return hp - target.combatData.hp;
+    }
+
+    // frames for that much game time, a step of the game's own (a node, a system) run before each
+    static void Run(float seconds, Action step)
+    {
+        for (float t = 0f; t < seconds; t += Engine.Step)
+        {
+            step();
+            Engine.RunFrame();
+        }
     }
 
     [Fact]
@@ -142,6 +159,136 @@ public class CombatRulesTests : IDisposable
         Assert.Equal(-5f, heavy.combatData.armorAddPer);      // past the first end
         Engine.RunSeconds(3f);
         Assert.Equal(0f, heavy.combatData.armorAddPer);
+        Assert.Empty(GameErrors.Now);
+    }
+
+    [Fact]
+    public void AHealIsNotCutByArmourAndATurretsEvasionTakesFromTheShootersAccuracy()
+    {
+        CharacterBaseBehavior destroyer = Unit("T00000005", 1, 0f);
+        CharacterBaseBehavior heavy = Unit("T00000004", 3, 30f);
+        Engine.RunFrame();
+        heavy.combatData.hp -= 100;
+        heavy.GetComponent<DamageCalculator>().apply_damage(-40); // as AbilityDot ticks a negative damage
+        Assert.Equal(heavy.combatData.maxHp - 60, heavy.combatData.hp);
+
+        GameObject go = new GameObject("Bunker");
+        go.AddComponent<CharacterController>();
+        go.AddComponent<Animation>();
+        go.AddComponent<BaseUnitStat>().baseStat = new BaseUnitStat.UnitStats { hp = 200 };
+        StationaryTurret bunker = go.AddComponent<StationaryTurret>();
+        go.AddComponent<DamageCalculator>();
+        bunker.level = 1;
+        bunker.evasion = 100;                                 // more than the destroyer's accuracy 80
+        bunker.playerOwner = 3;
+        go.transform.position = new Vector3(0f, 0f, 12f);
+        bunker.initialize_unit(null, targets, enemy, player);
+        for (int seed = 0; seed < 10; seed++)
+        {
+            Random.InitState(seed);
+            Fire(destroyer, bunker);
+        }
+        Assert.Equal(200, bunker.combatData.hp);             // every shot missed
+        Assert.Empty(GameErrors.Now);
+    }
+
+    [Fact]
+    public void AUnitSentAtATargetTurnsAtItsTurnSpeedAndDrivesOnceItFacesIt()
+    {
+        CharacterBaseBehavior scout = Unit("T00000001", 1, 0f);  // turn speed 90, range 18
+        CharacterBaseBehavior heavy = Unit("T00000004", 3, 0f);
+        heavy.transform.position = new Vector3(40f, 0f, 0f);   // a right angle off its nose
+        scout.targetLockedOn = heavy;
+        Engine.RunSeconds(5f);                                // the game has run a while
+        Run(Engine.Step, () => scout.moveToTargetNode.run_behavior_node());
+        Assert.True(Vector3.Angle(scout.transform.forward, Vector3.right) > 80f); // a frame's turn, not all of it
+        Run(3.5f, () => scout.moveToTargetNode.run_behavior_node());
+        Assert.True(scout.transform.position.x > 1f);          // within a degree, it drives
+        bool there = false;
+        Run(5f, () => there |= scout.moveToTargetNode.run_behavior_node());
+        Assert.True(there);
+    }
+
+    [Fact]
+    public void AGeneralsTurretSkipsAnEmptyPlaceInItsQueueAndFiresAtARaisedTarget()
+    {
+        BaseGeneral general = Object.Instantiate(Content.Generals[0].generalObject).GetComponent<BaseGeneral>();
+        general.set_general_stats(Content.Generals[0], 1);
+        general.playerOwner = 3;
+        general.initialize_unit(null, targets, enemy, player);
+        general.targetQueue.Add(null);
+        general.run_turret_behavior();
+        Assert.Empty(general.targetQueue);
+
+        CharacterBaseBehavior scout = Unit("T00000001", 1, 10f);
+        scout.transform.position = new Vector3(0f, 4f, 10f);  // up a slope, in the turret's range
+        targets.Add(scout);
+        Random.InitState(0);
+        Run(5f, general.run_turret_behavior);
+        Assert.True(scout.combatData.hp < scout.combatData.maxHp);
+        Assert.Empty(GameErrors.Now);
+    }
+
+    [Fact]
+    public void AVariableAttackPlaysEachPhaseOutAndStartsAgainAfterLosingItsTargetMidAttack()
+    {
+        CharacterBaseBehavior destroyer = Unit("T00000005", 1, 0f);
+        CharacterBaseBehavior heavy = Unit("T00000004", 3, 12f);
+        Animator animator = destroyer.gameObject.AddComponent<Animator>(); // a second a state
+        destroyer.GetComponent<CharacterAnimator>().InitVariable();
+        VariableAttackBehavior attack = destroyer.gameObject.AddComponent<VariableAttackBehavior>();
+        attack.attackList = new List<VariableAttackBehavior.AttackVariable>
+        {
+            new VariableAttackBehavior.AttackVariable
+            {
+                attackID = "SALVO", projectile = destroyer.attackNode.projectile, muzzle = destroyer.attackNode.muzzle,
+                attackAnimationData = new List<VariableAttackBehavior.AttackAnimationData>
+                {
+                    new VariableAttackBehavior.AttackAnimationData { animationList = new AnimationClip("attackaim", 1f) },
+                    new VariableAttackBehavior.AttackAnimationData { animationList = new AnimationClip("attackfire", 1f), attackFrame = true },
+                },
+            },
+        };
+        attack.initialize_variable_attack_system(new List<UnitData.AttackInfo> { new UnitData.AttackInfo { attackID = "SALVO", reloadSpd = 1f } });
+        destroyer.targetLockedOn = heavy;
+        Run(0.5f, attack.run_variable_attack_system);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("attackaim")); // the first phase still plays
+
+        destroyer.targetLockedOn = null;                      // lost before the attack's end
+        Run(0.1f, attack.run_variable_attack_system);
+        Assert.False(destroyer.variableAtkActive);
+        destroyer.targetLockedOn = heavy;
+        Run(0.1f, attack.run_variable_attack_system);
+        Assert.True(destroyer.variableAtkActive);
+        Assert.Empty(GameErrors.Now);
+    }
+
+    class StartCounter : BehaviorNode
+    {
+        public int starts;
+        public override void initialize_node() => starts++;
+    }
+
+    [Fact]
+    public void EachNonBlockingBehaviourIsStartedOnceItsConditionsHoldAndASearchNodeLetsTheFrameGoOn()
+    {
+        CharacterBaseBehavior scout = Unit("T00000001", 1, 0f);
+        BaseCondition ready = scout.gameObject.AddComponent<BaseCondition>();
+        StartCounter first = new StartCounter(), second = new StartCounter();
+        scout.nonBlockingBehavior = new List<DecisionNode>
+        {
+            new DecisionNode { nodeConditions = new[] { ready }, behavior = first },
+            new DecisionNode { nodeConditions = new[] { ready }, behavior = second },
+        };
+        scout.StartCoroutine(scout.update_non_blocking_behavior());
+        Engine.RunSeconds(0.5f);
+        Assert.Equal(1, first.starts);
+        Assert.Equal(1, second.starts);
+
+        Thread install = new Thread(() => new SearchBehavior().install_node(scout)) { IsBackground = true };
+        install.Start();                                      // a search node on an empty target queue
+        Assert.True(install.Join(TimeSpan.FromSeconds(10)));
+        Engine.RunFrame();
         Assert.Empty(GameErrors.Now);
     }
 }

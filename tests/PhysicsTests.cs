@@ -67,4 +67,20 @@ public class PhysicsTests : IDisposable
         Assert.Equal(100, friend.combatData.hp);
         Assert.Equal(100, farEnemy.combatData.hp);
     }
+
+    [Fact]
+    public void AShellWithNoTargetFliesThroughWhatItMeets()
+    {
+        CharacterBaseBehavior bystander = Unit("Bystander", new Vector3(0f, 0f, 2f), 3);
+        GameObject shot = new GameObject("Shot");
+        shot.AddComponent<SphereCollider>().radius = 0.2f;
+        DamageModel shell = shot.AddComponent<DamageModel>();
+        shell.projectileVelocity = 20f;
+        shell.initialize_projectile(null, new UnitData.TankCombatData { damage = 30, accuracy = 100 });
+
+        Engine.RunSeconds(0.5f);
+
+        Assert.Equal(100, bystander.combatData.hp);
+        Assert.Empty(GameErrors.Now);
+    }
 }
