@@ -173,7 +173,7 @@ public class CombatRulesTests : IDisposable
         Assert.Equal(heavy.combatData.maxHp - 60, heavy.combatData.hp);
 
         GameObject go = new GameObject("Bunker");
-        go.AddComponent<CharacterController>();
+        go.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
         go.AddComponent<Animation>();
         go.AddComponent<BaseUnitStat>().baseStat = new BaseUnitStat.UnitStats { hp = 200 };
         StationaryTurret bunker = go.AddComponent<StationaryTurret>();
