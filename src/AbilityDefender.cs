@@ -43,7 +43,7 @@ public class AbilityDefender : AOEBlast
         }
         else
         {
-            unitTypeIn = 1;
+            targetUnitType = 1;
         }
 
         timeIntervalTracker = timeInterval + Time.time;
@@ -74,6 +74,7 @@ public class AbilityDefender : AOEBlast
     private void OnCollisionExit(Collision collisionInfo)
     {
         defendList.Remove(collisionInfo.gameObject.GetComponent<CharacterBaseBehavior>());
+        blastChecker.Remove(collisionInfo.gameObject);
     }
     
     public override void Update()
@@ -87,7 +88,7 @@ public class AbilityDefender : AOEBlast
             {
                 if (defendList[i] == null)
                 {
-                    defendList.Remove(defendList[i]);
+                    defendList.RemoveAt(i--);
                 }
                 else
                 {

@@ -51,7 +51,7 @@ public class AbilityDot : AOEBlast
             {
                 for (int i = 0; i < healList.Count; i++)
                 {
-                    if (GameData.get_actual_dis(this.gameObject, healList[i].gameObject) > (this.gameObject.GetComponent<SphereCollider>().radius * this.transform.localScale.x))
+                    if (healList[i] == null || GameData.get_actual_dis(this.gameObject, healList[i].gameObject) > (this.gameObject.GetComponent<SphereCollider>().radius * this.transform.localScale.x))
                     {
                         healList.RemoveAt(i);
                         i--;
@@ -78,7 +78,7 @@ public class AbilityDot : AOEBlast
             {
                 if (healList[i] == null)
                 {
-                    healList.Remove(healList[i]);
+                    healList.RemoveAt(i--);
                 }
                 else
                 {

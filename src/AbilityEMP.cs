@@ -38,7 +38,12 @@ public class AbilityEMP : AOEBlast
 
     private void OnCollisionExit(Collision collisionInfo)
     {
-        defendList.Remove(collisionInfo.gameObject.GetComponent<CharacterBaseBehavior>());
+        CharacterBaseBehavior unitOut = collisionInfo.gameObject.GetComponent<CharacterBaseBehavior>();
+        if (defendList.Remove(unitOut))
+        {
+            unitOut.updateReady = true;
+        }
+        blastChecker.Remove(collisionInfo.gameObject);
     }
 
     public override void Update()
@@ -61,7 +66,7 @@ public class AbilityEMP : AOEBlast
             {
                 if(defendList[i] == null)
                 {
-                    defendList.Remove(defendList[i]);
+                    defendList.RemoveAt(i--);
                 }
                 else if (defendList[i].updateReady)
                 {

@@ -60,8 +60,6 @@ public class AbilityEffectAttackBuff : BaseAbilityEffect
 
         if (accuracyBuff != 0)
         {
-            character.combatData.accuracy += accuracyBuff;
-
             statData.statList.Add(new PassiveAbility.StatModifier()
             {
                 int32StatVal = accuracyBuff,
@@ -85,11 +83,9 @@ public class AbilityEffectAttackBuff : BaseAbilityEffect
 
         if (penetrationBuff != 0)
         {
-            character.combatData.armorPen += penetrationBuff;
-
             statData.statList.Add(new PassiveAbility.StatModifier()
             {
-                int32StatVal = penetrationBuff,
+                floatStatVal = penetrationBuff,
                 statIdentifier = PassiveAbility.StatIdentifier.ARMORPEN
             });
         }

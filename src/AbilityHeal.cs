@@ -102,7 +102,7 @@ public class AbilityHeal : AOEBlast
 			{
 				//Removes target from healList if null
 				if (healList[count] == null)
-					healList.Remove(healList[count]);
+					healList.RemoveAt(count--);
 				else
 				{
 					DamageCalculator dmgCalc = healList[count].GetComponent<DamageCalculator>();

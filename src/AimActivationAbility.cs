@@ -16,13 +16,13 @@ public class AimActivationAbility : BaseAbility
     {
         base.install_ability(baseCharIn);
 
+        attackScript = GetComponent<PointGroundAttack>();
+        aimRadius = attackScript.blastRadius;
+
         aimCircle = Instantiate(aimCircle) as GameObject;
         aimCircle.transform.localScale = aimCircle.transform.localScale * aimRadius;
         aimCircle.transform.SetParent(this.transform.parent.parent);
         aimCircle.SetActive(false);
-
-        attackScript = GetComponent<PointGroundAttack>();
-        aimRadius = attackScript.blastRadius;
     }
 
     public override void activate_preinit_phase(BaseAbility.PreactivationData customData)

@@ -246,7 +246,6 @@ public class BasePlayerLogic : MonoBehaviour
             {
                 try
                 {
-                    deckSize++;
                     if (CombatInitializer.curData.mapName != "INFINITE_LADDER")
                     {
                         initalize_unit(unitDictionary.get_unit_data(myDeckData.modifiedDeckData.unitIDList[i].unitID),
@@ -259,6 +258,7 @@ public class BasePlayerLogic : MonoBehaviour
 
                         Debug.Log(unitObj);
                     }
+                    deckSize++;
                 }
 
                 catch (Exception ex)

@@ -13,6 +13,6 @@ public class CombatAudioController : MonoBehaviour {
 
     public void stop_current_audio()
     {
-        curPlayingAudio.Stop();
+        if (curPlayingAudio != null) curPlayingAudio.Stop();
     }
 }

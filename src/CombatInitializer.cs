@@ -72,6 +72,9 @@ public class CombatInitializer : MonoBehaviour {
         if (curData != null){
             originalDataRef = curData;
         }
+        else if (originalDataRef == null){
+            originalDataRef = defaultCombat;
+        }
             
         string prevName = originalDataRef.gameObject.name;
         curData = Object.Instantiate(originalDataRef.gameObject).GetComponent<CombatData>();

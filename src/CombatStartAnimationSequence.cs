@@ -82,7 +82,7 @@ public class CombatStartAnimationSequence : MonoBehaviour {
             if (UserData.generals == null){
                 Debug.LogError("Player data not assigned!");
             }
-            else if (UserData.generals[UserData.mainDeckNum].generalID == null){
+            else if (UserData.mainDeckNum >= UserData.generals.Count || UserData.generals[UserData.mainDeckNum].generalID == null){
                 Debug.LogError("GeneralID is null");
 
             }

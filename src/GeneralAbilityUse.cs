@@ -77,10 +77,9 @@ public class GeneralAbilityUse : MonoBehaviour, IBeginDragHandler, IDragHandler,
                     {
                         if (playerLogic.ResourceAcc >= generalAcc.get_ability_cd(abilityRef))
                         {
-                            playerLogic.modify_resource((int)generalAcc.get_ability_cd(abilityRef));
-
                             if ((hit.point - new Vector3(3.616f,0f,-34.842f)).magnitude < 10)
                             {
+                                playerLogic.modify_resource((int)generalAcc.get_ability_cd(abilityRef));
                                 generalAcc.end_aim_target(hit.point, abilityRef);
                                 GlobalSystemMessage.add_message("COMBAT_TUTORIAL", "LIEUTENANT_ABILITY_USED");
                                 UserData.lieutenantTutorialEnd = true;
@@ -90,7 +89,19 @@ public class GeneralAbilityUse : MonoBehaviour, IBeginDragHandler, IDragHandler,
                                 generalAcc.cancel_ability_use(abilityRef);
                             }
                         }
+                        else
+                        {
+                            generalAcc.cancel_ability_use(abilityRef);
+                        }
                     }
+                    else
+                    {
+                        generalAcc.cancel_ability_use(abilityRef);
+                    }
+                }
+                else
+                {
+                    generalAcc.cancel_ability_use(abilityRef);
                 }
             }
             else
@@ -98,14 +109,17 @@ public class GeneralAbilityUse : MonoBehaviour, IBeginDragHandler, IDragHandler,
                 if (playerLogic.ResourceAcc >= generalAcc.get_ability_cd(abilityRef))
                 {
                     Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-                    playerLogic.modify_resource((int)generalAcc.get_ability_cd(abilityRef));
                     RaycastHit hit;
                     int layerMask = 1 << LayerMask.NameToLayer("Ground");
                     if (Physics.Raycast(ray, out hit, 1000f, layerMask))
                     {
-
+                        playerLogic.modify_resource((int)generalAcc.get_ability_cd(abilityRef));
+                        generalAcc.end_aim_target(hit.point, abilityRef);
                     }
-                    generalAcc.end_aim_target(hit.point, abilityRef);
+                    else
+                    {
+                        generalAcc.cancel_ability_use(abilityRef);
+                    }
                 }
                 else
                 {

@@ -46,15 +46,15 @@ public class GeneralCombatInfo : MonoBehaviour {
 
     private bool defReady, atkReady, spdReady;
     public void display_buffs_recieved(){
-        if (!owner.statModifiedTracker.defBuff && buffText[0].gameObject.activeSelf){
+        if (!owner.statModifiedTracker.defBuff && !buffText[0].gameObject.activeSelf){
             defReady = true;
         }
 
-        if (!owner.statModifiedTracker.atkBuff && buffText[1].gameObject.activeSelf){
+        if (!owner.statModifiedTracker.atkBuff && !buffText[1].gameObject.activeSelf){
             atkReady = true;
         }
 
-        if (!owner.statModifiedTracker.spdBuff && buffText[2].gameObject.activeSelf){
+        if (!owner.statModifiedTracker.spdBuff && !buffText[2].gameObject.activeSelf){
             spdReady = true;
         }
 

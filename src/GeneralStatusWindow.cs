@@ -49,7 +49,8 @@ public class GeneralStatusWindow : MonoBehaviour {
             yield return null;
         }
         fadeOutEffect.start_alpha_mod_effect();
-        while (curTimer > fadeOutEffect.alphaModDuration)
+        curTimer = 0;
+        while (curTimer < fadeOutEffect.alphaModDuration)
         {
             curTimer += Time.deltaTime;
             yield return null;

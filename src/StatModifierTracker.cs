@@ -214,7 +214,7 @@ public class StatModifierTracker
             }
         }
 
-        newData.timeEnd = new DateTime().AddSeconds(Time.time) + new TimeSpan(0, 0, (int)data.abilityDuration);
+        newData.timeEnd = new DateTime().AddSeconds(Time.time) + TimeSpan.FromSeconds(data.abilityDuration);
         abilityList[data.abilityID].statModData.Add(newData);
     }
 
@@ -229,7 +229,7 @@ public class StatModifierTracker
                     for (int ctr1 = 0; ctr1 < abilityList[data.abilityID].statModData.Count; ctr1++)
                     {
                         StatModifierData tempData = abilityList[data.abilityID].statModData[ctr1];
-                        tempData.timeEnd = new DateTime().AddSeconds(Time.time) + new TimeSpan(0, 0, (int)data.abilityDuration);
+                        tempData.timeEnd = new DateTime().AddSeconds(Time.time) + TimeSpan.FromSeconds(data.abilityDuration);
                         abilityList[data.abilityID].statModData[ctr1] = tempData;
                     }
                 }

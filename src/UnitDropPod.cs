@@ -22,7 +22,7 @@ public class UnitDropPod : MonoBehaviour
         if (dropZone == null)
         {
             dropZone = Instantiate(dropZonePrefab, Vector3.zero, Quaternion.identity);
-            dropZone.transform.SetParent(CombatInitializer.combatScript.transform);
+            dropZone.transform.SetParent(CombatInitializer.combatScript.transform, false);
         }
         dropZone.SetActive(true);
     }
