@@ -148,15 +148,49 @@ public class BattleTests : GameSession
         StartBattle();
         Device.Wait(5f);                                        // the strike's first charge-up; the scouts attack the general
         Assert.Contains(Hud + "Ability1/Charges  \"Charges: 2/2\"", Device.Show());
+        AimActivationAbility strike = Battle.p1Logic.generalUnit.generalAbilities[0];
+        Assert.Equal(8f, strike.aimCircle.transform.lossyScale.x);  // the aim circle is the blast's size
+        float resource = Battle.p1Logic.ResourceAcc;
+        Vector3 offField = Camera.main.WorldToScreenPoint(new Vector3(45f, 0f, 0f));
+        Device.Drag(Hud + "Ability1", offField.x, offField.y); // let go beside the field: no strike, no cost
+        Assert.False(strike.aimCircle.activeSelf);
+        Assert.True(Battle.p1Logic.ResourceAcc >= resource);
+        Assert.Contains(Hud + "Ability1/Charges  \"Charges: 2/2\"", Device.Show());
         CharacterBaseBehavior target = Battle.Player3List[0];
         int hp = target.combatData.hp;
-        float resource = Battle.p1Logic.ResourceAcc;
+        resource = Battle.p1Logic.ResourceAcc;
         Vector3 at = ScreenPoint(target);
         Device.Drag(Hud + "Ability1", at.x, at.y);
         Device.Wait(0.5f);
         Assert.True(target == null || target.combatData.hp < hp);
         Assert.True(Battle.p1Logic.ResourceAcc < resource - 3f); // it costs 4
         Assert.Contains(Hud + "Ability1/Charges  \"Charges: 1/2\"", Device.Show());
+    }
+
+    [Fact]
+    public void InTheLieutenantsTutorialAStrikeOffItsMarkOrOffTheGroundIsCancelledAndCostsNothing()
+    {
+        const string Abilities = "Canvas/CombatPrep/Abilities/";
+        NewPlayer();
+        Device.Tap("Canvas/Overworld/Tiles/zone1_border");
+        Device.Tap("Canvas/CombatPrep/AbilitiesButton");
+        Device.Tap(Abilities + "List/Ability1");
+        Device.Tap(Abilities + "AbilityPopup/EquipSlot1");
+        StartBattle();
+        Device.Wait(5f);
+        UserData.combatNameRef = "0_Tutorial Battle_1";        // the lieutenant's tutorial battle, its strike shown
+        UserData.lieutenantTutorialPlayed = true;
+        AimActivationAbility strike = Battle.p1Logic.generalUnit.generalAbilities[0];
+        float resource = Battle.p1Logic.ResourceAcc;
+        Vector3 wide = Camera.main.WorldToScreenPoint(new Vector3(0f, 0f, 10f));
+        Device.Drag(Hud + "Ability1", wide.x, wide.y);          // far from the mark the tutorial asks for
+        Assert.True(Battle.p1Logic.ResourceAcc >= resource);
+        Vector3 offField = Camera.main.WorldToScreenPoint(new Vector3(45f, 0f, 0f));
+        Device.Drag(Hud + "Ability1", offField.x, offField.y);
+        Assert.False(strike.aimCircle.activeSelf);
+        Assert.True(Battle.p1Logic.ResourceAcc >= resource);
+        Assert.Contains(Hud + "Ability1/Charges  \"Charges: 2/2\"", Device.Show());
+        UserData.lieutenantTutorialPlayed = false;
     }
 
     [Fact]
