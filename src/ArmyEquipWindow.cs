@@ -35,6 +35,7 @@ public class ArmyEquipWindow : CardManageWindow
 
     private void clear_windows()
     {
+        StopAllCoroutines();
         for (int i = 0;i < deckCardHolder.transform.childCount;i++)
         {
             Destroy(deckCardHolder.transform.GetChild(i).gameObject);
@@ -79,7 +80,7 @@ public class ArmyEquipWindow : CardManageWindow
 
             CardStorageEntry newEntry = new CardStorageEntry();
             newEntry.i_cardRef = cardsPerPage;
-            newEntry.tankData = UserData.generals[0].equippedSaveData[0];
+            newEntry.tankData = default(UserData.TankSaveData);
             cardObj.GetComponent<FullCardDisplay>().initialize_empty_card();
             cardObj.GetComponent<SmallCardEquip>().initialize_card_deck(newEntry, this);
             if (OVTutorialSystem.tutorialSystemMessage == "EXIT_ARMY")

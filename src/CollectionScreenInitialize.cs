@@ -127,6 +127,7 @@ public class CollectionScreenInitialize : CardManageWindow
 
     public void clear_windows()
     {
+        StopAllCoroutines();
         for (int i = 0; i < grid.transform.childCount; i++)
         {
             GameObject.Destroy(grid.transform.GetChild(i).gameObject);

@@ -26,6 +26,9 @@ public class ObjectScalePopper : MonoBehaviour {
 	}
 
 	IEnumerator pop(GameObject target, Vector3 baseScale, float peak, float duration){
+		if(popTargets.Contains(target)){
+			baseScale = popBaseScales[popTargets.IndexOf(target)];
+		}
 		popTargets.Add(target);
 		popBaseScales.Add(baseScale);
 
@@ -41,6 +44,9 @@ public class ObjectScalePopper : MonoBehaviour {
 		}
 
 		int index = popTargets.IndexOf(target);
+		if(index < 0){
+			yield break;
+		}
 		popTargets.RemoveAt(index);
 		popBaseScales.RemoveAt(index);
 	}

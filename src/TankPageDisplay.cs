@@ -92,9 +92,9 @@ public class TankPageDisplay : CardManageWindow
 
         if (curPageNum >= maxPages - 1)
         {
-            curPageNum = maxPages - 1;
+            curPageNum = Mathf.Max(maxPages - 1, 0);
         }
-        int counter = curPageNum * (cardsPerPage);
+        int counter = curPageNum * (cardsPerPage) + (selection < curPageNum * cardsPerPage ? 1 : 0);
 
         List<CardStorageEntry> listOfCardsPerPage = new List<CardStorageEntry>();
 
@@ -210,7 +210,7 @@ public class TankPageDisplay : CardManageWindow
 
     public void clear_windows()
     {
-       
+        StopAllCoroutines();
 
         for (int i = 0; i < this.gridRef.transform.childCount; i++)
         {

@@ -39,6 +39,7 @@ public class UpgradingAnimation : MonoBehaviour {
 
     bool barMoving = false;
     Vector3 originalScale;
+    Vector3 centerPiecePos;
     int tapCount;
 
     public UpgradeScreen upgradeScreen;
@@ -60,6 +61,7 @@ public class UpgradingAnimation : MonoBehaviour {
         levelText.text = "Lv. " + mainCard.level;
         mainPortrait.sprite = tankData.TankPortraitXL;
         originalScale = mainPortrait.transform.localScale;
+        centerPiecePos = centerPiece.transform.position;
 
         bar.update_bar(startRatio);
         
@@ -69,7 +71,8 @@ public class UpgradingAnimation : MonoBehaviour {
     }
 
     public void speed_up(){
-        if(tapCount == 0){
+        if(tapCount == 0 && !barMoving){
+            barMoving = true;
             StartCoroutine(MoveXPBar());
 
             tapCount += 1;
@@ -162,7 +165,7 @@ public class UpgradingAnimation : MonoBehaviour {
         Vector3 originalPos = subject.transform.position;
 
         //Offset to return to
-        Vector3 offset = new Vector3(Random.Range(-1, 1), Random.Range(-1, 1), 0f);
+        Vector3 offset = new Vector3(Random.Range(-1, 2), Random.Range(-1, 2), 0f);
 
         //Add delay for overflow
         yield return new WaitForSeconds(delay);
@@ -215,7 +218,7 @@ public class UpgradingAnimation : MonoBehaviour {
     IEnumerator Shake(GameObject thing, float time)
     {
         float elapsed = 0f;
-        Vector3 originalPos = thing.gameObject.transform.position;
+        Vector3 originalPos = centerPiecePos;
         
         while (elapsed < time)
         {
@@ -230,7 +233,7 @@ public class UpgradingAnimation : MonoBehaviour {
             x *= shakeMagnitude * damper;
             y *= shakeMagnitude * damper;
             
-            thing.gameObject.transform.position = new Vector3(x, y, originalPos.z);
+            thing.gameObject.transform.position = new Vector3(originalPos.x + x, originalPos.y + y, originalPos.z);
             
             yield return null;
         }

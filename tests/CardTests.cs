@@ -60,6 +60,11 @@ public class CardTests : GameSession
         screen = Deal("CollectionScreen/PreviousPage", "CollectionScreen/PreviousPage");
         Sees(screen, "CollectionScreen/Page  \"Page 1/3\"");
         Assert.DoesNotContain("PreviousPage", screen);
+
+        // flipped on before the fifteen cards of page 2 are all dealt: page 3 has its two cards only
+        screen = Deal("CollectionScreen/NextPage", "CollectionScreen/NextPage");
+        Sees(screen, "CollectionScreen/Page  \"Page 3/3\"", "CollectionScreen/Cards/Card2  [button]");
+        Assert.DoesNotContain("Cards/Card3", screen);
         Assert.Empty(GameErrors.Now);
     }
 
@@ -80,6 +85,21 @@ public class CardTests : GameSession
         StartTests.StartGame();
         Assert.Equal(new[] { "T00000001", "T00000003", "T00000006", "T00000004" }, DeckIDs());
         Assert.Equal(new[] { "T00000001", "T00000002" }, ReserveIDs());
+    }
+
+    [Fact]
+    public void The_army_shows_the_view_last_opened_and_an_empty_deck_its_add_card()
+    {
+        Reserves(Enumerable.Repeat("T00000002", 17).ToArray());
+        Open("ArmyButton");
+        // the reserve list's page 1 left before its fifteen cards are all dealt: page 2 has its two cards only
+        string screen = Deal("ArmyScreen/ReservesButton", "ArmyScreen/NextPage");
+        Sees(screen, "ArmyScreen/Page  \"Page 2/2\"", "ArmyScreen/ReserveList/Card2  [button]");
+        Assert.DoesNotContain("ReserveList/Card3", screen);
+
+        UserData.generals[0].equippedSaveData.Clear();
+        Sees(Deal("ArmyScreen/BackButton"), "ArmyScreen/Deck/Card1/Add  \"Add a tank\"");
+        Assert.Empty(GameErrors.Now);
     }
 
     [Fact]
@@ -144,6 +164,62 @@ public class CardTests : GameSession
         Assert.Equal(new[] { "T00000005" }, ReserveIDs());
         Assert.Equal((2, 51), (UserData.tankList[0].level, UserData.tankList[0].experience));
         Assert.Equal(940, UserData.currency.curResourceCount);
+    }
+
+    [Fact]
+    public void The_fodder_pages_show_each_other_reserve_tank_once()
+    {
+        // the tank upgraded is the first of 17: page 1 holds the next 15 (a heavy tank, cost 6, last), page 2 the light tank
+        Reserves(Enumerable.Repeat("T00000001", 15).Append("T00000004").Append("T00000002").ToArray());
+        Open("CollectionButton");
+        Deal("CollectionScreen/NextPage");
+        Deal("CollectionScreen/Cards/Card1", "CollectionScreen/CardPopup/UpgradeButton");
+        Device.Wait(2f);
+        string screen = Deal("UpgradeScreen/NextPage");
+        Sees(screen, "UpgradeScreen/Page  \"Page 2/2\"", "UpgradeScreen/Cards/Card1/Cost  \"3\"");
+        Assert.DoesNotContain("Cards/Card2", screen);
+
+        // back and on again before page 1's fifteen cards are all dealt
+        screen = Deal("UpgradeScreen/PreviousPage", "UpgradeScreen/NextPage");
+        Sees(screen, "UpgradeScreen/Cards/Card1/Cost  \"3\"");
+        Assert.DoesNotContain("Cards/Card2", screen);
+    }
+
+    [Fact]
+    public void The_upgraded_tanks_portrait_shakes_in_place_as_the_fodder_lands()
+    {
+        Reserves(Enumerable.Repeat("T00000001", 11).ToArray());
+        Open("CollectionButton");
+        Deal("CollectionScreen/NextPage", "CollectionScreen/Cards/Card1", "CollectionScreen/CardPopup/UpgradeButton");
+        Device.Wait(2f);
+        Tap(Enumerable.Range(1, 10).Select(i => "UpgradeScreen/Cards/Card" + i).ToArray());
+        Transform portrait = Device.Find("Canvas/UpgradeScreen").GetComponent<UpgradeScreen>().upgradeAnim.centerPiece.transform;
+        Vector3 rest = portrait.position = new Vector3(2f, 1f, 0f);   // off the world's origin, as on a phone's screen
+
+        Device.Tap("Canvas/UpgradeScreen/UpgradeButton");
+        float farthest = 0f;
+        for (int frame = 0; frame < 200; frame++)
+        {
+            Engine.RunFrame();
+            farthest = Mathf.Max(farthest, Vector3.Distance(portrait.position, rest));
+        }
+        Assert.InRange(farthest, 0f, 0.15f);                    // the shake's magnitude is 0.1
+        Assert.Equal(rest, portrait.position);                  // ten cards land close together: their shakes overlap
+    }
+
+    [Fact]
+    public void A_pop_on_a_pop_and_a_popper_switched_off_leave_the_card_at_its_scale()
+    {
+        GameObject card = new GameObject("Card");
+        ObjectScalePopper popper = card.AddComponent<ObjectScalePopper>();
+        popper.start_pop();
+        Engine.RunSeconds(0.1f);
+        popper.start_pop();
+        Engine.RunSeconds(0.1f);
+        popper.enabled = false;
+        Engine.RunSeconds(1f);
+        Assert.Equal(Vector3.one, card.transform.localScale);
+        Assert.Empty(GameErrors.Now);
     }
 
     [Fact]
