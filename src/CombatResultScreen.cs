@@ -239,7 +239,7 @@ public class CombatResultScreen : MonoBehaviour {
 			string curDropID = curDrop.get_drop ();
 			UnitData curDropUnitData = UnitDictionary.unitDictionaryRef.get_unit_data (curDropID);
 			Debug.Log ("Reward: " + curDropID);
-			if (curDropUnitData != null && UserData.tankList.Count <= UserData.maxCardLimit) {
+			if (curDropUnitData != null) {
 				tankSaveDataHolder = UserData.create_new_tank (curDropID, 1);
 				UserData.add_tank_to_collection (tankSaveDataHolder, false, true, false);
 				tankObtained = true;
@@ -248,7 +248,7 @@ public class CombatResultScreen : MonoBehaviour {
 				AchievementsLogNetworkManager.CurrentManager.LogPlayerAchievement ("ingenuity", "1");
 				unitDropped = true;
 				itemDropped = false;
-			} else//drop is not a unit, or the card limit has been met
+			} else//drop is not a unit (add_tank_to_collection mails a unit past the card limit)
 			{
 				//implement a simple switch
 				Item curDropItem = ItemDictionary.curItemDictionary.find_item_by_ID (curDropID);

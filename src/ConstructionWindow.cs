@@ -59,9 +59,9 @@ public class ConstructionWindow : MonoBehaviour
         {
             tmpTankData = UserData.create_new_tank(tankDropped, 1);
         }
-        StartCoroutine(TankDisplaySequence(tmpTankData));
-
         UserData.totalConstructionCount++;
+
+        StartCoroutine(TankDisplaySequence(tmpTankData));
     }
 
     private IEnumerator TankDisplaySequence(UserData.TankSaveData tankData)

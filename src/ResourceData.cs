@@ -305,6 +305,7 @@ public class ResourceData : MonoBehaviour {
 		resourceCountText.text = amount.ToString();
 
 		resourceCountText.gameObject.SetActive(true);
+		resourceCountText.color = new Color(resourceCountText.color.r, resourceCountText.color.g, resourceCountText.color.b, 1f);
 
 		while (t < 2f) {
 

@@ -54,7 +54,7 @@ public class SceneObjectSwapperAccScript : MonoBehaviour {
 
     public void loading_screen_switch(bool val)
     {
-        uiScreenSwapper.loadingScreen.gameObject.SetActive(false);
+        uiScreenSwapper.loadingScreen.gameObject.SetActive(val);
     }
 
     public void switch_to_friend_scene()

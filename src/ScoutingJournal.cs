@@ -191,9 +191,9 @@ public class ScoutingJournal : MonoBehaviour
         }
         else if (newEvent.content.eventType == (int)GameData.ScoutingEventType.ITEM)
         {
-            //Check if there are any open itemslots.  If not, then don't show the text.
+            //Check if there was an open itemslot when it was found (a full bag takes none).  If not, then don't show the text.
 
-            if (!check_open_itemslots())
+            if (newEvent.content.amount == 0)
             {
                 newEntry.GetComponent<TextMeshProUGUI>().text += " Unfortunately, I have no more room in my bag.";
             }

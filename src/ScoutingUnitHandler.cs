@@ -486,6 +486,9 @@ public class ScoutingUnitHandler : MonoBehaviour {
 		ScoutingEventHandler.ScoutingEvent curEvent = scoutingSystemRef.scoutingEvents.generate_event (tankType,
 			rand.Next (0, scoutingSystemRef.scoutingEvents.MAXROLL), randEvent.Next ());
 
+		if (curEvent.eventType == ScoutingEventHandler.ScoutingEventTypes.Item && totalItemsFound >= get_max_item_slots (tankType)) {
+			curEvent.amount = 0; //no room left in the bag: the item is not taken
+		}
 		add_event_effect (curEvent);
 		if (minutesToReturn > 0 && minuteCount >= minutesToReturn) {
 			returning = true;

@@ -199,6 +199,12 @@ public class FactoryTests : GameSession
         PushNotifications.Scheduled full = Assert.Single(PushNotifications.All);
         Assert.Equal("RESOURCE", full.channel);
         Assert.InRange((full.time - CustomTimeManager.CurInstance.GetUTCTime()).TotalHours, 7.9, 8.0);
+
+        Device.Wait(5f);  // the collected number rises and fades out
+        Later(8);
+        Device.Tap(well);
+        Assert.Contains(well + "/Collected  \"300\"", Device.Show());
+        Assert.Equal(1f, Device.Find(well + "/Collected").GetComponent<TMPro.TMP_Text>().color.a);   // seen again
         NoErrors();
     }
 

@@ -167,6 +167,17 @@ public class ScoutingTests : GameSession
     }
 
     [Fact]
+    public void AJournalOpenedWithAFullBagShowsTheFindThatFittedAsFound()
+    {
+        Deploy("T00000001");                                    // a scout car: room for two finds
+        Minutes(0, 29);                                         // finds in minutes 3, 27 and 29; the journal shows the last 20
+        string[] lines = Journal(Tap(Slot1 + "Details/JournalButton"));
+        Assert.Equal(2, Scout().totalItemsFound);
+        Assert.Single(lines, l => l.EndsWith(" +1 item</color>"));
+        Assert.Single(lines, l => l.EndsWith("no more room in my bag."));
+    }
+
+    [Fact]
     public void ACalledBackScoutReturnsAfterItsWayBack()
     {
         Deploy("T00000003");
