@@ -3,6 +3,7 @@
 // starter deck: Scout Car, Light Tank, Medium Tank), gives it the cards and items its job needs, and a restart loads
 // the save back from the server. Paths are from the canvas.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ArmorBlitz.Host;
 using UnityEngine;
@@ -100,6 +101,31 @@ public class CardTests : GameSession
         UserData.generals[0].equippedSaveData.Clear();
         Sees(Deal("ArmyScreen/BackButton"), "ArmyScreen/Deck/Card1/Add  \"Add a tank\"");
         Assert.Empty(GameErrors.Now);
+    }
+
+    [Fact]
+    public void A_unit_won_in_battle_past_the_reserves_limit_goes_to_the_mail()
+    {
+        // a full reserve and one more: a scout back from its mission comes back to the reserve however full
+        Reserves(Enumerable.Repeat("T00000001", UserData.maxCardLimit + 1).ToArray());
+        CombatDrop drops = BattleContent.Combats[0].dropData;
+        List<CombatDrop.DropTableElement> table = drops.dropList;
+        drops.dropList = table.GetRange(0, 1);                  // the border battle's unit drops only
+        (AutomaticBattleRunner.runAutomaticBattle, PlayerLogic.autoDeplayUnit) = (true, true);
+        try
+        {
+            Device.Tap("Canvas/Overworld/Tiles/zone1_border");
+            Device.Tap("Canvas/CombatPrep/StartButton");
+            Device.Wait(120f);
+            Sees(Device.Show(), "CombatScreen/Result/Victory", "CombatScreen/Result/NewUnit/Name", "PopupSingle/Message  \"Due to your reserve size");
+        }
+        finally
+        {
+            drops.dropList = table;
+            (AutomaticBattleRunner.runAutomaticBattle, PlayerLogic.autoDeplayUnit) = (false, false);
+        }
+        Assert.Equal(UserData.maxCardLimit + 1, UserData.tankList.Count);
+        Assert.Contains(UserData.mailBoxData, mail => mail.msgTitle == "Tank Collection Overflow");
     }
 
     [Fact]
