@@ -182,6 +182,11 @@ public class CombatResultScreen : MonoBehaviour {
 		catch(System.Exception e)
 		{
 			Debug.Log (e);
+			if (!triggered) {//what was applied is saved and the player can leave
+				triggered = true;
+				StartCoroutine(SavePlayerDataProcess());
+				exitButton.enabled = true;
+			}
 			if (AchievementsLogNetworkManager.CurrentManager == null) {
 				Debug.LogError ("This is bug!");
 			}

@@ -129,6 +129,27 @@ public class CardTests : GameSession
     }
 
     [Fact]
+    public void A_drop_that_cannot_be_given_still_lets_the_player_leave()
+    {
+        CombatDrop drops = BattleContent.Combats[0].dropData;
+        List<CombatDrop.DropTableElement> table = drops.dropList;
+        drops.dropList = new List<CombatDrop.DropTableElement> { new CombatDrop.DropTableElement { listOfDrops = new List<string> { "999999" }, dropChance = 100f } };
+        (AutomaticBattleRunner.runAutomaticBattle, PlayerLogic.autoDeplayUnit) = (true, true);
+        try
+        {
+            Device.Tap("Canvas/Overworld/Tiles/zone1_border");
+            Device.Tap("Canvas/CombatPrep/StartButton");
+            Device.Wait(120f);
+            Sees(Device.Show(), "CombatScreen/Result/ExitButton  [button]");
+        }
+        finally
+        {
+            drops.dropList = table;
+            (AutomaticBattleRunner.runAutomaticBattle, PlayerLogic.autoDeplayUnit) = (false, false);
+        }
+    }
+
+    [Fact]
     public void A_locked_tank_is_saved_locked_and_cannot_be_sold()
     {
         Reserves("T00000004");
