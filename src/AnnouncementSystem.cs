@@ -88,6 +88,7 @@ public class AnnouncementSystem : MonoBehaviour
             {
                 Debug.LogError(downloader.error + " while downloading " + cloudfrontURL + imageID); 
             }
+            downloader.Dispose();
             counter += 1;
         }
         activate_announcements();

@@ -105,7 +105,7 @@ namespace UnityEngine
 
     // Reads local files only ("file://" addresses or plain paths), at once, and the addresses the host serves (Serve);
     // any other address fails with error set. Nothing reaches beyond this machine.
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly Dictionary<string, byte[]> s_Served = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
         readonly byte[] m_Bytes;
@@ -147,5 +147,8 @@ namespace UnityEngine
 
         // no image decoding: a blank texture named after the address
         public Texture2D texture => new Texture2D(0, 0) { name = Path.GetFileName(url ?? "") };
+
+        // nothing native is held here
+        public void Dispose() { }
     }
 }
