@@ -2,7 +2,8 @@
 // battle parts, BattleContent's generals and shell), set up as BasePlayerLogic deploys them (UnitData.get_unit_skin,
 // set_combat_data, initialize_unit) and hit as BasicAttack fires (the unit's shell from its muzzle), the engine
 // stand-in running frames. Where chance decides (DamageCalculator: Range(0,100) to hit, then Range(0f,100f) to crit),
-// Random is seeded.
+// Random is seeded. Then the abilities' areas (defender shield, EMP), an attack buff, the general's buff texts and the
+// drop zone.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -28,7 +29,11 @@ public class CombatRulesTests : IDisposable
         Engine.RunFrame();
     }
 
-    public void Dispose() => Engine.Reset();
+    public void Dispose()
+    {
+        CombatInitializer.combatScript = null;
+        Engine.Reset();
+    }
 
     // a deck's unit on the field (T00000001 Scout Car, T00000004 Heavy Tank with armour 26, T00000005 Tank Destroyer, damage 58)
     CharacterBaseBehavior Unit(string id, int owner, float z)
@@ -41,6 +46,17 @@ public class CombatRulesTests : IDisposable
         unit.transform.position = new Vector3(0f, 0f, z);
         unit.initialize_unit(null, targets, owner == 1 ? player : enemy, owner == 1 ? enemy : player);
         return unit;
+    }
+
+    // the first general on the field, as the unit above
+    BaseGeneral General(int owner, float z)
+    {
+        BaseGeneral general = Object.Instantiate(Content.Generals[0].generalObject).GetComponent<BaseGeneral>();
+        general.set_general_stats(Content.Generals[0], 1);
+        general.playerOwner = owner;
+        general.transform.position = new Vector3(0f, 0f, z);
+        general.initialize_unit(null, targets, owner == 1 ? player : enemy, owner == 1 ? enemy : player);
+        return general;
     }
 
     // the shooter's shell from its muzzle at the target, with Random seeded so that the shot hits (or misses) and crits (or not)
@@ -107,11 +123,7 @@ public class CombatRulesTests : IDisposable
     public void AStunBlastHoldsTheUnitsItHitsButNotTheGeneralUntilItsTimeIsUp()
     {
         CharacterBaseBehavior scout = Unit("T00000001", 3, 1.5f);
-        BaseGeneral general = Object.Instantiate(Content.Generals[0].generalObject).GetComponent<BaseGeneral>();
-        general.set_general_stats(Content.Generals[0], 1);
-        general.playerOwner = 3;
-        general.transform.position = new Vector3(0f, 0f, -2f);
-        general.initialize_unit(null, targets, enemy, player);
+        BaseGeneral general = General(3, -2f);
         int scoutHp = scout.combatData.hp, generalHp = general.combatData.hp;
 
         GameObject stun;
@@ -212,10 +224,7 @@ public class CombatRulesTests : IDisposable
     [Fact]
     public void AGeneralsTurretSkipsAnEmptyPlaceInItsQueueAndFiresAtARaisedTarget()
     {
-        BaseGeneral general = Object.Instantiate(Content.Generals[0].generalObject).GetComponent<BaseGeneral>();
-        general.set_general_stats(Content.Generals[0], 1);
-        general.playerOwner = 3;
-        general.initialize_unit(null, targets, enemy, player);
+        BaseGeneral general = General(3, 0f);
         general.targetQueue.Add(null);
         general.run_turret_behavior();
         Assert.Empty(general.targetQueue);
@@ -290,5 +299,117 @@ public class CombatRulesTests : IDisposable
         Assert.True(install.Join(TimeSpan.FromSeconds(10)));
         Engine.RunFrame();
         Assert.Empty(GameErrors.Now);
+    }
+
+    // an area of world radius 4 (a sphere of radius 0.5 scaled by 8) at the origin
+    static T Area<T>(string name) where T : AOEBlast
+    {
+        GameObject area = new GameObject(name);
+        area.AddComponent<SphereCollider>();
+        return area.AddComponent<T>();
+    }
+
+    [Fact]
+    public void ADefenderShieldsItsCastersSideAndShieldsAUnitAgainThatLeftAndCameBack()
+    {
+        CharacterBaseBehavior heavy = Unit("T00000004", 1, 0f);
+        CharacterBaseBehavior enemyHeavy = Unit("T00000004", 3, 2f);
+        AbilityDefender shield = Area<AbilityDefender>("Shield");
+        shield.duration = 30f;
+        shield.timeInterval = 0.5f;
+        shield.percentArmorBuff = 0.5f;
+        shield.initialize_blast(8f, 1, 3);                     // cast by the player: aimed at the enemy, shields the player's
+
+        Engine.RunSeconds(1f);
+        float shielded = heavy.combatData.armorAddPer;         // half its armour, renewed each half second
+        Assert.True(shielded > 0f);
+        Assert.Equal(0f, enemyHeavy.combatData.armorAddPer);
+        heavy.transform.position = new Vector3(0f, 0f, 20f);
+        Engine.RunSeconds(2f);
+        Assert.Equal(0f, heavy.combatData.armorAddPer);
+        heavy.transform.position = Vector3.zero;
+        Engine.RunSeconds(1f);
+        Assert.Equal(shielded, heavy.combatData.armorAddPer);
+        Assert.Empty(GameErrors.Now);
+    }
+
+    [Fact]
+    public void AnEmpFreesAUnitThatLeavesItsFieldAndHoldsItAgainWhenItComesBack()
+    {
+        CharacterBaseBehavior scout = Unit("T00000001", 3, 0f);
+        AbilityEMP emp = Area<AbilityEMP>("EMP");
+        using (Engine.AssetScope())
+            emp.particleEffect = new GameObject("Sparks").AddComponent<TimedObjectDestructor>().gameObject;
+        emp.duration = 30f;
+        emp.timeInterval = 0.2f;
+        emp.targetUnitType = 3;
+        emp.initialize_blast(8f, 0, 1);
+
+        Engine.RunSeconds(0.5f);
+        Assert.False(scout.unit_update_ready());
+        scout.transform.position = new Vector3(0f, 0f, 20f);   // pushed out while held
+        Engine.RunSeconds(0.5f);
+        Assert.True(scout.unit_update_ready());
+        scout.transform.position = Vector3.zero;
+        Engine.RunSeconds(0.5f);
+        Assert.False(scout.unit_update_ready());
+        Assert.Empty(GameErrors.Now);
+    }
+
+    [Fact]
+    public void AnAttackBuffsAccuracyAndPenetrationCountOnceAndEndWithIt()
+    {
+        CharacterBaseBehavior tank = Unit("T00000004", 1, 0f);
+        float accuracy = tank.combatData.accuracy;
+        float penetration = tank.combatData.armorPen;
+        TimeBasedAbility sight = new GameObject("Sight").AddComponent<TimeBasedAbility>();
+        sight.abilityID = "SIGHT";
+        sight.abilityDuration = 2f;
+        sight.maxStackCount = 1;
+        sight.showIndicator = false;
+        AbilityEffectAttackBuff buff = sight.gameObject.AddComponent<AbilityEffectAttackBuff>();
+        buff.accuracyBuff = 10;
+        buff.penetrationBuff = 5;
+        sight.install_ability(tank);
+
+        sight.initialize_ability();
+        Assert.Equal(accuracy + 10, tank.combatData.accuracy);
+        Assert.Equal(penetration + 5f, tank.combatData.armorPen);
+        Engine.RunSeconds(3f);
+        Assert.Equal(accuracy, tank.combatData.accuracy);
+        Assert.Equal(penetration, tank.combatData.armorPen);
+    }
+
+    [Fact]
+    public void TheGeneralsBarShowsTheBuffItGets()
+    {
+        BaseGeneral general = General(1, 0f);
+        GeneralCombatInfo bar = Object.Instantiate(BattleContent.GeneralInfo).GetComponent<GeneralCombatInfo>();
+        bar.initialize_general_info_display(general, null);
+        Engine.RunFrame();
+
+        general.GetComponent<DamageCalculator>().apply_stat_modifier(new PassiveAbility.StatModData
+        {
+            abilityID = "WARCRY", abilityDuration = 3f, stackCount = 1,
+            statList = new List<PassiveAbility.StatModifier>
+            {
+                new PassiveAbility.StatModifier { statIdentifier = PassiveAbility.StatIdentifier.DAMAGE, int32StatVal = 5 },
+            },
+        });
+        Engine.RunFrame();
+        Assert.True(bar.buffText[1].gameObject.activeSelf);    // "Attack"
+    }
+
+    [Fact]
+    public void ADropPodsZoneLiesOnTheBattleMap()
+    {
+        GameObject map = new GameObject("Map");
+        map.transform.position = new Vector3(5f, 0f, -40f);
+        CombatInitializer.combatScript = map.AddComponent<CombatBaseScript>();
+        UnitDropPod pod = new GameObject("DropPodUnit").AddComponent<UnitDropPod>();
+        pod.dropZonePrefab = new GameObject("DropZone");
+
+        pod.display_drop_zone();
+        Assert.Equal(map.transform.position, map.transform.GetChild(0).position);
     }
 }
