@@ -103,27 +103,34 @@ public class CardTests : GameSession
         Assert.Empty(GameErrors.Now);
     }
 
-    [Fact]
-    public void A_unit_won_in_battle_past_the_reserves_limit_goes_to_the_mail()
+    // the border battle, units deployed by themselves, with its drop table replaced for it; the result screen
+    static string BattleWithDrops(Func<List<CombatDrop.DropTableElement>, List<CombatDrop.DropTableElement>> drops)
     {
-        // a full reserve and one more: a scout back from its mission comes back to the reserve however full
-        Reserves(Enumerable.Repeat("T00000001", UserData.maxCardLimit + 1).ToArray());
-        CombatDrop drops = BattleContent.Combats[0].dropData;
-        List<CombatDrop.DropTableElement> table = drops.dropList;
-        drops.dropList = table.GetRange(0, 1);                  // the border battle's unit drops only
+        CombatDrop dropData = BattleContent.Combats[0].dropData;
+        List<CombatDrop.DropTableElement> table = dropData.dropList;
+        dropData.dropList = drops(table);
         (AutomaticBattleRunner.runAutomaticBattle, PlayerLogic.autoDeplayUnit) = (true, true);
         try
         {
             Device.Tap("Canvas/Overworld/Tiles/zone1_border");
             Device.Tap("Canvas/CombatPrep/StartButton");
             Device.Wait(120f);
-            Sees(Device.Show(), "CombatScreen/Result/Victory", "CombatScreen/Result/NewUnit/Name", "PopupSingle/Message  \"Due to your reserve size");
+            return Device.Show();
         }
         finally
         {
-            drops.dropList = table;
+            dropData.dropList = table;
             (AutomaticBattleRunner.runAutomaticBattle, PlayerLogic.autoDeplayUnit) = (false, false);
         }
+    }
+
+    [Fact]
+    public void A_unit_won_in_battle_past_the_reserves_limit_goes_to_the_mail()
+    {
+        // a full reserve and one more: a scout back from its mission comes back to the reserve however full
+        Reserves(Enumerable.Repeat("T00000001", UserData.maxCardLimit + 1).ToArray());
+        Sees(BattleWithDrops(table => table.GetRange(0, 1)),      // the border battle's unit drops only
+            "CombatScreen/Result/Victory", "CombatScreen/Result/NewUnit/Name", "PopupSingle/Message  \"Due to your reserve size");
         Assert.Equal(UserData.maxCardLimit + 1, UserData.tankList.Count);
         Assert.Contains(UserData.mailBoxData, mail => mail.msgTitle == "Tank Collection Overflow");
     }
@@ -131,22 +138,8 @@ public class CardTests : GameSession
     [Fact]
     public void A_drop_that_cannot_be_given_still_lets_the_player_leave()
     {
-        CombatDrop drops = BattleContent.Combats[0].dropData;
-        List<CombatDrop.DropTableElement> table = drops.dropList;
-        drops.dropList = new List<CombatDrop.DropTableElement> { new CombatDrop.DropTableElement { listOfDrops = new List<string> { "999999" }, dropChance = 100f } };
-        (AutomaticBattleRunner.runAutomaticBattle, PlayerLogic.autoDeplayUnit) = (true, true);
-        try
-        {
-            Device.Tap("Canvas/Overworld/Tiles/zone1_border");
-            Device.Tap("Canvas/CombatPrep/StartButton");
-            Device.Wait(120f);
-            Sees(Device.Show(), "CombatScreen/Result/ExitButton  [button]");
-        }
-        finally
-        {
-            drops.dropList = table;
-            (AutomaticBattleRunner.runAutomaticBattle, PlayerLogic.autoDeplayUnit) = (false, false);
-        }
+        Sees(BattleWithDrops(table => new List<CombatDrop.DropTableElement> { new CombatDrop.DropTableElement { listOfDrops = new List<string> { "999999" }, dropChance = 100f } }),
+            "CombatScreen/Result/ExitButton  [button]");
     }
 
     [Fact]
