@@ -223,7 +223,7 @@ public class ConstructionSlot : MonoBehaviour
                 UserData.factorySlots[mySlotCtr] = myState;
 				WCFServerConnection.SavePlayerData();
                 //wait on the server save flag
-                while (!WCFServerConnection.SaveInProgress)
+                while (WCFServerConnection.SaveInProgress)
                 {
                     yield return null;
                 }

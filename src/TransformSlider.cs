@@ -37,7 +37,7 @@ public class TransformSlider : MonoBehaviour {
 		StopAllCoroutines();
 		slideIn = false;
 		slideOut = false;
-		if(!gameObject.activeInHierarchy){
+		if(!isActiveAndEnabled){
 			transform.localPosition = toPosition;
 			return;
 		}

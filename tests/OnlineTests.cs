@@ -267,6 +267,7 @@ public class OnlineTests : GameSession
     [Fact]
     public void LifetimeCountsComeBackWithTheSave()
     {
+        UserData.totalOilCollected = 0; // a new player's data (TempUserDataGenerator) keeps the last player's counts
         Play("saver@test");
         UserData.add_resource(UserData.ResourceType.Oil, 300, true);
         int collected = UserData.totalOilCollected;

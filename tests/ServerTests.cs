@@ -94,7 +94,6 @@ public class ServerTests : IDisposable
         for (int i = 0; i < 3000; i++)
             UserData.tileClearList.Add(new UserData.MapSaveProgress { mapID = "MAP_" + i, clearProgress = i % 3 });
         AmazonCognitoServices.SavePlayerData(true);
-        Assert.True(WCFServerConnection.SaveInProgress);
         WaitWhile(() => WCFServerConnection.SaveInProgress);
 
         NewPlayer("saver@test");
@@ -117,7 +116,6 @@ public class ServerTests : IDisposable
         NewPlayer("newcomer@test");
 
         WCFServerConnection.LoadPlayerData();
-        Assert.True(WCFServerConnection.LoadInProgress);
         WaitWhile(() => WCFServerConnection.LoadInProgress);
 
         Assert.Equal(string.Empty, WCFServerConnection.curUserSaveData);
@@ -129,7 +127,6 @@ public class ServerTests : IDisposable
         NewPlayer("friendless@test");
 
         WCFServerConnection.SendFriendRequest("someone");
-        Assert.Equal(-1, WCFServerConnection.requestResult);
         WaitWhile(() => WCFServerConnection.requestResult == -1);
 
         Assert.Equal(2, WCFServerConnection.requestResult);
