@@ -129,16 +129,24 @@ public class BattleTests : GameSession
         Assert.Equal(490, UserData.oil.curResourceCount);
     }
 
-    [Fact]
-    public void TheGeneralsStrikeIsEquippedFromThePrepWindowKeptAndDraggedOntoTheEnemyAndHitsIt()
+    const string Abilities = "Canvas/CombatPrep/Abilities/";
+
+    // a new player equips the general's strike in the border battle's prep window; the screen its popup showed
+    static string EquipTheStrike()
     {
-        const string Abilities = "Canvas/CombatPrep/Abilities/";
         NewPlayer();
         Device.Tap("Canvas/Overworld/Tiles/zone1_border");
         Device.Tap("Canvas/CombatPrep/AbilitiesButton");
         Device.Tap(Abilities + "List/Ability1");
-        Assert.Contains(Abilities + "AbilityPopup/Name  \"Artillery Strike\"", Device.Show());
+        string popup = Device.Show();
         Device.Tap(Abilities + "AbilityPopup/EquipSlot1");
+        return popup;
+    }
+
+    [Fact]
+    public void TheGeneralsStrikeIsEquippedFromThePrepWindowKeptAndDraggedOntoTheEnemyAndHitsIt()
+    {
+        Assert.Contains(Abilities + "AbilityPopup/Name  \"Artillery Strike\"", EquipTheStrike());
         string screen = Device.Show();
         Assert.Contains(Abilities + "Slot1  \"Artillery Strike\"", screen);
         Assert.Contains(Abilities + "Slot2  \"Empty\"", screen);
@@ -170,12 +178,7 @@ public class BattleTests : GameSession
     [Fact]
     public void InTheLieutenantsTutorialAStrikeOffItsMarkOrOffTheGroundIsCancelledAndCostsNothing()
     {
-        const string Abilities = "Canvas/CombatPrep/Abilities/";
-        NewPlayer();
-        Device.Tap("Canvas/Overworld/Tiles/zone1_border");
-        Device.Tap("Canvas/CombatPrep/AbilitiesButton");
-        Device.Tap(Abilities + "List/Ability1");
-        Device.Tap(Abilities + "AbilityPopup/EquipSlot1");
+        EquipTheStrike();
         StartBattle();
         Device.Wait(5f);
         UserData.combatNameRef = "0_Tutorial Battle_1";        // the lieutenant's tutorial battle, its strike shown
