@@ -25,7 +25,7 @@ public class AOEStun : AOEBlast
     {
         initialized = true;
 
-        damage = (int)((float)damageValIn * damageValMultiplier);
+        damage = (int)(damageValIn * damageValMultiplier);
 
         targetUnitType = unitTypeIn;
 
@@ -51,7 +51,7 @@ public class AOEStun : AOEBlast
 
                         if (target.GetComponent<BaseGeneral>() == null)
                         {
-                            GameObject aEObj = Instantiate(stunEffect, target.gameObject.transform.position, Quaternion.identity) as GameObject;
+                            GameObject aEObj = Instantiate(stunEffect, target.gameObject.transform.position, Quaternion.identity);
                             aEObj.transform.SetParent(target.gameObject.transform);
                             aEObj.GetComponent<StunEffect>().install_effect(target);
                             aEObj.GetComponent<StunEffect>().duration = stunDuration;

@@ -11,7 +11,7 @@ public class AOEWarhead : BaseWarhead
 		if (owner.combatData.accuracy < 100)
 		{
 			//Added accuracy mod%
-			float intendDistance = 10 - (float)owner.combatData.accuracy / 10;
+			float intendDistance = 10 - owner.combatData.accuracy / 10;
 
 			//randomly assign variation in accuracy
 			float accuracyMod = Random.Range(-0, -intendDistance);
@@ -52,7 +52,7 @@ public class AOEWarhead : BaseWarhead
 
 		if (transform.position.y <= 0.1f)
 		{
-			GameObject newHitEffect = GameObject.Instantiate(hitEffect, transform.position, Quaternion.identity) as GameObject;
+			GameObject newHitEffect = GameObject.Instantiate(hitEffect, transform.position, Quaternion.identity);
 			
 			if (transform.position.y < 0)
 			{

@@ -16,7 +16,7 @@ public class AbilityDot : AOEBlast
     public override void initialize_blast(float radius, int dmgValIn, int unitTypeIn)
     {
         checkCollision = true;
-        dmgValue = (int)(dmgValIn * 1f * damageValMultiplier);
+        dmgValue = (int)(dmgValIn * damageValMultiplier);
         if (targetUnitType == 0) targetUnitType = unitTypeIn;
         timeIntervalTracker = timeInterval + Time.time;
 

@@ -49,7 +49,7 @@ public class AbilityHeal : AOEBlast
 
 		checkCollision = true;
 
-		healVal = (int)((float)healValIn * 1.0f * damageValMultiplier);
+		healVal = (int)(healValIn * damageValMultiplier);
 
 		//Changes targetting type to conform with who cast it
 		if (unitTypeIn == (int)(CombatGameGlobals.UnitType.ENEMY))

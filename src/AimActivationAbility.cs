@@ -19,7 +19,7 @@ public class AimActivationAbility : BaseAbility
         attackScript = GetComponent<PointGroundAttack>();
         aimRadius = attackScript.blastRadius;
 
-        aimCircle = Instantiate(aimCircle) as GameObject;
+        aimCircle = Instantiate(aimCircle);
         aimCircle.transform.localScale = aimCircle.transform.localScale * aimRadius;
         aimCircle.transform.SetParent(this.transform.parent.parent);
         aimCircle.SetActive(false);

@@ -21,7 +21,7 @@ public class BasicAttackBuff : BaseAbility {
     {
         base.install_ability(baseCharIn);
 
-        powerUpEffect = Instantiate(powerUpEffect, baseChar.transform.position, powerUpEffect.transform.rotation) as GameObject;
+        powerUpEffect = Instantiate(powerUpEffect, baseChar.transform.position, powerUpEffect.transform.rotation);
         powerUpEffect.transform.parent = baseChar.transform;
         powerUpEffect.SetActive(false);
     }
@@ -31,7 +31,7 @@ public class BasicAttackBuff : BaseAbility {
         base.initialize_ability();
         
         int prevDamage = baseChar.combatData.damage;
-        baseChar.combatData.damage = (int)((float)baseChar.combatData.damage * attackModifier / 100);
+        baseChar.combatData.damage = (int)(baseChar.combatData.damage * attackModifier / 100);
         damageModVal = baseChar.combatData.damage - prevDamage;
 
         prevProjectile = baseChar.attackNode.projectile;

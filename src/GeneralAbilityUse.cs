@@ -135,7 +135,7 @@ public class GeneralAbilityUse : MonoBehaviour, IBeginDragHandler, IDragHandler,
     {
         if (buttonInitialized)
         {
-            float curRatio = (float)playerLogic.ResourceAcc / (float)generalAcc.get_ability_cd(abilityRef);
+            float curRatio = playerLogic.ResourceAcc / generalAcc.get_ability_cd(abilityRef);
             cdTracker.update_CD_bar(curRatio, generalAcc.get_use_ctr(abilityRef));
             if (curRatio >= 1 && !expanded)
             {

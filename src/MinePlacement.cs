@@ -44,14 +44,14 @@ public class MinePlacement : CharacterBaseBehavior
     {        
         if (targetQueue.Count > 0 || combatData.hp<0)
         {
-            GameObject effect = Instantiate(hitEffect, transform.position, transform.rotation) as GameObject;
+            GameObject effect = Instantiate(hitEffect, transform.position, transform.rotation);
             if (this.playerOwner == 1)
             {
-                effect.GetComponent<AOEBlast>().initialize_blast(blastRadius * 1.3f, (int)((float)combatData.damage), 3);
+                effect.GetComponent<AOEBlast>().initialize_blast(blastRadius * 1.3f, combatData.damage, 3);
             }
             else
             {
-                effect.GetComponent<AOEBlast>().initialize_blast(blastRadius * 1.3f, (int)((float)combatData.damage), 1);
+                effect.GetComponent<AOEBlast>().initialize_blast(blastRadius * 1.3f, combatData.damage, 1);
             }
             Destroy(this.gameObject);
         }

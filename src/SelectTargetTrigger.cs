@@ -17,12 +17,12 @@ public class SelectTargetTrigger : MonoBehaviour
         if (selectionCircle == null)
         {
             characterBehavior = gameObject.GetComponent<CharacterBaseBehavior>();
-            selectionCircle = Instantiate(selectionCirclePrefab) as GameObject;
+            selectionCircle = Instantiate(selectionCirclePrefab);
             selectionCircle.transform.localScale *= characterBehavior.combatData.range;
             selectionCircle.transform.parent = characterBehavior.transform;
             selectionCircle.transform.localPosition = Vector3.zero;
 
-            targetCircle = Instantiate(targetCirclePrefab) as GameObject;
+            targetCircle = Instantiate(targetCirclePrefab);
         }
 
         selectionCircle.SetActive(true);

@@ -11,7 +11,7 @@ public class SelfBuffVisual : BaseAbilityEffect {
 
         if(powerUpEffect != null)
         {
-            powerUpEffect = Instantiate(powerUpEffect, character.transform.position, powerUpEffect.transform.rotation) as GameObject;
+            powerUpEffect = Instantiate(powerUpEffect, character.transform.position, powerUpEffect.transform.rotation);
             powerUpEffect.transform.parent = character.transform;
             powerUpEffect.SetActive(false);
         }

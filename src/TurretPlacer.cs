@@ -5,6 +5,6 @@ public class TurretPlacer : MonoBehaviour {
 	public GameObject turretObj;
 
 	public GameObject initialize_turret_start(){
-		return (GameObject) Instantiate (turretObj, this.transform.position, this.gameObject.transform.rotation);
+		return Instantiate (turretObj, this.transform.position, this.gameObject.transform.rotation);
 	}
 }
