@@ -49,8 +49,8 @@ public class AbilityEffectAttackBuff : BaseAbilityEffect
 
         if (attackSpeedBuff != 0)
         {            
-            float prevAttackSpeed = character.combatData.reloadTime * (1.0f / attackSpeedBuff);
-            attackSpeedModVal = prevAttackSpeed - character.combatData.reloadTime;
+            float buffedReloadTime = character.combatData.reloadTime * (1.0f / attackSpeedBuff);
+            attackSpeedModVal = buffedReloadTime - character.combatData.reloadTime;
 
             statData.statList.Add(new PassiveAbility.StatModifier() {
                 floatStatVal = attackSpeedModVal,
@@ -69,8 +69,8 @@ public class AbilityEffectAttackBuff : BaseAbilityEffect
 
         if(rangeBuff != 0)
         {
-            float preModEnergy = character.combatData.range;
-            rangeMod = ((preModEnergy * rangeBuff) - preModEnergy);
+            float preModRange = character.combatData.range;
+            rangeMod = ((preModRange * rangeBuff) - preModRange);
 
             Debug.Log(rangeMod);
 

@@ -23,17 +23,17 @@ public class AbilityRage : AOEBlast
 	//This PassiveAbility( Within DamageCalculator ) modifies firedelay and damage so units attack harder
 	private PassiveAbility.StatModData tempMod;
 	//This StatModifier within tempMod modifies fire delay
-	private PassiveAbility.StatModifier statMod1;
+	private PassiveAbility.StatModifier fireDelayMod;
 	//This StatModifier within tempMod modifies damage
-	private PassiveAbility.StatModifier statMod2;
+	private PassiveAbility.StatModifier damageMod;
 
 	//This function would be packed in Start but requires outside input
 	//It is the start sequence that sets shared variables
 	public override void initialize_blast(float radius, int rageValIn, int unitTypeIn)
 	{
 		tempMod.statList = new List<PassiveAbility.StatModifier>();
-		statMod1.statIdentifier = PassiveAbility.StatIdentifier.FIREDELAY;
-		statMod2.statIdentifier = PassiveAbility.StatIdentifier.DAMAGE;
+		fireDelayMod.statIdentifier = PassiveAbility.StatIdentifier.FIREDELAY;
+		damageMod.statIdentifier = PassiveAbility.StatIdentifier.DAMAGE;
 		tempMod.abilityID = "Attacker";
 		tempMod.spriteRef = buffIcon;
 		tempMod.abilityDuration = 1.0f;
@@ -96,11 +96,11 @@ public class AbilityRage : AOEBlast
 					DamageCalculator dmgCalc = rageList[count].GetComponent<DamageCalculator>();
 					if (dmgCalc != null)
 					{
-						statMod1.floatStatVal = 0.2f * rageList[count].combatData.reloadTime;
-						statMod2.int32StatVal = (int)(rageList[count].combatData.damage * 0.5f);
+						fireDelayMod.floatStatVal = 0.2f * rageList[count].combatData.reloadTime;
+						damageMod.int32StatVal = (int)(rageList[count].combatData.damage * 0.5f);
 						tempMod.statList = new List<PassiveAbility.StatModifier>();
-						tempMod.statList.Add(statMod1);
-						tempMod.statList.Add(statMod2);
+						tempMod.statList.Add(fireDelayMod);
+						tempMod.statList.Add(damageMod);
 						dmgCalc.apply_stat_modifier(tempMod);
 					}
 				}

@@ -6,7 +6,7 @@ public class AbilityUseEffect : BaseAbilityEffect
 
     public override void initialize_effect()
     {
-        GameObject tempReference = Instantiate(abilityInitialzeEffect, character.transform.position, character.transform.rotation);
-        tempReference.transform.Translate(abilityEffectPosOffset);
+        GameObject effectObj = Instantiate(abilityInitialzeEffect, character.transform.position, character.transform.rotation);
+        effectObj.transform.Translate(abilityEffectPosOffset);
     }
 }

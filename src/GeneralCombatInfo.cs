@@ -25,10 +25,10 @@ public class GeneralCombatInfo : MonoBehaviour {
 
     public void update_position(){
         if (Camera.main != null && owner != null){
-            Vector3 temp = Camera.main.WorldToScreenPoint(owner.GetComponent<Collider>().bounds.center);
+            Vector3 screenPos = Camera.main.WorldToScreenPoint(owner.GetComponent<Collider>().bounds.center);
 
 
-            Vector3 worldResult = uiCam.ScreenToWorldPoint(temp);
+            Vector3 worldResult = uiCam.ScreenToWorldPoint(screenPos);
             this.transform.position = worldResult; 
             this.transform.Translate(new Vector3(0,0,0));
         }

@@ -17,9 +17,9 @@ public class MoveToGeneral : BehaviorNode {
 
     private bool rotate_to_target(Vector3 generalPos)
     {
-        float dotValue = Mathf.Abs(Vector3.Angle(baseCharacter.transform.forward, generalPos - baseCharacter.transform.position));
+        float angleToGeneral = Mathf.Abs(Vector3.Angle(baseCharacter.transform.forward, generalPos - baseCharacter.transform.position));
 
-        if ((dotValue <= 1))
+        if ((angleToGeneral <= 1))
         {
             return true;
         }
@@ -30,8 +30,8 @@ public class MoveToGeneral : BehaviorNode {
         float rotTurnSpd = baseCharacter.combatData.turnSpeed * Time.deltaTime; //turnSpeed is in degrees/second actually, so we need to adjust.
 
         float turnSpeed = 1f;
-        if (dotValue != 0)
-            turnSpeed = 1f * rotTurnSpd / dotValue;
+        if (angleToGeneral != 0)
+            turnSpeed = 1f * rotTurnSpd / angleToGeneral;
         if (turnSpeed > 1f)
             turnSpeed = 1f;
 
