@@ -9,11 +9,10 @@ public class AbilityEffectDefenseBuff : BaseAbilityEffect {
     public override void initialize_effect()
     {
         TimeBasedAbility timeBasedAbility = GetComponent<TimeBasedAbility>();
-        float duration = timeBasedAbility.abilityDuration;
         PassiveAbility.StatModData statData = new PassiveAbility.StatModData();
 
         statData.abilityID = timeBasedAbility.abilityID;
-        statData.abilityDuration = duration;
+        statData.abilityDuration = timeBasedAbility.abilityDuration;
         statData.stackCount = timeBasedAbility.maxStackCount;
         statData.spriteRef = timeBasedAbility.buffIconDisplay;
         statData.statList = new System.Collections.Generic.List<PassiveAbility.StatModifier>();

@@ -53,7 +53,7 @@ public class PassiveAbility : MonoBehaviour {
 
     public StatModData get_stat_mod_data()
     {
-        StatModData newData = new StatModData()
+        return new StatModData()
         {
             spriteRef = this.abilitySprite,
             abilityID = this.abilityID,
@@ -61,8 +61,6 @@ public class PassiveAbility : MonoBehaviour {
             stackCount = maxStackCount,
             statList = statVal,
         };
-
-        return newData;
     }
     
 }
