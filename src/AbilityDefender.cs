@@ -37,13 +37,13 @@ public class AbilityDefender : AOEBlast
         tempMod.modifierParticle = particleEffect;
         
         checkCollision = true;
-        if (unitTypeIn == 1)
+        if (unitTypeIn == (int)CombatGameGlobals.UnitType.ALLY)
         {
-            targetUnitType = 3;
+            targetUnitType = (int)CombatGameGlobals.UnitType.ENEMY;
         }
         else
         {
-            targetUnitType = 1;
+            targetUnitType = (int)CombatGameGlobals.UnitType.ALLY;
         }
 
         timeIntervalTracker = timeInterval + Time.time;

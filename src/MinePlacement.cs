@@ -45,13 +45,13 @@ public class MinePlacement : CharacterBaseBehavior
         if (targetQueue.Count > 0 || combatData.hp<0)
         {
             GameObject effect = Instantiate(hitEffect, transform.position, transform.rotation);
-            if (this.playerOwner == 1)
+            if (this.playerOwner == (int)CombatGameGlobals.UnitType.ALLY)
             {
-                effect.GetComponent<AOEBlast>().initialize_blast(blastRadius * 1.3f, combatData.damage, 3);
+                effect.GetComponent<AOEBlast>().initialize_blast(blastRadius * 1.3f, combatData.damage, (int)CombatGameGlobals.UnitType.ENEMY);
             }
             else
             {
-                effect.GetComponent<AOEBlast>().initialize_blast(blastRadius * 1.3f, combatData.damage, 1);
+                effect.GetComponent<AOEBlast>().initialize_blast(blastRadius * 1.3f, combatData.damage, (int)CombatGameGlobals.UnitType.ALLY);
             }
             Destroy(this.gameObject);
         }
