@@ -24,11 +24,10 @@ public class AbilityEffectAttackBuff : BaseAbilityEffect
     public override void initialize_effect()
     {
         TimeBasedAbility timeBasedAbility = GetComponent<TimeBasedAbility>();
-        float duration = timeBasedAbility.abilityDuration;
         PassiveAbility.StatModData statData = new PassiveAbility.StatModData();
 
         statData.abilityID = timeBasedAbility.abilityID;
-        statData.abilityDuration = duration;
+        statData.abilityDuration = timeBasedAbility.abilityDuration;
         statData.stackCount = timeBasedAbility.maxStackCount;
         statData.spriteRef = timeBasedAbility.buffIconDisplay;
         statData.statList = new System.Collections.Generic.List<PassiveAbility.StatModifier>();
@@ -49,8 +48,8 @@ public class AbilityEffectAttackBuff : BaseAbilityEffect
 
         if (attackSpeedBuff != 0)
         {            
-            float prevAttackSpeed = character.combatData.reloadTime * (1.0f / attackSpeedBuff);
-            attackSpeedModVal = prevAttackSpeed - character.combatData.reloadTime;
+            float buffedReloadTime = character.combatData.reloadTime * (1.0f / attackSpeedBuff);
+            attackSpeedModVal = buffedReloadTime - character.combatData.reloadTime;
 
             statData.statList.Add(new PassiveAbility.StatModifier() {
                 floatStatVal = attackSpeedModVal,
@@ -69,8 +68,8 @@ public class AbilityEffectAttackBuff : BaseAbilityEffect
 
         if(rangeBuff != 0)
         {
-            float preModEnergy = character.combatData.range;
-            rangeMod = ((preModEnergy * rangeBuff) - preModEnergy);
+            float preModRange = character.combatData.range;
+            rangeMod = ((preModRange * rangeBuff) - preModRange);
 
             Debug.Log(rangeMod);
 
