@@ -55,7 +55,7 @@ public class ArcedProjectile : DamageModel {
 
         GameObject eObj = Instantiate(hitEffect, transform.position, transform.rotation);
         eObj.GetComponent<AOEBlast>().
-        initialize_blast(5, (int)((float)combatDataStore.damage), target.playerOwner);
+        initialize_blast(5, combatDataStore.damage, target.playerOwner);
 
         Destroy(this.gameObject);
     }

@@ -29,7 +29,7 @@ public class CarpetBombingProjectileEffect : BaseProjectileEffect
 
             for (int i = 0; i < muzzleCount; i++)
             {
-                GameObject tempObj = Instantiate(projectile, muzzlePos[i], muzzleRotations[i]) as GameObject;
+                GameObject tempObj = Instantiate(projectile, muzzlePos[i], muzzleRotations[i]);
                 tempObj.GetComponent<BaseWarhead>().initialize_projectile(owner.HitData.owner.transform.TransformPoint(firePosOffset), owner.HitData.owner, 1f);
                 firePosOffset += sequentialMuzzleOffset;
 

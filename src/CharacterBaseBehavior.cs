@@ -223,14 +223,14 @@ public class CharacterBaseBehavior : MonoBehaviour
         
         if (tankUnitData.myData.abilityData != null && CombatResultScreen.battleName != "0_Tutorial Battle_0" && CombatResultScreen.battleName != "0_Tutorial Battle_1")
         {
-            GameObject ability = Instantiate(tankUnitData.myData.abilityData.gameObject) as GameObject;
+            GameObject ability = Instantiate(tankUnitData.myData.abilityData.gameObject);
             ability.transform.parent = transform;
             unitAbility = ability.GetComponent<BaseAbility>();
             unitAbility.install_ability(this);
         }
         if (tankUnitData.myData.passiveAbility != null)
         {
-            passiveAbility = (Instantiate(tankUnitData.myData.passiveAbility) as GameObject).GetComponent<PassiveAbility>();
+            passiveAbility = Instantiate(tankUnitData.myData.passiveAbility).GetComponent<PassiveAbility>();
             passiveAbility.gameObject.transform.SetParent(this.transform);
         }
 
@@ -249,14 +249,14 @@ public class CharacterBaseBehavior : MonoBehaviour
         combatData = UnitData.get_unit_combat_data(unitData, unitLevel);
         if (tankUnitData.myData.abilityData != null)
         {
-            GameObject ability = Instantiate(tankUnitData.myData.abilityData.gameObject) as GameObject;
+            GameObject ability = Instantiate(tankUnitData.myData.abilityData.gameObject);
             ability.transform.parent = transform;
             unitAbility = ability.GetComponent<BaseAbility>();
             unitAbility.install_ability(this);
         }
         if (tankUnitData.myData.passiveAbility != null)
         {
-            passiveAbility = (Instantiate(tankUnitData.myData.passiveAbility) as GameObject).GetComponent<PassiveAbility>();
+            passiveAbility = Instantiate(tankUnitData.myData.passiveAbility).GetComponent<PassiveAbility>();
             passiveAbility.gameObject.transform.SetParent(this.transform);
         }
     }

@@ -58,7 +58,7 @@ public class DamageCalculator : MonoBehaviour
             {
                 calArmor = 0;
             }
-            float calFinalArmor = 1 - ((float)calArmor / 100);
+            float calFinalArmor = 1 - (calArmor / 100);
             if (calFinalArmor < 0)
             {
                 calFinalArmor = 0;
@@ -107,7 +107,7 @@ public class DamageCalculator : MonoBehaviour
             {
                 calArmor = 0;
             }
-            float calFinalArmor = 1 - ((float)calArmor / 100);
+            float calFinalArmor = 1 - (calArmor / 100);
             if (calFinalArmor < 0)
             {
                 calFinalArmor = 0;
@@ -144,7 +144,7 @@ public class DamageCalculator : MonoBehaviour
 		{
 			calArmor = 0;
 		}
-		float calFinalArmor =  1 - ((float)calArmor/100);
+		float calFinalArmor =  1 - (calArmor/100);
 		if (calFinalArmor < 0) 
 		{
 			calFinalArmor = 0;
@@ -172,7 +172,7 @@ public class DamageCalculator : MonoBehaviour
     public void apply_damage(int damageVal)
     {
         float calArmor = UnitData.get_effective_armor(characterBehavior.combatData);
-        float calFinalArmor = 1 - ((float)calArmor / 100);
+        float calFinalArmor = 1 - (calArmor / 100);
         if (calFinalArmor < 0 || damageVal < 0)
         {
             calFinalArmor = damageVal < 0 ? 1 : 0;

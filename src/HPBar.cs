@@ -171,7 +171,7 @@ public class HPBar : MonoBehaviour {
                 // Null check
                 if (buffDisplayIconPrefab != null && iconHolder != null && iconHolder != null)
                 {
-                    GameObject curIconGen = (GameObject)Instantiate(buffDisplayIconPrefab, holderPos, iconHolder.rotation);
+                    GameObject curIconGen = Instantiate(buffDisplayIconPrefab, holderPos, iconHolder.rotation);
                     curIconGen.transform.parent = iconHolder;
                     curIconGen.GetComponent<SpriteRenderer>().sprite = owner.statModifiedTracker.abilityTracker[i].spriteDisplay;
                     holderPos.z -= iconOffset;

@@ -19,7 +19,7 @@ public class MultiProjectileEffect : BaseProjectileEffect
 		if (owner.HitData.owner != null && fireCountTracker > 0 && fireTimeTracker < Time.time)
 				{
 			float degreeVariant = Random.Range(-degreeOffset, degreeOffset);
-			GameObject tempObj = Instantiate(projectile, transform.position, transform.rotation) as GameObject;
+			GameObject tempObj = Instantiate(projectile, transform.position, transform.rotation);
 			tempObj.GetComponent<BaseWarhead>().initialize_projectile(owner.HitData.targetRef, owner.HitData.owner,1f);
 			tempObj.transform.Rotate(Vector3.up * degreeVariant);
 			fireTimeTracker = Time.time + fireTime;

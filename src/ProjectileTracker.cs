@@ -23,7 +23,7 @@ public class ProjectileTracker : MonoBehaviour {
 
 	private void generate_new_projectile(ref GlobalProjectileTracker projectileList, ProjectileGenerationData projectileData) {
 		GameObject objRef;
-		objRef = (GameObject)Instantiate (projectileList.projectilePrefab, projectileData.projectilePos, projectileData.rotation);
+		objRef = Instantiate (projectileList.projectilePrefab, projectileData.projectilePos, projectileData.rotation);
 		objRef.GetComponent<BaseWarhead> ().initialize_projectile (projectileData.owner, projectileData.target, 1f);
 		projectileList.projectileInUse.Add (objRef);
 		objRef.transform.parent = this.gameObject.transform;

@@ -142,7 +142,7 @@ public class SecondaryAttack : BehaviorNode
 
                 if (muzzleEffect != null)
                 {
-                    GameObject muzzFX = MonoBehaviour.Instantiate(muzzleEffect, muzzle[muzzleCtr].transform.position, muzzle[muzzleCtr].transform.rotation) as GameObject;
+                    GameObject muzzFX = MonoBehaviour.Instantiate(muzzleEffect, muzzle[muzzleCtr].transform.position, muzzle[muzzleCtr].transform.rotation);
                     muzzFX.transform.SetParent(muzzle[muzzleCtr].transform);
                 }
                

@@ -58,7 +58,7 @@ public class VariableAttackBehavior : MonoBehaviour
 
             if (curAttack.muzzleEffect != null)
             {
-                GameObject muzzFX = MonoBehaviour.Instantiate(curAttack.muzzleEffect, curAttack.muzzle.transform.position, curAttack.muzzle.transform.rotation) as GameObject;
+                GameObject muzzFX = MonoBehaviour.Instantiate(curAttack.muzzleEffect, curAttack.muzzle.transform.position, curAttack.muzzle.transform.rotation);
                 muzzFX.transform.SetParent(CombatBaseScript.combatObj.transform);
             }
             
