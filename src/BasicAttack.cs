@@ -158,7 +158,7 @@ public class BasicAttack : BehaviorNode {
 
             if (muzzleEffect != null)
             {
-                GameObject particle = MonoBehaviour.Instantiate(muzzleEffect, chosenMuzzle.transform.position, chosenMuzzle.transform.rotation);
+                MonoBehaviour.Instantiate(muzzleEffect, chosenMuzzle.transform.position, chosenMuzzle.transform.rotation);
             }
 
             if (!randomMuzzleFire)
@@ -180,7 +180,7 @@ public class BasicAttack : BehaviorNode {
 
                     if (muzzleEffect != null)
                     {
-                        GameObject particle = MonoBehaviour.Instantiate(muzzleEffect, additionalMuzzle[muzzleCtr].transform.position, additionalMuzzle[muzzleCtr].transform.rotation);
+                        MonoBehaviour.Instantiate(muzzleEffect, additionalMuzzle[muzzleCtr].transform.position, additionalMuzzle[muzzleCtr].transform.rotation);
                     }
                 }
             }

@@ -6,7 +6,6 @@ public class ParticleEffectInstantiator : MonoBehaviour {
 	public GameObject particleEffect;
 
 	public GameObject instantiate_particle_effect(){
-		GameObject effect = Instantiate(particleEffect, transform.position, transform.rotation);
-		return effect;
+		return Instantiate(particleEffect, transform.position, transform.rotation);
 	}
 }
