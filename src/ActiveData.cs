@@ -43,12 +43,12 @@ public class StationaryTurret : CharacterBaseBehavior
         }
         else
         {
-            BaseUnitStat.UnitStats levNum = unitStat.get_scale_stat(50);
-            BaseUnitStat.UnitStats levNumMinus1 = unitStat.get_scale_stat(49);
+            BaseUnitStat.UnitStats level50Stat = unitStat.get_scale_stat(50);
+            BaseUnitStat.UnitStats level49Stat = unitStat.get_scale_stat(49);
             int curLevelDifference = level - 50;
-            combatData.hp = levNum.hp + ((levNum.hp-levNumMinus1.hp) * curLevelDifference);
+            combatData.hp = level50Stat.hp + ((level50Stat.hp-level49Stat.hp) * curLevelDifference);
             combatData.maxHp = combatData.hp;
-            combatData.damage = levNum.damage + ((levNum.damage-levNumMinus1.damage) * curLevelDifference);
+            combatData.damage = level50Stat.damage + ((level50Stat.damage-level49Stat.damage) * curLevelDifference);
         }
 
         // misc attribute initialize

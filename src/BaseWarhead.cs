@@ -63,7 +63,7 @@ public class BaseWarhead : MonoBehaviour
 
 	public virtual void OnCollisionEnter (Collision curCollision)
 	{
-		bool extraCheck = true;
+		bool validHit = true;
 		
 		//Projectile only explodes once it hits its target
 		//Check if its its target
@@ -71,10 +71,10 @@ public class BaseWarhead : MonoBehaviour
 		{
 			if (target.unitAbility != null && target.runAbility)
 			{
-				extraCheck = target.unitAbility.valid_hit(this);
+				validHit = target.unitAbility.valid_hit(this);
 			}
 
-			if (extraCheck)
+			if (validHit)
 			{
 
 				Instantiate(hitEffect, transform.position, Quaternion.identity);

@@ -220,26 +220,26 @@ public class BasicAttack : BehaviorNode {
 
     private bool rotate_to_target(Vector3 targetPos)
     {
-        float dotValue = Mathf.Abs(Vector3.Angle(baseCharacter.transform.forward, targetPos - baseCharacter.transform.position));
+        float angleToTarget = Mathf.Abs(Vector3.Angle(baseCharacter.transform.forward, targetPos - baseCharacter.transform.position));
         
-        if ((dotValue <= 1))
+        if ((angleToTarget <= 1))
         {
             return true;
         }
         
-        Vector3 targetPosition = targetPos - baseCharacter.transform.position;
-        Quaternion rotation = Quaternion.LookRotation(targetPosition.normalized);
+        Vector3 directionToTarget = targetPos - baseCharacter.transform.position;
+        Quaternion rotation = Quaternion.LookRotation(directionToTarget.normalized);
 
         float rotTurnSpd = baseCharacter.combatData.turnSpeed * Time.deltaTime; //turnSpeed is in degrees/second actually, so we need to adjust.
 
         //This calculation has to return a value between 0 and 1, inclusive
-        float turnSpeed = 1f;
-        if (dotValue != 0)
-            turnSpeed = 1f * rotTurnSpd / dotValue;
-        if (turnSpeed > 1f)
-            turnSpeed = 1f;
+        float turnFraction = 1f;
+        if (angleToTarget != 0)
+            turnFraction = 1f * rotTurnSpd / angleToTarget;
+        if (turnFraction > 1f)
+            turnFraction = 1f;
 
-        baseCharacter.transform.rotation = Quaternion.Slerp(baseCharacter.transform.rotation, rotation, turnSpeed);
+        baseCharacter.transform.rotation = Quaternion.Slerp(baseCharacter.transform.rotation, rotation, turnFraction);
         return false;
     }
 

@@ -159,14 +159,14 @@ public class CharacterBaseBehavior : MonoBehaviour
     [HideInInspector]
     public bool unitRemoveReady = false;
     public GameObject deathExplosion;
-    public static bool CheckValidTarget(CharacterBaseBehavior unit1, CharacterBaseBehavior unit2)
+    public static bool CheckValidTarget(CharacterBaseBehavior attacker, CharacterBaseBehavior target)
     {
-        if (GameData.get_actual_dis(unit1.gameObject, unit2.gameObject) <= unit1.combatData.range)
+        if (GameData.get_actual_dis(attacker.gameObject, target.gameObject) <= attacker.combatData.range)
         {
-            if (unit1.combatData.targetingDegree != 0)
+            if (attacker.combatData.targetingDegree != 0)
             {
                 Vector3 forwardUnitVector;
-                if (unit1.playerOwner == 1)
+                if (attacker.playerOwner == 1)
                 {
                     forwardUnitVector = new Vector3(0, 0, -1);
                 }
@@ -174,9 +174,9 @@ public class CharacterBaseBehavior : MonoBehaviour
                 {
                     forwardUnitVector = new Vector3(0, 0, 1);
                 }
-                Vector3 difVector = unit2.transform.position - unit1.transform.position;
+                Vector3 difVector = target.transform.position - attacker.transform.position;
                 float angle = Vector3.Angle(forwardUnitVector, difVector);
-                if (angle <= unit1.combatData.targetingDegree)
+                if (angle <= attacker.combatData.targetingDegree)
                 {
                     return true;
                 }

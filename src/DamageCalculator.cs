@@ -45,12 +45,12 @@ public class DamageCalculator : MonoBehaviour
         int accRand = Random.Range(0,100);
         if (accRand < warheadData.get_projectile_data().accuracy - characterBehavior.combatData.evasion)
         {
-            float calData = 1;
-            float doubleCrit = Random.Range(0f, 100f);
-            if (doubleCrit < warheadData.get_projectile_data().critRate)
+            float damageMultiplier = 1;
+            float critRoll = Random.Range(0f, 100f);
+            if (critRoll < warheadData.get_projectile_data().critRate)
             {
-                Debug.Log("Crit applied with: " + doubleCrit);
-                calData += 1f * warheadData.get_projectile_data().critHit / 100f;
+                Debug.Log("Crit applied with: " + critRoll);
+                damageMultiplier += 1f * warheadData.get_projectile_data().critHit / 100f;
                 characterBehavior.critActive = true;
             }
             float calArmor = (UnitData.get_effective_armor(characterBehavior.combatData) - warheadData.get_projectile_data().armorPen);
@@ -63,7 +63,7 @@ public class DamageCalculator : MonoBehaviour
             {
                 calFinalArmor = 0;
             }
-            int calFinalDamage = (int)(1 * warheadData.get_projectile_data().damage * calFinalArmor * calData);
+            int calFinalDamage = (int)(1 * warheadData.get_projectile_data().damage * calFinalArmor * damageMultiplier);
 
             if (calFinalDamage == 0)
             {
@@ -94,12 +94,12 @@ public class DamageCalculator : MonoBehaviour
         int accRand = Random.Range(0, 100);
         if (accRand < warheadData.Value.accuracy - characterBehavior.combatData.evasion)
         {
-            float calData = 1;
-            float doubleCrit = Random.Range(0f, 100f);
-            if (doubleCrit < warheadData.Value.critRate)
+            float damageMultiplier = 1;
+            float critRoll = Random.Range(0f, 100f);
+            if (critRoll < warheadData.Value.critRate)
             {
-                Debug.Log("Crit applied with: " + doubleCrit);
-                calData += 1f * warheadData.Value.critHit / 100f;
+                Debug.Log("Crit applied with: " + critRoll);
+                damageMultiplier += 1f * warheadData.Value.critHit / 100f;
                 characterBehavior.critActive = true;
             }
             float calArmor = (UnitData.get_effective_armor(characterBehavior.combatData) - warheadData.Value.armorPen);
@@ -112,7 +112,7 @@ public class DamageCalculator : MonoBehaviour
             {
                 calFinalArmor = 0;
             }
-            int calFinalDamage = (int)(1 * warheadData.Value.damage * calFinalArmor * calData);
+            int calFinalDamage = (int)(1 * warheadData.Value.damage * calFinalArmor * damageMultiplier);
 
             if (calFinalDamage == 0)
             {

@@ -12,8 +12,8 @@ public class MoveToTarget : BehaviorNode {
         }
 
         //Direction to the Target
-        Vector3 targetPosition = baseCharacter.targetLockedOn.transform.position - baseCharacter.transform.position;
-        Quaternion rotation = Quaternion.LookRotation(targetPosition.normalized);
+        Vector3 directionToTarget = baseCharacter.targetLockedOn.transform.position - baseCharacter.transform.position;
+        Quaternion rotation = Quaternion.LookRotation(directionToTarget.normalized);
 
         baseCharacter.transform.rotation = Quaternion.Slerp(baseCharacter.transform.rotation, rotation, (baseCharacter.combatData.turnSpeed * Mathf.PI/180) * Time.deltaTime);
         return false;

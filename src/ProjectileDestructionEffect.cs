@@ -20,16 +20,16 @@ public class ProjectileDestructionEffect : BaseProjectileEffect
     {
         if (destroyMethod == DestructionType.ON_HIT_ENEMY)
         {
-            bool flag = false;
+            bool enemyInContact = false;
             for(int i = 0; i < potentialTargets.Count; i++)
             {
                 if (potentialTargets[i].playerOwner != owner.HitData.ownerRef)
                 {
-                    flag = true;
+                    enemyInContact = true;
                 }
             }
 
-            if (flag)
+            if (enemyInContact)
             {
                 owner.mark_for_delete();
             }

@@ -45,8 +45,8 @@ public class SecondaryAttack : BehaviorNode
             }
 
             //Direction to the Target
-            Vector3 targetPosition = myTarget.transform.position - originPos;
-            Quaternion rotation = Quaternion.LookRotation(targetPosition.normalized);
+            Vector3 directionToTarget = myTarget.transform.position - originPos;
+            Quaternion rotation = Quaternion.LookRotation(directionToTarget.normalized);
 
             turret.transform.rotation = Quaternion.Slerp(turret.transform.rotation, rotation, (baseCharacter.combatData.turnSpeed * turnSpeedMultiplier * Mathf.PI / 180) * Time.deltaTime);
 
