@@ -151,13 +151,13 @@ public class BaseWarhead : MonoBehaviour
 		hitData.owner = owner;
 		hitData.ownerRef = owner.playerOwner;
 
-		if (hitData.ownerRef == 1)
+		if (hitData.ownerRef == (int)CombatGameGlobals.UnitType.ALLY)
 		{
-			targetRef = 3;
+			targetRef = (int)CombatGameGlobals.UnitType.ENEMY;
 		}
-		else if (hitData.ownerRef == 3)
+		else if (hitData.ownerRef == (int)CombatGameGlobals.UnitType.ENEMY)
 		{
-			targetRef = 1;
+			targetRef = (int)CombatGameGlobals.UnitType.ALLY;
 		}
 	}
 

@@ -166,7 +166,7 @@ public class CharacterBaseBehavior : MonoBehaviour
             if (attacker.combatData.targetingDegree != 0)
             {
                 Vector3 forwardUnitVector;
-                if (attacker.playerOwner == 1)
+                if (attacker.playerOwner == (int)CombatGameGlobals.UnitType.ALLY)
                 {
                     forwardUnitVector = new Vector3(0, 0, -1);
                 }
@@ -687,7 +687,7 @@ public class CharacterBaseBehavior : MonoBehaviour
         // =============================================
         if(myState != CharacterState.DEATH)
         {
-            if(playerOwner == 3 || PlayerLogic.autoDeplayUnit)
+            if(playerOwner == (int)CombatGameGlobals.UnitType.ENEMY || PlayerLogic.autoDeplayUnit)
             {
                 ai_unit_ability_activation();
             }

@@ -10,9 +10,9 @@ public class SpecialHitEffectWarhead : BaseWarhead
 
 		if(tempChar != null)
 		{
-			if (tempChar.playerOwner == 3)
+			if (tempChar.playerOwner == (int)CombatGameGlobals.UnitType.ENEMY)
 			{
-                hitData.targetRef = 3;
+                hitData.targetRef = (int)CombatGameGlobals.UnitType.ENEMY;
                 hitData.target = tempChar;
 
                 customHitEffect = Instantiate(customHitEffect.gameObject, transform.position, Quaternion.identity).GetComponent<BaseHitEffect>();
