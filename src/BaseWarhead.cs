@@ -63,7 +63,7 @@ public class BaseWarhead : MonoBehaviour
 
 	public virtual void OnCollisionEnter (Collision curCollision)
 	{
-		bool extraCheck = true;
+		bool validHit = true;
 		
 		//Projectile only explodes once it hits its target
 		//Check if its its target
@@ -71,10 +71,10 @@ public class BaseWarhead : MonoBehaviour
 		{
 			if (target.unitAbility != null && target.runAbility)
 			{
-				extraCheck = target.unitAbility.valid_hit(this);
+				validHit = target.unitAbility.valid_hit(this);
 			}
 
-			if (extraCheck)
+			if (validHit)
 			{
 
 				Instantiate(hitEffect, transform.position, Quaternion.identity);
@@ -151,13 +151,13 @@ public class BaseWarhead : MonoBehaviour
 		hitData.owner = owner;
 		hitData.ownerRef = owner.playerOwner;
 
-		if (hitData.ownerRef == 1)
+		if (hitData.ownerRef == (int)CombatGameGlobals.UnitType.ALLY)
 		{
-			targetRef = 3;
+			targetRef = (int)CombatGameGlobals.UnitType.ENEMY;
 		}
-		else if (hitData.ownerRef == 3)
+		else if (hitData.ownerRef == (int)CombatGameGlobals.UnitType.ENEMY)
 		{
-			targetRef = 1;
+			targetRef = (int)CombatGameGlobals.UnitType.ALLY;
 		}
 	}
 

@@ -159,14 +159,14 @@ public class CharacterBaseBehavior : MonoBehaviour
     [HideInInspector]
     public bool unitRemoveReady = false;
     public GameObject deathExplosion;
-    public static bool CheckValidTarget(CharacterBaseBehavior unit1, CharacterBaseBehavior unit2)
+    public static bool CheckValidTarget(CharacterBaseBehavior attacker, CharacterBaseBehavior target)
     {
-        if (GameData.get_actual_dis(unit1.gameObject, unit2.gameObject) <= unit1.combatData.range)
+        if (GameData.get_actual_dis(attacker.gameObject, target.gameObject) <= attacker.combatData.range)
         {
-            if (unit1.combatData.targetingDegree != 0)
+            if (attacker.combatData.targetingDegree != 0)
             {
                 Vector3 forwardUnitVector;
-                if (unit1.playerOwner == 1)
+                if (attacker.playerOwner == (int)CombatGameGlobals.UnitType.ALLY)
                 {
                     forwardUnitVector = new Vector3(0, 0, -1);
                 }
@@ -174,9 +174,9 @@ public class CharacterBaseBehavior : MonoBehaviour
                 {
                     forwardUnitVector = new Vector3(0, 0, 1);
                 }
-                Vector3 difVector = unit2.transform.position - unit1.transform.position;
+                Vector3 difVector = target.transform.position - attacker.transform.position;
                 float angle = Vector3.Angle(forwardUnitVector, difVector);
-                if (angle <= unit1.combatData.targetingDegree)
+                if (angle <= attacker.combatData.targetingDegree)
                 {
                     return true;
                 }
@@ -223,14 +223,14 @@ public class CharacterBaseBehavior : MonoBehaviour
         
         if (tankUnitData.myData.abilityData != null && CombatResultScreen.battleName != "0_Tutorial Battle_0" && CombatResultScreen.battleName != "0_Tutorial Battle_1")
         {
-            GameObject ability = Instantiate(tankUnitData.myData.abilityData.gameObject) as GameObject;
+            GameObject ability = Instantiate(tankUnitData.myData.abilityData.gameObject);
             ability.transform.parent = transform;
             unitAbility = ability.GetComponent<BaseAbility>();
             unitAbility.install_ability(this);
         }
         if (tankUnitData.myData.passiveAbility != null)
         {
-            passiveAbility = (Instantiate(tankUnitData.myData.passiveAbility) as GameObject).GetComponent<PassiveAbility>();
+            passiveAbility = Instantiate(tankUnitData.myData.passiveAbility).GetComponent<PassiveAbility>();
             passiveAbility.gameObject.transform.SetParent(this.transform);
         }
 
@@ -249,14 +249,14 @@ public class CharacterBaseBehavior : MonoBehaviour
         combatData = UnitData.get_unit_combat_data(unitData, unitLevel);
         if (tankUnitData.myData.abilityData != null)
         {
-            GameObject ability = Instantiate(tankUnitData.myData.abilityData.gameObject) as GameObject;
+            GameObject ability = Instantiate(tankUnitData.myData.abilityData.gameObject);
             ability.transform.parent = transform;
             unitAbility = ability.GetComponent<BaseAbility>();
             unitAbility.install_ability(this);
         }
         if (tankUnitData.myData.passiveAbility != null)
         {
-            passiveAbility = (Instantiate(tankUnitData.myData.passiveAbility) as GameObject).GetComponent<PassiveAbility>();
+            passiveAbility = Instantiate(tankUnitData.myData.passiveAbility).GetComponent<PassiveAbility>();
             passiveAbility.gameObject.transform.SetParent(this.transform);
         }
     }
@@ -687,7 +687,7 @@ public class CharacterBaseBehavior : MonoBehaviour
         // =============================================
         if(myState != CharacterState.DEATH)
         {
-            if(playerOwner == 3 || PlayerLogic.autoDeplayUnit)
+            if(playerOwner == (int)CombatGameGlobals.UnitType.ENEMY || PlayerLogic.autoDeplayUnit)
             {
                 ai_unit_ability_activation();
             }

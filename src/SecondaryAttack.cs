@@ -45,8 +45,8 @@ public class SecondaryAttack : BehaviorNode
             }
 
             //Direction to the Target
-            Vector3 targetPosition = myTarget.transform.position - originPos;
-            Quaternion rotation = Quaternion.LookRotation(targetPosition.normalized);
+            Vector3 directionToTarget = myTarget.transform.position - originPos;
+            Quaternion rotation = Quaternion.LookRotation(directionToTarget.normalized);
 
             turret.transform.rotation = Quaternion.Slerp(turret.transform.rotation, rotation, (baseCharacter.combatData.turnSpeed * turnSpeedMultiplier * Mathf.PI / 180) * Time.deltaTime);
 
@@ -142,7 +142,7 @@ public class SecondaryAttack : BehaviorNode
 
                 if (muzzleEffect != null)
                 {
-                    GameObject muzzFX = MonoBehaviour.Instantiate(muzzleEffect, muzzle[muzzleCtr].transform.position, muzzle[muzzleCtr].transform.rotation) as GameObject;
+                    GameObject muzzFX = MonoBehaviour.Instantiate(muzzleEffect, muzzle[muzzleCtr].transform.position, muzzle[muzzleCtr].transform.rotation);
                     muzzFX.transform.SetParent(muzzle[muzzleCtr].transform);
                 }
                
