@@ -175,9 +175,9 @@ public class BasePlayerLogic : MonoBehaviour
         GameObject cloneObj;
         cloneObj = Instantiate(cardData.get_unit_skin(1));
 
-        CharacterBaseBehavior progData = cloneObj.GetComponent<CharacterBaseBehavior>();
-        progData.enabled = false; //Disable character behaviour as units from a deck and unit from a hand need to be initialized differently
-        progData.set_combat_data(cardData, level);
+        CharacterBaseBehavior unit = cloneObj.GetComponent<CharacterBaseBehavior>();
+        unit.enabled = false; //Disable character behaviour as units from a deck and unit from a hand need to be initialized differently
+        unit.set_combat_data(cardData, level);
 
         cloneObj.transform.SetParent(CombatInitializer.combatSceneObj.transform);
 
@@ -190,7 +190,7 @@ public class BasePlayerLogic : MonoBehaviour
 
         hpBar.transform.Rotate(Vector3.up * 180, Space.World);
 
-        hpBar.GetComponent<HPBar>().initialize_hp_bar(progData, combatInfoCam);
+        hpBar.GetComponent<HPBar>().initialize_hp_bar(unit, combatInfoCam);
 
         hpBar.transform.parent = this.gameObject.transform;
 

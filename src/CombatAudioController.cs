@@ -4,10 +4,10 @@ public class CombatAudioController : MonoBehaviour {
     public AudioSource[] audioList;
     private AudioSource curPlayingAudio;
     
-    public void play_ref_audio(int inputOpt)
+    public void play_ref_audio(int audioIndex)
     {
-        curPlayingAudio = audioList[inputOpt];
-        audioList[inputOpt].Play();
+        curPlayingAudio = audioList[audioIndex];
+        audioList[audioIndex].Play();
     }
 
 

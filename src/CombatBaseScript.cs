@@ -185,7 +185,7 @@ public class CombatBaseScript : MonoBehaviour {
         }
     }
 
-    public void initialize_turret_data( GameObject turretHolder, BasePlayerLogic playerTurretHolder )
+    public void initialize_turret_data( GameObject turretHolder, BasePlayerLogic turretOwner )
     {
         for( int tCtr = turretHolder.transform.childCount-1; tCtr>= 0; tCtr-- )
         {
@@ -197,7 +197,7 @@ public class CombatBaseScript : MonoBehaviour {
             }
 
             // spawn them
-            if (playerTurretHolder == p3Logic)
+            if (turretOwner == p3Logic)
             {
                 StationaryTurret turret = turretObj.gameObject.GetComponent<StationaryTurret>();
                 MinePlacement mine = turretObj.gameObject.GetComponent<MinePlacement>();
@@ -212,7 +212,7 @@ public class CombatBaseScript : MonoBehaviour {
                 spawn_unit( turretObj, p3SpawnZone, false);
                 p3Logic.set_hp_bar(turretObj.gameObject);
             }
-            if (playerTurretHolder == p1Logic)
+            if (turretOwner == p1Logic)
             {
                 turretObj.gameObject.GetComponent<StationaryTurret>().level = p1General.myLevel;
                 spawn_unit( turretObj, p1SpawnZone, false );

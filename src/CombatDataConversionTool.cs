@@ -5,63 +5,63 @@ public class CombatDataConversionTool : MonoBehaviour {
 
     public CombatData[] update_map_name_storage()
     {
-        List<CombatData> countData = new List<CombatData>();
+        List<CombatData> combatDataList = new List<CombatData>();
         Object[] objArray;
         objArray = Resources.LoadAll("CombatData/Tutorial");
         for (int counter = 0; counter < objArray.Length; counter++)
         {
-            countData.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
+            combatDataList.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
         }
         objArray = Resources.LoadAll("CombatData/Zone 1");
         for (int counter = 0; counter < objArray.Length; counter++)
         {
-            countData.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
+            combatDataList.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
         }
         objArray = Resources.LoadAll("CombatData/Zone 2");
         for (int counter = 0; counter < objArray.Length; counter++)
         {
-            countData.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
+            combatDataList.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
         }
         objArray = Resources.LoadAll("CombatData/Zone 3");
         for (int counter = 0; counter < objArray.Length; counter++)
         {
-            countData.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
+            combatDataList.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
         }
         objArray = Resources.LoadAll("CombatData/Zone 4");
         for (int counter = 0; counter < objArray.Length; counter++)
         {
-            countData.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
+            combatDataList.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
         }
         objArray = Resources.LoadAll("CombatData/Zone 5");
         for (int counter = 0; counter < objArray.Length; counter++)
         {
-            countData.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
+            combatDataList.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
         }
         objArray = Resources.LoadAll("CombatData/Zone 6");
         for (int counter = 0; counter < objArray.Length; counter++)
         {
-            countData.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
+            combatDataList.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
         }
         objArray = Resources.LoadAll("CombatData/Zone 7");
         for (int counter = 0; counter < objArray.Length; counter++)
         {
-            countData.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
+            combatDataList.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
         }
         objArray = Resources.LoadAll("CombatData/Zone 8");
         for (int counter = 0; counter < objArray.Length; counter++)
         {
-            countData.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
+            combatDataList.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
         }
         objArray = Resources.LoadAll("CombatData/Zone 9");
         for (int counter = 0; counter < objArray.Length; counter++)
         {
-            countData.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
+            combatDataList.Add(((GameObject)objArray[counter]).GetComponent<CombatData>());
         }
 
-        for (int counter = 0; counter < countData.Count; counter++)
+        for (int counter = 0; counter < combatDataList.Count; counter++)
         {
             
         }
-        return countData.ToArray();
+        return combatDataList.ToArray();
     }
 }

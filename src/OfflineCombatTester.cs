@@ -101,13 +101,13 @@ public class OfflineCombatTester : MonoBehaviour
                    curData.mapPackageName, "Assets/Prefabs/InGameObject/CombatMap", curData.mapObjectName);
         }
 
-        GameObject target = (GameObject)GameObject.Instantiate(battlePrefab, Vector3.zero, Quaternion.identity);
+        GameObject battleMap = (GameObject)GameObject.Instantiate(battlePrefab, Vector3.zero, Quaternion.identity);
 
         Debug.Log(battlePrefab.name);
 
-        target.transform.SetParent(this.transform);
+        battleMap.transform.SetParent(this.transform);
 
-        combatScript = target.GetComponent<CombatBaseScript>();
+        combatScript = battleMap.GetComponent<CombatBaseScript>();
     }
 
     private void initialize_environment_prefab()

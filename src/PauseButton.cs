@@ -13,9 +13,9 @@ public class PauseButton : Button {
         pauseMenu.SetActive(true);
     }
 
-    void OnApplicationPause(bool inputFlag)
+    void OnApplicationPause(bool pauseStatus)
     {
-        if(inputFlag)
+        if(pauseStatus)
         {
             UserData.gamePaused = true;
             Time.timeScale = 0;

@@ -91,10 +91,10 @@ public class PlayerLogic : BasePlayerLogic
 
         GameObject cloneObj = Instantiate(unitData.get_unit_skin(1));
 
-        CharacterBaseBehavior progData = cloneObj.GetComponent<CharacterBaseBehavior>();
-        progData.enabled = false;
-        progData.set_combat_data(unitData, tData.level, itemList);
-        progData.unitCtr = unitCtr;
+        CharacterBaseBehavior unit = cloneObj.GetComponent<CharacterBaseBehavior>();
+        unit.enabled = false;
+        unit.set_combat_data(unitData, tData.level, itemList);
+        unit.unitCtr = unitCtr;
 
         cloneObj.transform.SetParent(CombatInitializer.combatSceneObj.transform);
 
