@@ -118,7 +118,7 @@ public class CombatInitializer : MonoBehaviour {
                                                             , combatScript.environmentName));
         }
         else{
-            environmentObj = (GameObject) Object.Instantiate(AutomatedBattleTester.combatMap);
+            environmentObj = Object.Instantiate(AutomatedBattleTester.combatMap);
         }
         if (environmentObj != null)
             environmentObj.transform.parent = combatScript.transform;
@@ -220,20 +220,20 @@ public class CombatInitializer : MonoBehaviour {
             DeckData.UnitEntry currentUnitEntry;
 
             for (int i = 0; i < 15; i++){
-                float enemyRarity = (curAvg / (float)(i+1));
+                float enemyRarity = (curAvg / (i+1));
 
                 int tierNum;
 
                 if (enemyRarity < playerAvgDeck){
-                    tierNum = (int) (0.3f * playerAvgDeck + 1.0 + ((float) PVELB_UIController.enemyLevel) * 4f / 80f);
+                    tierNum = (int) (0.3f * playerAvgDeck + 1.0 + PVELB_UIController.enemyLevel * 4f / 80f);
                 }
                 else{
-                    tierNum = (int) (0.3f * playerAvgDeck + ((float) PVELB_UIController.enemyLevel) * 4f / 80f);
+                    tierNum = (int) (0.3f * playerAvgDeck + PVELB_UIController.enemyLevel * 4f / 80f);
                 }
 
                 
-                if (tierNum >= 5)
-                    tierNum = 5;
+                if (tierNum >= GameData.MAXUNITTIER)
+                    tierNum = GameData.MAXUNITTIER;
 
                 tierNum -= 1;
 

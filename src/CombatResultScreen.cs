@@ -375,8 +375,7 @@ public class CombatResultScreen : MonoBehaviour {
 
 	IEnumerator SavePlayerDataProcess()
 	{
-		bool toStatus = true;
-		AmazonCognitoServices.SavePlayerData(toStatus);
+		AmazonCognitoServices.SavePlayerData(true);
 
 		while (WCFServerConnection.SaveInProgress)
 		{

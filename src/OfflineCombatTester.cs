@@ -101,7 +101,7 @@ public class OfflineCombatTester : MonoBehaviour
                    curData.mapPackageName, "Assets/Prefabs/InGameObject/CombatMap", curData.mapObjectName);
         }
 
-        GameObject battleMap = (GameObject)GameObject.Instantiate(battlePrefab, Vector3.zero, Quaternion.identity);
+        GameObject battleMap = GameObject.Instantiate(battlePrefab, Vector3.zero, Quaternion.identity);
 
         Debug.Log(battlePrefab.name);
 
