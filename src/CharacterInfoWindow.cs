@@ -55,7 +55,7 @@ public class CharacterInfoWindow : MonoBehaviour {
 
             for(int j = 0; j < playerDeckSelection.modifiedDeckData.unitIDList[i].unitCount; j++)
             {
-                GameObject temp = Instantiate(cardPrefab) as GameObject;
+                GameObject temp = Instantiate(cardPrefab);
                 temp.transform.SetParent(unitCardDisplay[slotSwitch].transform);
                 temp.transform.localScale = new Vector3(.4f, .4f, .4f);
                 temp.transform.localPosition = new Vector3(0, -5f, 0);

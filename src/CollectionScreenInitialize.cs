@@ -77,8 +77,7 @@ public class CollectionScreenInitialize : CardManageWindow
             for (int i = 0; i < cardList.Count; i++)
             {
                 GameObject tempSmallCard = Instantiate(smallCard);
-                UnitDictionary dict = UnitDictionary.unitDictionaryRef;
-                UnitData tempData = dict.get_unit_data(cardList[i].tankData.tankID);
+                UnitData tempData = UnitDictionary.unitDictionaryRef.get_unit_data(cardList[i].tankData.tankID);
                 tempSmallCard.GetComponent<SmallCardDisplay>().initialize_unit_card(tempData, cardList[i].tankData.level, -1, cardList[i].i_cardRef);
                 tempSmallCard.GetComponent<SmallCardAction>().collectionHandler = this;
                 tempSmallCard.transform.SetParent(grid.transform);

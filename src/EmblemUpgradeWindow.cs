@@ -97,11 +97,9 @@ public class EmblemUpgradeWindow : MonoBehaviour
 
     int get_upgrade_cost(UserData.ItemData data)
     {
-        int cost =  (int)(Mathf.Pow(data.upgradeCount, data.itemRarity/1.5f) 
+        return (int)(Mathf.Pow(data.upgradeCount, data.itemRarity/1.5f) 
             + Mathf.Pow(data.itemRarity * 2, 2)
             + Mathf.Pow(data.itemRarity, 2) * (data.upgradeCount + 20));
-
-        return cost;
     }
 
     int get_upgrade_chance(UserData.ItemData data)

@@ -71,7 +71,6 @@ public class FullCardDisplay : MonoBehaviour
         unitCostTextDisplay.text = tankDataRef.myData.tankCost.ToString();
         levelDisplay.text = "Lv. " + tankData.level.ToString();
         unitRarityDisplay.sprite = unitRaritySprites[tankDataRef.myData.rarity - 1];
-        float armor = tankCombatData.armor;
         int[] values = UnitData.calculate_benchmark_stats(tankData);
         dur.text = values[0].ToString();
         dps.text = values[1].ToString();

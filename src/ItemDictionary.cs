@@ -156,7 +156,6 @@ public class Item : MonoBehaviour
 
         calculate_item_stat(ref tankCombatData, itemData);
 
-        Item itemObj = ItemDictionary.curItemDictionary.find_item_by_ID(itemData.itemID);
         if (tankCombatData.hp != tempData.hp) statModifiedList[(int)TowerDetailPanel.StatType.HP] = true;
         if (tankCombatData.damage != tempData.damage) statModifiedList[(int)TowerDetailPanel.StatType.DAMAGE] = true;
         if (tankCombatData.reloadTime != tempData.reloadTime) statModifiedList[(int)TowerDetailPanel.StatType.ATK_SPD] = true;

@@ -77,9 +77,7 @@ public class RecycleWindow : CardManageWindow
 
     private int calculate_card_sell_price(UserData.TankSaveData tankSaveData, UnitData tankData)
     {
-        int sellPrice = (int)((float)tankData.myData.rarity * (float)(tankSaveData.level) * 10 + 300f);
-
-        return sellPrice;
+        return (int)((float)tankData.myData.rarity * (float)(tankSaveData.level) * 10 + 300f);
     }
 
     //Fixed blueprint prices

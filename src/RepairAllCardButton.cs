@@ -38,7 +38,7 @@ public class RepairAllCardButton : MonoBehaviour {
 
         //now we have a ratio value that's based on time remaining in repair. Tanks repair on a 10 minute (600 seconds) timer.
         //Integer Division Precaution - We don't really need to become exact.
-        return (int)(finalRepairCost * repairTimeRemaining.TotalSeconds/(double)600.0);
+        return (int)(finalRepairCost * repairTimeRemaining.TotalSeconds/600.0);
     }
 
     public static int get_repair_currency_cost(UnitData tankUnitData, UserData.TankSaveData tankSaveData)
@@ -62,7 +62,7 @@ public class RepairAllCardButton : MonoBehaviour {
 
         //now we have a ratio value that's based on time remaining in repair. Tanks repair on a 10 minute (600 seconds) timer.
         //Integer Division Precaution - We don't really need to become exact.
-        return (int)(finalRepairCost * repairTimeRemaining.TotalSeconds / (double)600.0);
+        return (int)(finalRepairCost * repairTimeRemaining.TotalSeconds / 600.0);
     }
 
     public void repair_all_card()

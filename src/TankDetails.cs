@@ -72,13 +72,11 @@ public class TankDetails : MonoBehaviour
     {
         if(tankSave.locked == true)
         {
-            Color lockIn = new Color(1.0f, 1.0f, 1.0f);
-            unitLockedDisplay.color = lockIn;
+            unitLockedDisplay.color = new Color(1.0f, 1.0f, 1.0f);
         }
         else
         {
-            Color lockIn = new Color(0.5f, 0.5f, 0.5f);
-            unitLockedDisplay.color = lockIn;
+            unitLockedDisplay.color = new Color(0.5f, 0.5f, 0.5f);
         }
     }
 
@@ -172,7 +170,7 @@ public class TankDetails : MonoBehaviour
         //update tank exp
         curXPval = tankSave.experience;
         nextXPval = (BaseUnitStat.get_exp_value(tankSave.level, unitData.myData.rarity));
-        barUpdate.update_bar((float)tankSave.experience / (float)nextXPval);
+        barUpdate.update_bar((float)tankSave.experience / nextXPval);
 
         tankCost.text = "Cost " + displayTank.myData.tankCost;
         //Update unit stats

@@ -293,11 +293,10 @@ public class UpgradeScreen : CardManageWindow {
 		finalRatio = (float)tank.experience / (float)BaseUnitStat.get_exp_value(tank);
 
 		//Replace list
-		UserData.TankSaveData holder = tank;
 		if(deckSlot >= 0){
-			UserData.generals[deckSlot].equippedSaveData[cardSlot] = holder;
+			UserData.generals[deckSlot].equippedSaveData[cardSlot] = tank;
 		} else {
-			UserData.tankList[cardSlot] = holder;
+			UserData.tankList[cardSlot] = tank;
 		}
     }
 
