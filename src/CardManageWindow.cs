@@ -35,13 +35,13 @@ public class CardManageWindow : MonoBehaviour
 		return null;
 	}
 
-	public int CompareUnitLevel(CardStorageEntry obj1, CardStorageEntry obj2)
+	public int CompareUnitLevel(CardStorageEntry cardA, CardStorageEntry cardB)
 	{
-		if (obj1.tankData.level > obj2.tankData.level)
+		if (cardA.tankData.level > cardB.tankData.level)
 		{
 			return -1;
 		}
-		else if (obj1.tankData.level < obj2.tankData.level)
+		else if (cardA.tankData.level < cardB.tankData.level)
 		{
 			return 1;
 		}

@@ -55,13 +55,13 @@ public class CharacterInfoWindow : MonoBehaviour {
 
             for(int j = 0; j < playerDeckSelection.modifiedDeckData.unitIDList[i].unitCount; j++)
             {
-                GameObject temp = Instantiate(cardPrefab);
-                temp.transform.SetParent(unitCardDisplay[slotSwitch].transform);
-                temp.transform.localScale = new Vector3(.4f, .4f, .4f);
-                temp.transform.localPosition = new Vector3(0, -5f, 0);
-                temp.GetComponent<SmallCardDisplay>().initialize_unit_card(tempData, playerDeckSelection.modifiedDeckData.genLevel, -2, i);
+                GameObject cardObj = Instantiate(cardPrefab);
+                cardObj.transform.SetParent(unitCardDisplay[slotSwitch].transform);
+                cardObj.transform.localScale = new Vector3(.4f, .4f, .4f);
+                cardObj.transform.localPosition = new Vector3(0, -5f, 0);
+                cardObj.GetComponent<SmallCardDisplay>().initialize_unit_card(tempData, playerDeckSelection.modifiedDeckData.genLevel, -2, i);
                 unitNameDisplay[slotSwitch].text = tempData.myData.unitName;
-                temp.GetComponent<SmallCardDisplay>().enabled = false;
+                cardObj.GetComponent<SmallCardDisplay>().enabled = false;
                 slotSwitch++;
             }
         }

@@ -30,8 +30,8 @@ public class EquipPopupWindow : MonoBehaviour
 
         UnitData unitData = UnitDictionary.unitDictionaryRef.get_unit_data(tankData.tankID);
 
-        int repairCost = RepairAllCardButton.get_repair_metal_cost(unitData, tankData);
-        int repairCurrency = RepairAllCardButton.get_repair_currency_cost(unitData, tankData);
+        int metalCost = RepairAllCardButton.get_repair_metal_cost(unitData, tankData);
+        int currencyCost = RepairAllCardButton.get_repair_currency_cost(unitData, tankData);
 
         if(removeButton != null)
         {
@@ -40,11 +40,11 @@ public class EquipPopupWindow : MonoBehaviour
 
         if (repairButton != null)
         {
-            repairButton.interactable = tankData.tankDestroyed && repairCost <= UserData.metal.curResourceCount && repairCurrency <= UserData.currency.curResourceCount;
+            repairButton.interactable = tankData.tankDestroyed && metalCost <= UserData.metal.curResourceCount && currencyCost <= UserData.currency.curResourceCount;
             metalRepairCost.SetActive(tankData.tankDestroyed);
             currencyRepairCost.SetActive(tankData.tankDestroyed);
-            metalRepairCost.GetComponentInChildren<TextMeshProUGUI>().text = repairCost.ToString();
-            currencyRepairCost.GetComponentInChildren<TextMeshProUGUI>().text = repairCurrency.ToString();
+            metalRepairCost.GetComponentInChildren<TextMeshProUGUI>().text = metalCost.ToString();
+            currencyRepairCost.GetComponentInChildren<TextMeshProUGUI>().text = currencyCost.ToString();
         }
     }
 

@@ -55,9 +55,9 @@ public class FullCardDisplay : MonoBehaviour
             if(tankData.items[i].itemID != "000000")
             {
                 Item.calculate_item_stat(ref tankCombatData, tankData.items[i]);
-                Color store = itemTypeColor[(int)ItemDictionary.curItemDictionary.find_item_by_ID(tankData.items[i].itemID).itemType];
-                store.a = 1;
-                itemIndicators[i].color = store;
+                Color itemColor = itemTypeColor[(int)ItemDictionary.curItemDictionary.find_item_by_ID(tankData.items[i].itemID).itemType];
+                itemColor.a = 1;
+                itemIndicators[i].color = itemColor;
                 itemIndicators[i].gameObject.SetActive(true);
             }
         }

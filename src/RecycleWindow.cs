@@ -44,25 +44,25 @@ public class RecycleWindow : CardManageWindow
 
     public void CardSetupCB(GameObject smallCard)
     {
-        SmallCardDisplay smallCardTmp = smallCard.GetComponent<SmallCardDisplay>();
+        SmallCardDisplay smallDisplay = smallCard.GetComponent<SmallCardDisplay>();
 
-        CardStorageEntry tmpStore = new CardStorageEntry
+        CardStorageEntry cardEntry = new CardStorageEntry
         {
-            i_cardRef = smallCardTmp.cardCtr,
-            tankData = UserData.tankList[smallCardTmp.cardCtr]
+            i_cardRef = smallDisplay.cardCtr,
+            tankData = UserData.tankList[smallDisplay.cardCtr]
         };
 
-        RecycleCard tmpRecycleCard = smallCard.GetComponent<RecycleCard>();
-        if (sellList.Contains(tmpStore.i_cardRef))
+        RecycleCard recycleCard = smallCard.GetComponent<RecycleCard>();
+        if (sellList.Contains(cardEntry.i_cardRef))
         {
-            tmpRecycleCard.cardSelected = true;
-            tmpRecycleCard.selectedIndicator.SetActive(true);
+            recycleCard.cardSelected = true;
+            recycleCard.selectedIndicator.SetActive(true);
         }
 
         //Disable button when unit is locked
-        smallCard.GetComponent<Button>().interactable = UserData.tankList[smallCardTmp.cardCtr].locked == false;
+        smallCard.GetComponent<Button>().interactable = UserData.tankList[smallDisplay.cardCtr].locked == false;
 
-        tmpRecycleCard.initialize_recycle_card(tmpStore, this);
+        recycleCard.initialize_recycle_card(cardEntry, this);
 
         smallCard.GetComponent<SmallCardButtonBehavior>().initialize_button_behavior(1);
     }
@@ -258,40 +258,40 @@ public class RecycleWindow : CardManageWindow
     public void sell_items()
     {
         int itemCount = UserData.item_count(0);
-        List<UserData.ItemData> tmpItemList = new List<UserData.ItemData>();
+        List<UserData.ItemData> keptItems = new List<UserData.ItemData>();
         for (int i = 0; i < itemCount; i++)
         {
             int alreadyListed = itemSellList.FindIndex(x => x.ItemType == 0 && x.ItemRef == i);
             if(alreadyListed < 0)
             {
-                tmpItemList.Add(UserData.fetch_item(0, i));
+                keptItems.Add(UserData.fetch_item(0, i));
             }
         }
-        UserData.paste_item_list(0, tmpItemList);
+        UserData.paste_item_list(0, keptItems);
 
         itemCount = UserData.item_count(1);
-        tmpItemList = new List<UserData.ItemData>();
+        keptItems = new List<UserData.ItemData>();
         for (int i = 0; i < itemCount; i++)
         {
             int alreadyListed = itemSellList.FindIndex(x => x.ItemType == 1 && x.ItemRef == i);
             if (alreadyListed < 0)
             {
-                tmpItemList.Add(UserData.fetch_item(1, i));
+                keptItems.Add(UserData.fetch_item(1, i));
             }
         }
-        UserData.paste_item_list(1, tmpItemList);
+        UserData.paste_item_list(1, keptItems);
 
         itemCount = UserData.item_count(2);
-        tmpItemList = new List<UserData.ItemData>();
+        keptItems = new List<UserData.ItemData>();
         for (int i = 0; i < itemCount; i++)
         {
             int alreadyListed = itemSellList.FindIndex(x => x.ItemType == 2 && x.ItemRef == i);
             if (alreadyListed < 0)
             {
-                tmpItemList.Add(UserData.fetch_item(2, i));
+                keptItems.Add(UserData.fetch_item(2, i));
             }
         }
-        UserData.paste_item_list(2, tmpItemList);
+        UserData.paste_item_list(2, keptItems);
 		
 		UserData.add_resource(UserData.ResourceType.Currency, currencyCount, true);
         display_item_list();

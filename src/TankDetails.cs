@@ -84,17 +84,17 @@ public class TankDetails : MonoBehaviour
     {
         if(deckRefSave >= 0)
         {
-            UserData.TankSaveData dataTr = UserData.generals[deckRefSave].equippedSaveData[cardRefSave];
-            dataTr.locked = !dataTr.locked;
-            UserData.generals[deckRefSave].equippedSaveData[cardRefSave] = dataTr;
-            tankSave = dataTr;
+            UserData.TankSaveData tankData = UserData.generals[deckRefSave].equippedSaveData[cardRefSave];
+            tankData.locked = !tankData.locked;
+            UserData.generals[deckRefSave].equippedSaveData[cardRefSave] = tankData;
+            tankSave = tankData;
         }
         else
         {
-            UserData.TankSaveData dataTr = UserData.tankList[cardRefSave];
-            dataTr.locked = !dataTr.locked;
-            UserData.tankList[cardRefSave] = dataTr;
-            tankSave = dataTr;
+            UserData.TankSaveData tankData = UserData.tankList[cardRefSave];
+            tankData.locked = !tankData.locked;
+            UserData.tankList[cardRefSave] = tankData;
+            tankSave = tankData;
         }
         assign_lock_color();
         AmazonCognitoServices.SavePlayerData(savePlayer:true);
@@ -137,13 +137,13 @@ public class TankDetails : MonoBehaviour
 
         UnitData.TankCombatData unitStats = UnitData.get_unit_combat_data(unitData, tankSave.level);
 
-        bool[] uniqueBool = new bool[13] { false, false, false, false, false, false, false, false, false, false, false, false, false };
+        bool[] statModified = new bool[13] { false, false, false, false, false, false, false, false, false, false, false, false, false };
 
         for (int i = 0; i < 3; i++)
         {
             if (tankSave.items[i].itemID != "000000")
             {
-                Item.calculate_item_stat(ref unitStats, tankSave.items[i], ref uniqueBool);
+                Item.calculate_item_stat(ref unitStats, tankSave.items[i], ref statModified);
             }
         }
 
@@ -175,31 +175,31 @@ public class TankDetails : MonoBehaviour
         tankCost.text = "Cost " + displayTank.myData.tankCost;
         //Update unit stats
         range.text = System.Math.Round(unitStats.range, 2).ToString();
-        set_color(range, uniqueBool[4]);
+        set_color(range, statModified[4]);
         speed.text = System.Math.Round(unitStats.moveSpeed, 2).ToString();
-        set_color(speed, uniqueBool[7]);
+        set_color(speed, statModified[7]);
         rotation.text = System.Math.Round(unitStats.turnSpeed, 2).ToString();
-        set_color(rotation, uniqueBool[8]);
+        set_color(rotation, statModified[8]);
         evasion.text = System.Math.Round(unitStats.evasion, 2).ToString() + "%";
-        set_color(evasion, uniqueBool[6]);
+        set_color(evasion, statModified[6]);
 
         hp.text = unitStats.hp.ToString();
-        set_color(hp, uniqueBool[0]);
+        set_color(hp, statModified[0]);
         damage.text = unitStats.damage.ToString();
-        set_color(damage, uniqueBool[1]);
+        set_color(damage, statModified[1]);
         fireRate.text = System.Math.Round((1f / unitStats.reloadTime), 2).ToString("F2");
-        set_color(fireRate, uniqueBool[2]);
+        set_color(fireRate, statModified[2]);
         armor.text = unitStats.armor.ToString();
-        set_color(armor, uniqueBool[5]);
+        set_color(armor, statModified[5]);
 
         accuracy.text = System.Math.Round(unitStats.accuracy, 2).ToString() + "%";
-        set_color(accuracy, uniqueBool[9]);
+        set_color(accuracy, statModified[9]);
         critRate.text = System.Math.Round(unitStats.critRate, 2).ToString() + "%";
-        set_color(critRate, uniqueBool[10]);
+        set_color(critRate, statModified[10]);
         critHit.text = System.Math.Round(unitStats.critHit, 2).ToString() + "%";
-        set_color(critHit, uniqueBool[11]);
+        set_color(critHit, statModified[11]);
         penetration.text = System.Math.Round(unitStats.armorPen, 2).ToString() + "%";
-        set_color(penetration, uniqueBool[12]);
+        set_color(penetration, statModified[12]);
 
         if(displayTank.myData.abilityData != null)
         {

@@ -318,18 +318,18 @@ public class UnitData : MonoBehaviour
             }
         }
 
-        var mList = new int[3];
+        var benchmarks = new int[3];
 
-        mList[0] = (int) (1f * combatData.hp * (1 + get_effective_armor(combatData)/100f) * (1 + combatData.evasion/100f));
+        benchmarks[0] = (int) (1f * combatData.hp * (1 + get_effective_armor(combatData)/100f) * (1 + combatData.evasion/100f));
 
         float accuracy = Mathf.Clamp(combatData.accuracy/100f, 0f, 1f);
 
-        mList[1] = (int) (1f / combatData.reloadTime * (combatData.damage * (1 - combatData.critRate/100f) + 
+        benchmarks[1] = (int) (1f / combatData.reloadTime * (combatData.damage * (1 - combatData.critRate/100f) + 
             combatData.damage * (1 + combatData.critHit/100f) * combatData.critRate/100f) * accuracy);
 
-        mList[2] = (int) ( (mList[1] + mList[0] * 0.02f ) * 0.3f 
+        benchmarks[2] = (int) ( (benchmarks[1] + benchmarks[0] * 0.02f ) * 0.3f 
             + Mathf.Pow((float) unitData.myData.rarity, 3f) );
 
-        return mList;
+        return benchmarks;
     }
 }
