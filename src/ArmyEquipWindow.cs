@@ -289,18 +289,18 @@ public class ArmyEquipWindow : CardManageWindow
     {
         UserData.GeneralData general = UserData.generals[0];
         general.level++;
-        if (general.level > 50)
+        if (general.level > GameData.MAXLEVEL)
         {
-            general.level = 50;
+            general.level = GameData.MAXLEVEL;
         }
         int length = general.equippedSaveData.Count;
         for (int i = 0; i < length; i++)
         {
             UserData.TankSaveData tank = general.equippedSaveData[i];
             tank.level++;
-            if (tank.level > 50)
+            if (tank.level > GameData.MAXLEVEL)
             {
-                tank.level = 50;
+                tank.level = GameData.MAXLEVEL;
             }
             general.equippedSaveData[i] = tank;
         }

@@ -35,7 +35,7 @@ public class EmblemUpgradeWindow : MonoBehaviour
 
     UserData.ItemData itemInfoRef;
 
-    public int[] successRates = new int[15];
+    public int[] successRates = new int[GameData.ITEM_UPGRADE_MAX];
 
     public void initialize(UserData.ItemData itemData, ItemPopup popupRefIn)
     {
@@ -115,7 +115,7 @@ public class EmblemUpgradeWindow : MonoBehaviour
     //Success/Failure test
     public void upgrade_attempt()
     {
-        if(itemInfoRef.itemRarity == 5 && itemInfoRef.upgradeCount == 15)
+        if(itemInfoRef.itemRarity == 5 && itemInfoRef.upgradeCount == GameData.ITEM_UPGRADE_MAX)
         {
             return;
         }

@@ -52,9 +52,9 @@ public class EquipPopupWindow : MonoBehaviour
     {
         UserData.TankSaveData TankData = UserData.generals[0].equippedSaveData[slot];
         TankData.level++;
-        if (TankData.level > 50)
+        if (TankData.level > GameData.MAXLEVEL)
         {
-            TankData.level = 50;
+            TankData.level = GameData.MAXLEVEL;
         }
         UserData.generals[0].equippedSaveData[slot] = TankData;
         initialize_pop_up(TankData, slot, 0);

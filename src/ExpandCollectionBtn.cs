@@ -29,7 +29,7 @@ public class ExpandCollectionBtn : MonoBehaviour
     {
         if (check_valid_cores())
         {
-            PopupManager.CurrentInstance.DisplayPopup("Do you want to expand your Reserves by " + 5.ToString() + " slots for <color=red>" + coreCost.ToString() + " Cores</color>? (Max limit is 150)", confirm_purchase);
+            PopupManager.CurrentInstance.DisplayPopup("Do you want to expand your Reserves by " + expandAmt.ToString() + " slots for <color=red>" + coreCost.ToString() + " Cores</color>? (Max limit is 150)", confirm_purchase);
         }
     }
 

@@ -27,7 +27,7 @@ public class RepairAllCardButton : MonoBehaviour {
         //Get Max Health of the tank
         BaseUnitStat.UnitStats curHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(tankSaveData.level);
         //We need to find max health of the tank we're trying to repairCost
-        BaseUnitStat.UnitStats maxHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(50);
+        BaseUnitStat.UnitStats maxHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(GameData.MAXLEVEL);
 
         //Adjust the repairCost based on the ratio of cur health to max health
         int finalRepairCost = (int)(((float)curHPScaling.hp / (float)maxHPScaling.hp) * tankUnitData.myData.repairCostMetal);
@@ -51,7 +51,7 @@ public class RepairAllCardButton : MonoBehaviour {
         //Get Max Health of the tank
         BaseUnitStat.UnitStats curHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(tankSaveData.level);
         //We need to find max health of the tank we're trying to repairCost
-        BaseUnitStat.UnitStats maxHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(50);
+        BaseUnitStat.UnitStats maxHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(GameData.MAXLEVEL);
 
         //Adjust the repairCost based on the ratio of cur health to max health
         int finalRepairCost = (int)(((float)curHPScaling.hp / (float)maxHPScaling.hp) * tankUnitData.myData.repairCostCredit);

@@ -158,7 +158,7 @@ public class TankDetails : MonoBehaviour
         {
             tankNormalName.text = string.Empty;
         }
-        upradeButton.interactable = tankSave.level < 50;
+        upradeButton.interactable = tankSave.level < GameData.MAXLEVEL;
         tankLevel.text = "Lv." + tankSave.level;
 
         //update tank rating
@@ -175,31 +175,31 @@ public class TankDetails : MonoBehaviour
         tankCost.text = "Cost " + displayTank.myData.tankCost;
         //Update unit stats
         range.text = System.Math.Round(unitStats.range, 2).ToString();
-        set_color(range, statModified[4]);
+        set_color(range, statModified[(int)TowerDetailPanel.StatType.RANGE]);
         speed.text = System.Math.Round(unitStats.moveSpeed, 2).ToString();
-        set_color(speed, statModified[7]);
+        set_color(speed, statModified[(int)TowerDetailPanel.StatType.MOBILITY]);
         rotation.text = System.Math.Round(unitStats.turnSpeed, 2).ToString();
-        set_color(rotation, statModified[8]);
+        set_color(rotation, statModified[(int)TowerDetailPanel.StatType.ROTATION_SPEED]);
         evasion.text = System.Math.Round(unitStats.evasion, 2).ToString() + "%";
-        set_color(evasion, statModified[6]);
+        set_color(evasion, statModified[(int)TowerDetailPanel.StatType.EVASION]);
 
         hp.text = unitStats.hp.ToString();
-        set_color(hp, statModified[0]);
+        set_color(hp, statModified[(int)TowerDetailPanel.StatType.HP]);
         damage.text = unitStats.damage.ToString();
-        set_color(damage, statModified[1]);
+        set_color(damage, statModified[(int)TowerDetailPanel.StatType.DAMAGE]);
         fireRate.text = System.Math.Round((1f / unitStats.reloadTime), 2).ToString("F2");
-        set_color(fireRate, statModified[2]);
+        set_color(fireRate, statModified[(int)TowerDetailPanel.StatType.ATK_SPD]);
         armor.text = unitStats.armor.ToString();
-        set_color(armor, statModified[5]);
+        set_color(armor, statModified[(int)TowerDetailPanel.StatType.ARMOR]);
 
         accuracy.text = System.Math.Round(unitStats.accuracy, 2).ToString() + "%";
-        set_color(accuracy, statModified[9]);
+        set_color(accuracy, statModified[(int)TowerDetailPanel.StatType.ACCURACY]);
         critRate.text = System.Math.Round(unitStats.critRate, 2).ToString() + "%";
-        set_color(critRate, statModified[10]);
+        set_color(critRate, statModified[(int)TowerDetailPanel.StatType.CRIT_RATE]);
         critHit.text = System.Math.Round(unitStats.critHit, 2).ToString() + "%";
-        set_color(critHit, statModified[11]);
+        set_color(critHit, statModified[(int)TowerDetailPanel.StatType.CRIT_DMG]);
         penetration.text = System.Math.Round(unitStats.armorPen, 2).ToString() + "%";
-        set_color(penetration, statModified[12]);
+        set_color(penetration, statModified[(int)TowerDetailPanel.StatType.PENETRATION]);
 
         if(displayTank.myData.abilityData != null)
         {
