@@ -35,7 +35,7 @@ public class EmblemUpgradeWindow : MonoBehaviour
 
     UserData.ItemData itemInfoRef;
 
-    public int[] successRates = new int[15];
+    public int[] successRates = new int[GameData.ITEM_UPGRADE_MAX];
 
     public void initialize(UserData.ItemData itemData, ItemPopup popupRefIn)
     {
@@ -97,11 +97,9 @@ public class EmblemUpgradeWindow : MonoBehaviour
 
     int get_upgrade_cost(UserData.ItemData data)
     {
-        int cost =  (int)(Mathf.Pow(data.upgradeCount, data.itemRarity/1.5f) 
+        return (int)(Mathf.Pow(data.upgradeCount, data.itemRarity/1.5f) 
             + Mathf.Pow(data.itemRarity * 2, 2)
             + Mathf.Pow(data.itemRarity, 2) * (data.upgradeCount + 20));
-
-        return cost;
     }
 
     int get_upgrade_chance(UserData.ItemData data)
@@ -117,7 +115,7 @@ public class EmblemUpgradeWindow : MonoBehaviour
     //Success/Failure test
     public void upgrade_attempt()
     {
-        if(itemInfoRef.itemRarity == 5 && itemInfoRef.upgradeCount == 15)
+        if(itemInfoRef.itemRarity == 5 && itemInfoRef.upgradeCount == GameData.ITEM_UPGRADE_MAX)
         {
             return;
         }

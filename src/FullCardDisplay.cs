@@ -55,9 +55,9 @@ public class FullCardDisplay : MonoBehaviour
             if(tankData.items[i].itemID != "000000")
             {
                 Item.calculate_item_stat(ref tankCombatData, tankData.items[i]);
-                Color store = itemTypeColor[(int)ItemDictionary.curItemDictionary.find_item_by_ID(tankData.items[i].itemID).itemType];
-                store.a = 1;
-                itemIndicators[i].color = store;
+                Color itemColor = itemTypeColor[(int)ItemDictionary.curItemDictionary.find_item_by_ID(tankData.items[i].itemID).itemType];
+                itemColor.a = 1;
+                itemIndicators[i].color = itemColor;
                 itemIndicators[i].gameObject.SetActive(true);
             }
         }
@@ -71,7 +71,6 @@ public class FullCardDisplay : MonoBehaviour
         unitCostTextDisplay.text = tankDataRef.myData.tankCost.ToString();
         levelDisplay.text = "Lv. " + tankData.level.ToString();
         unitRarityDisplay.sprite = unitRaritySprites[tankDataRef.myData.rarity - 1];
-        float armor = tankCombatData.armor;
         int[] values = UnitData.calculate_benchmark_stats(tankData);
         dur.text = values[0].ToString();
         dps.text = values[1].ToString();

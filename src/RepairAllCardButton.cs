@@ -27,7 +27,7 @@ public class RepairAllCardButton : MonoBehaviour {
         //Get Max Health of the tank
         BaseUnitStat.UnitStats curHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(tankSaveData.level);
         //We need to find max health of the tank we're trying to repairCost
-        BaseUnitStat.UnitStats maxHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(50);
+        BaseUnitStat.UnitStats maxHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(GameData.MAXLEVEL);
 
         //Adjust the repairCost based on the ratio of cur health to max health
         int finalRepairCost = (int)(((float)curHPScaling.hp / (float)maxHPScaling.hp) * tankUnitData.myData.repairCostMetal);
@@ -38,7 +38,7 @@ public class RepairAllCardButton : MonoBehaviour {
 
         //now we have a ratio value that's based on time remaining in repair. Tanks repair on a 10 minute (600 seconds) timer.
         //Integer Division Precaution - We don't really need to become exact.
-        return (int)(finalRepairCost * repairTimeRemaining.TotalSeconds/(double)600.0);
+        return (int)(finalRepairCost * repairTimeRemaining.TotalSeconds/600.0);
     }
 
     public static int get_repair_currency_cost(UnitData tankUnitData, UserData.TankSaveData tankSaveData)
@@ -51,7 +51,7 @@ public class RepairAllCardButton : MonoBehaviour {
         //Get Max Health of the tank
         BaseUnitStat.UnitStats curHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(tankSaveData.level);
         //We need to find max health of the tank we're trying to repairCost
-        BaseUnitStat.UnitStats maxHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(50);
+        BaseUnitStat.UnitStats maxHPScaling = tankUnitData.myData.unitScalingStat.get_scale_stat(GameData.MAXLEVEL);
 
         //Adjust the repairCost based on the ratio of cur health to max health
         int finalRepairCost = (int)(((float)curHPScaling.hp / (float)maxHPScaling.hp) * tankUnitData.myData.repairCostCredit);
@@ -62,7 +62,7 @@ public class RepairAllCardButton : MonoBehaviour {
 
         //now we have a ratio value that's based on time remaining in repair. Tanks repair on a 10 minute (600 seconds) timer.
         //Integer Division Precaution - We don't really need to become exact.
-        return (int)(finalRepairCost * repairTimeRemaining.TotalSeconds / (double)600.0);
+        return (int)(finalRepairCost * repairTimeRemaining.TotalSeconds / 600.0);
     }
 
     public void repair_all_card()
