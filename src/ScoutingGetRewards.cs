@@ -103,7 +103,7 @@ public class ScoutingGetRewards : MonoBehaviour
         victoryJingle.Play();
 
         //Spawn some sparkles around the portrait image
-        GameObject portraitStars = Instantiate(portraitParticles) as GameObject;
+        GameObject portraitStars = Instantiate(portraitParticles);
         portraitStars.transform.position = portraitSlider.transform.position;
 
         //Start sliding the items in one at a time
@@ -127,7 +127,7 @@ public class ScoutingGetRewards : MonoBehaviour
             itemObj[i].GetComponent<Image>().sprite = scoutInfo.itemsFoundList[i];
             itemObj[i].start_pop(itemObj[i].gameObject, itemObj[i].transform.localScale, 1.1f, .3f);
             //Display found item particle
-            GameObject itemFlash = Instantiate(itemParticles) as GameObject;
+            GameObject itemFlash = Instantiate(itemParticles);
             itemFlash.transform.position = itemObj[i].transform.position;
             itemImpact.Play();
             yield return new WaitForSeconds(.3f);

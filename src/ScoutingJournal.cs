@@ -76,7 +76,7 @@ public class ScoutingJournal : MonoBehaviour
 
         //Set up the tank model
         UnitData tankData = UnitDictionary.unitDictionaryRef.get_unit_data(source.tankID);
-        GameObject tankModel = Instantiate(tankData.get_unit_skin(0)) as GameObject;
+        GameObject tankModel = Instantiate(tankData.get_unit_skin(0));
         tankModel.transform.SetParent(modelParent.transform, false);
         tankModel.transform.position = modelParent.transform.position;
         tankModel.transform.rotation = new Quaternion(0, 0, 0, 0);
@@ -166,7 +166,7 @@ public class ScoutingJournal : MonoBehaviour
     {
         check_journals();
 
-        GameObject newEntry = Instantiate(journalEntryPrefab) as GameObject;
+        GameObject newEntry = Instantiate(journalEntryPrefab);
 
         //Add timestamp
         newEntry.GetComponent<TextMeshProUGUI>().text = "<color=#FBB03B>" + string.Format("{0:dd\\:hh\\:mm}", newEvent.timeStamp) + "</color> - " + newEvent.content.text;

@@ -40,7 +40,7 @@ public class ScoutingSystem : MonoBehaviour {
                 UserData.scoutingList[i].state = (int)GameData.ScoutingState.AVAILABLE;
             }
 
-            GameObject newCard = Instantiate(scoutPrefab) as GameObject;
+            GameObject newCard = Instantiate(scoutPrefab);
 
             //Set the parent of the new card object and a few other nice details
             newCard.transform.SetParent(scoutPrefabParent.transform);

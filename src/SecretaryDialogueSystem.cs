@@ -67,7 +67,7 @@ public class SecretaryDialogueSystem : MonoBehaviour {
 			boxController = GetComponent<RectTransform> ();
 		}
 
-		GameObject curText = (GameObject)Instantiate (textBoxPrefab, textGenPos.position, Quaternion.identity);
+		GameObject curText = Instantiate (textBoxPrefab, textGenPos.position, Quaternion.identity);
 		curText.GetComponent<Text> ().text = textToAdd;
 
 		curText.GetComponent<SecretaryTextMessage> ().dialogueSystem = this;

@@ -48,7 +48,7 @@ public class TransitionDoors : MonoBehaviour {
 		
 		closed = true;
 		foreach(GameObject spark in sparkEffects){
-			GameObject effect = (GameObject)Instantiate(spark, spark.transform.position, spark.transform.rotation);
+			GameObject effect = Instantiate(spark, spark.transform.position, spark.transform.rotation);
 			effect.SetActive(true);
 			spark.transform.localScale = new Vector3(1,1,1);
 		}
