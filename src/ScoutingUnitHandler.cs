@@ -215,8 +215,6 @@ public class ScoutingUnitHandler : MonoBehaviour {
 
 			dps.text = benchmarkStats [1].ToString();
 
-			float curDurPercentage = (float)currentDur / (float)totalDur;
-
 
 			if (state >= 3) {
 				slotSelectionBtn.interactable = true;
@@ -404,8 +402,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 			if (itemFound != null) {
 				itemCtr++;
 				UserData.add_item (UserData.create_new_item (itemFound));
-				Sprite curSprite = itemFound.itemSprite;
-				itemsFoundList.Add (curSprite);
+				itemsFoundList.Add (itemFound.itemSprite);
 			}
 			else {
 				if (UserData.add_tank_to_collection (UserData.create_new_tank (dropID, 1), true))
@@ -414,8 +411,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 				}
 
 				UnitData data = UnitDictionary.unitDictionaryRef.get_unit_data (dropID);
-				Sprite curSprite = data.TankFaceSprite;
-				itemsFoundList.Add (curSprite);
+				itemsFoundList.Add (data.TankFaceSprite);
 			}
 		}
 
