@@ -13,7 +13,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 	[HideInInspector]
 	public ScoutingSystem scoutingSystemRef;
 
-	private int state = 0;
+	private int state = (int)GameData.ScoutingState.NONE;
 	[Tooltip ("Initialize by instantiator")]
 	private UIScreenSwapper screenSwapper;
 
@@ -169,26 +169,26 @@ public class ScoutingUnitHandler : MonoBehaviour {
         state = UserData.scoutingList[scoutSlot].state;
         #region Display Toggling
 
-        smallCard.SetActive(state > 1);  //0 = locked, 1 = empty, 2 = loaded
-        scoutDetails.SetActive(state > 1);
-        selectTankText.gameObject.SetActive(state < 2);
+        smallCard.SetActive(state > (int)GameData.ScoutingState.AVAILABLE);  //0 = locked, 1 = empty, 2 = loaded
+        scoutDetails.SetActive(state > (int)GameData.ScoutingState.AVAILABLE);
+        selectTankText.gameObject.SetActive(state < (int)GameData.ScoutingState.CONFIRMED);
 
-        emptyPortraitSelection.interactable = state == 1;
-        timeSpanDisplay.gameObject.SetActive(state != 2);
+        emptyPortraitSelection.interactable = state == (int)GameData.ScoutingState.AVAILABLE;
+        timeSpanDisplay.gameObject.SetActive(state != (int)GameData.ScoutingState.CONFIRMED);
 
         #endregion
 
-        if (state == 0){
+        if (state == (int)GameData.ScoutingState.NONE){
 			selectTankText.text = "Scouting Slot Locked";
 			unlockSlotButton.gameObject.SetActive(true);
 			unlockCost = assign_unlock_cost (scoutSlot);
 			unlockCostText.text = unlockCost.ToString();
 		}
-		else if (state == 1){
+		else if (state == (int)GameData.ScoutingState.AVAILABLE){
 			selectTankText.text = "Select a Unit for Scouting";
 			unlockSlotButton.gameObject.SetActive(false);
 		}
-		if (state >= 2)
+		if (state >= (int)GameData.ScoutingState.CONFIRMED)
 		{
 			tempSaveData = tankData;
 			description.text = "Ready to Scout";
@@ -216,15 +216,15 @@ public class ScoutingUnitHandler : MonoBehaviour {
 			dps.text = benchmarkStats [1].ToString();
 
 
-			if (state >= 3) {
+			if (state >= (int)GameData.ScoutingState.DEPLOYED) {
 				slotSelectionBtn.interactable = true;
 				minutesSinceDeploy = (int)get_time_deployed ().TotalMinutes;
 				minuteCounter = minutesSinceDeploy;
-				if (state == 4 || state == 5) {
+				if (state == (int)GameData.ScoutingState.RETURNING || state == (int)GameData.ScoutingState.RETURNED) {
 					returnTime = CustomTimer.convert_to_system_struct(UserData.scoutingList [scoutSlot].dateReturn);
 					minutesToReturn = (int)(returnTime - CustomTimer.convert_to_system_struct (UserData.scoutingList [scoutSlot].dateDeployed)).TotalMinutes;
 				}
-				if (state == 5) {
+				if (state == (int)GameData.ScoutingState.RETURNED) {
 					description.text = "Scouting Done";
 				}
 				create_events (UserData.scoutingList [scoutSlot].dateDeployed);
@@ -238,13 +238,13 @@ public class ScoutingUnitHandler : MonoBehaviour {
 	public void unlock_scouting_slot(){
 		unlockSlotWarning.GetComponent<TargetScaleModifier> ().toggle_popup ();
 		UserData.add_resource (UserData.ResourceType.Currency, -unlockCost);
-		UserData.scoutingList [scoutSlot].state = 1;
+		UserData.scoutingList [scoutSlot].state = (int)GameData.ScoutingState.AVAILABLE;
 		initialize_unit_card (scoutingSystemRef, scoutSlot, UserData.scoutingList [scoutSlot].tankData);
 		AmazonCognitoServices.SavePlayerData();
 	}
 
 	public void select_scout_from_tanklist(){
-		if (state == 1 && !scoutingSystemRef.tankSelect.initialized) {
+		if (state == (int)GameData.ScoutingState.AVAILABLE && !scoutingSystemRef.tankSelect.initialized) {
 			scoutingSystemRef.tankSelect.initialize_screen (this);
 			ScoutingSystem.SCOUT_CURRENTSLOT = scoutSlot;
 		}
@@ -256,8 +256,8 @@ public class ScoutingUnitHandler : MonoBehaviour {
 			ScoutingSystem.SCOUT_CURRENTSLOT = scoutSlot;
 			ScoutingSystem.SCOUT_CURRENTSLOT = scoutSlot;
 
-			scoutingSystemRef.scoutingJournal.gameObject.SetActive(state >= 3);
-			scoutingSystemRef.scoutingJournal.gameObject.SetActive(state >= 3);
+			scoutingSystemRef.scoutingJournal.gameObject.SetActive(state >= (int)GameData.ScoutingState.DEPLOYED);
+			scoutingSystemRef.scoutingJournal.gameObject.SetActive(state >= (int)GameData.ScoutingState.DEPLOYED);
             scoutingSystemRef.scoutingDescription.SetActive(false);
             scoutingSystemRef.scoutingDescription.SetActive(false);
 
@@ -268,21 +268,21 @@ public class ScoutingUnitHandler : MonoBehaviour {
     
     private void assign_button_status (){
 		switch (state) {
-		case 2://Normal, tank loaded, ready to deploy
+		case (int)GameData.ScoutingState.CONFIRMED://Normal, tank loaded, ready to deploy
 			deployButton.gameObject.GetComponentInChildren<TextMeshProUGUI>().text = "Deploy";
 			break;
-		case 3://is deployed, is scouting
+		case (int)GameData.ScoutingState.DEPLOYED://is deployed, is scouting
 			deployButton.gameObject.GetComponentInChildren<TextMeshProUGUI>().text = "Retrieve";
 			break;
-		case 4://is retrieving
+		case (int)GameData.ScoutingState.RETURNING://is retrieving
 			deployButton.gameObject.GetComponentInChildren<TextMeshProUGUI>().text = "Returning";
 			deployButton.interactable = false;
 			break;
-		case 5: // has been retrieved
+		case (int)GameData.ScoutingState.RETURNED: // has been retrieved
 			deployButton.gameObject.GetComponentInChildren<TextMeshProUGUI>().text = "Get";
 			deployButton.interactable = true;
 			break;
-		case 6: // has died
+		case (int)GameData.ScoutingState.DIED: // has died
 			deployButton.gameObject.GetComponentInChildren<TextMeshProUGUI>().text = "Rescue";
 			break;
 		default:
@@ -292,13 +292,13 @@ public class ScoutingUnitHandler : MonoBehaviour {
 	}
 
 	public void handle_deploy_button(){
-		if (state == 2) {
+		if (state == (int)GameData.ScoutingState.CONFIRMED) {
 			deployWindow.GetComponent<TargetScaleModifier> ().toggle_popup ();
-		} else if (state == 3) {
+		} else if (state == (int)GameData.ScoutingState.DEPLOYED) {
 			retrieveWindow.GetComponent<TargetScaleModifier> ().toggle_popup ();
-		} else if (state == 5) {
+		} else if (state == (int)GameData.ScoutingState.RETURNED) {
 			get_rewards ();
-		} else if (state == 6) {
+		} else if (state == (int)GameData.ScoutingState.DIED) {
 			
 			coinCost = (int)(TimeSpan.FromMinutes (minutesToDeath).TotalHours * 100);
 			reviveCostText.text = coinCost.ToString ();
@@ -314,9 +314,9 @@ public class ScoutingUnitHandler : MonoBehaviour {
 		//slot is free
 		scoutingSystemRef.tankSelect.deactivate_screen ();
 		//meaning the ID selected is the same as the tank slot and tank save data matches
-		if (UserData.scoutingList [scoutSlot].state != 3 && tempSaveData.tankID == UserData.tankList[cardCtr].tankID)
+		if (UserData.scoutingList [scoutSlot].state != (int)GameData.ScoutingState.DEPLOYED && tempSaveData.tankID == UserData.tankList[cardCtr].tankID)
         {
-            UserData.scoutingList[scoutSlot].state = 3;
+            UserData.scoutingList[scoutSlot].state = (int)GameData.ScoutingState.DEPLOYED;
             UserData.scoutingList[scoutSlot].tankData = tempSaveData;
             UserData.scoutingList[scoutSlot].dateDeployed = CustomTimer.convert_to_my_structure(CustomTimeManager.CurInstance.GetUTCTime ()); 
 
@@ -361,7 +361,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 		UserData.scoutingList [scoutSlot].dateReturn = CustomTimer.convert_to_my_structure (returnTime);
 		minutesToReturn = (int)(returnTime - CustomTimer.convert_to_system_struct (UserData.scoutingList [scoutSlot].dateDeployed)).TotalMinutes;
 
-		update_state (4);
+		update_state ((int)GameData.ScoutingState.RETURNING);
 		assign_button_status ();
 		AmazonCognitoServices.SavePlayerData();
 	}
@@ -425,7 +425,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 		scoutingSystemRef.scoutingRewards.initialize (this);
 
 		UserData.scoutingList [scoutSlot] = new UserData.ScoutSaveData ();
-		update_state (1);
+		update_state ((int)GameData.ScoutingState.AVAILABLE);
 		initialize_unit_card (scoutingSystemRef, scoutSlot, UserData.scoutingList[scoutSlot].tankData);
 		displayList.Clear ();
 		scoutingSystemRef.scoutingJournal.gameObject.SetActive(false);
@@ -491,8 +491,8 @@ public class ScoutingUnitHandler : MonoBehaviour {
 		} else if (totalDamageTaken >= totalDur) {
 			minutesToDeath = minuteCount;
 			minutesToReturn = (int)(minutesToDeath * 0.2f);
-			if (state == 3) {
-				update_state (6);
+			if (state == (int)GameData.ScoutingState.DEPLOYED) {
+				update_state ((int)GameData.ScoutingState.DIED);
 			}
 		}
 		return new JournalEntry (curEvent, TimeSpan.FromMinutes(minuteCount));
@@ -548,7 +548,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 			}
 		}
 		update_damage ();
-		if (state == 5) {
+		if (state == (int)GameData.ScoutingState.RETURNED) {
 			add_journal_entry (return_event ());
 		}
 
@@ -563,8 +563,8 @@ public class ScoutingUnitHandler : MonoBehaviour {
 			TimeSpan timeToDeath = TimeSpan.FromMinutes (minutesToDeath);
 			timeSpanDisplay.update_time (timeToDeath);
 			//change state and need to update
-			if (state == 3) {
-				update_state (6);
+			if (state == (int)GameData.ScoutingState.DEPLOYED) {
+				update_state ((int)GameData.ScoutingState.DIED);
 			}
 		}
 		update_durability_text ();
@@ -593,12 +593,12 @@ public class ScoutingUnitHandler : MonoBehaviour {
 	}
 
 	void Update () {
-		if (state == 0) {
+		if (state == (int)GameData.ScoutingState.NONE) {
 			unlockSlotButton.interactable = UserData.currency.curResourceCount >= unlockCost;
 		}
 
 		//begin update state machine
-		if (state == 3) {
+		if (state == (int)GameData.ScoutingState.DEPLOYED) {
 			description.text = "Time Deployed:";
 			timeSpanDisplay.update_time (get_time_deployed());
 			if (minutesSinceDeploy > minuteCounter) {
@@ -613,7 +613,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 				update_damage();
 			}
 		}
-		if (state == 4) {
+		if (state == (int)GameData.ScoutingState.RETURNING) {
 			description.text = "Arrival Time:";
 			timeSpanDisplay.update_time (CustomTimer.convert_to_system_struct(UserData.scoutingList [scoutSlot].dateReturn) - CustomTimeManager.CurInstance.GetUTCTime ());
 			//events go on until the scout is back, as create_events rolls them
@@ -626,7 +626,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
 				update_damage ();
 			}
 			if (DateTime.Compare (CustomTimeManager.CurInstance.GetUTCTime (), returnTime) > 0) {
-				update_state (5);
+				update_state ((int)GameData.ScoutingState.RETURNED);
 
 				JournalEntry newEvent = return_event ();
 				if (ScoutingSystem.SCOUT_CURRENTSLOT == scoutSlot) {
@@ -638,7 +638,7 @@ public class ScoutingUnitHandler : MonoBehaviour {
                 AmazonCognitoServices.SavePlayerData();
 			}
 		}
-		if(state == 5) {
+		if(state == (int)GameData.ScoutingState.RETURNED) {
 			description.text = "Returned!";
 			timeSpanDisplay.gameObject.SetActive(false);
 			assign_button_status ();
