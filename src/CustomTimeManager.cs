@@ -44,7 +44,7 @@ public class CustomTimeManager {
     }
 
     //Parses the server's time, yyyy-MM-ddTHH:mm:ss (UTC), as a UTC DateTime.
-    public static DateTime ParseISO1806Time(string rawTime)
+    public static DateTime ParseISO8601Time(string rawTime)
     {
         return DateTime.ParseExact(rawTime.Trim(), new string[] { "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ssK", "yyyy-MM-ddTHH:mm:ss.FFFFFFFK" },
             CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);

@@ -15,7 +15,7 @@ public class TimeTester : MonoBehaviour {
         ArmorBlitzServerServicesClient client = new ArmorBlitzServerServicesClient(new BasicHttpBinding(), new EndpointAddress(liveBuildURL));
         string rawTime = client.LogInUser("Test", System.DateTime.UtcNow);
         UnityEngine.Debug.Log("Returned raw time string: " + rawTime);
-        System.DateTime serverTime = CustomTimeManager.ParseISO1806Time(client.LogInUser(UserData.userEmail, System.DateTime.UtcNow));
+        System.DateTime serverTime = CustomTimeManager.ParseISO8601Time(client.LogInUser(UserData.userEmail, System.DateTime.UtcNow));
         UnityEngine.Debug.Log("Parsed server time: " + serverTime.ToString("yyyy-MM-ddTHH:mm:ss"));
 
         UnityEngine.Debug.Log("Current local UTC time: " + returnTime());

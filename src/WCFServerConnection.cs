@@ -110,7 +110,7 @@ public static class WCFServerConnection {
                 string serverTime = client.LogInUser(userEmail, DateTime.UtcNow);
                 client.Close();
 
-                CustomTimeManager.CurInstance.SetServerTime(CustomTimeManager.ParseISO1806Time(serverTime));
+                CustomTimeManager.CurInstance.SetServerTime(CustomTimeManager.ParseISO8601Time(serverTime));
                 UserData.loggedIn = true;
             }
             catch (Exception e)

@@ -202,9 +202,9 @@ public class ServerTests : IDisposable
 public class TimeTests
 {
     [Fact]
-    public void ParseISO1806TimeReadsTheServersUtcTime()
+    public void ParseISO8601TimeReadsTheServersUtcTime()
     {
-        DateTime parsed = CustomTimeManager.ParseISO1806Time("2026-08-01T13:45:30");
+        DateTime parsed = CustomTimeManager.ParseISO8601Time("2026-08-01T13:45:30");
 
         Assert.Equal(new DateTime(2026, 8, 1, 13, 45, 30, DateTimeKind.Utc), parsed);
         Assert.Equal(DateTimeKind.Utc, parsed.Kind);

@@ -148,7 +148,7 @@ public class ToolTests : IDisposable
         DevTools.LoadScene("TimeTester");
 
         string parsed = Debug.Lines.Find(l => l.StartsWith("Parsed server time: "));
-        DateTime serverTime = CustomTimeManager.ParseISO1806Time(parsed.Substring("Parsed server time: ".Length));
+        DateTime serverTime = CustomTimeManager.ParseISO8601Time(parsed.Substring("Parsed server time: ".Length));
         Assert.InRange(serverTime, before, DateTime.UtcNow.AddSeconds(1));
         Assert.Empty(GameErrors.Now);
     }
