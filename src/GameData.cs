@@ -105,8 +105,8 @@ public class GameData
         return returnVal;
     }
 
-    public static float get_actual_dis(GameObject obj1, GameObject obj2){
-        return (obj1.transform.position - obj2.transform.position).magnitude - obj1.GetComponent<CharacterController>().radius*0.75f;
+    public static float get_actual_dis(GameObject unitObj, GameObject otherObj){
+        return (unitObj.transform.position - otherObj.transform.position).magnitude - unitObj.GetComponent<CharacterController>().radius*0.75f;
     }
 
     public static bool unlockAllTiles = false;

@@ -105,11 +105,11 @@ public class MainNetworkManager : MonoBehaviour {
 
     public void SendNetworkRequest(ServerRequestData request)
     {
-        int ret = networkHandleList.FindIndex(x => x.networkID == request.GetRequestID());
+        int handlerIndex = networkHandleList.FindIndex(x => x.networkID == request.GetRequestID());
 
         request.SetData("userID", UserData.userEmail);
 
-        networkHandleList[ret].AddNetworkRequest(request);
+        networkHandleList[handlerIndex].AddNetworkRequest(request);
     }
 
     public bool CheckActiveRequest()

@@ -214,10 +214,10 @@ public class UserData
 
     public static ItemData convert_different_item(ItemData itemData)
     {
-        Item reqTier = ItemDictionary.curItemDictionary.find_item_by_ID(itemData.itemID);
-        itemData.itemID = reqTier.itemName; //this is temporary fix since wcf will convert id to item name
+        Item foundItem = ItemDictionary.curItemDictionary.find_item_by_ID(itemData.itemID);
+        itemData.itemID = foundItem.itemName; //this is temporary fix since wcf will convert id to item name
         itemData.upgradeCount = 0;
-        itemData.itemRarity = reqTier.itemTier;
+        itemData.itemRarity = foundItem.itemTier;
         return itemData;
     }
 
@@ -886,11 +886,11 @@ public class UserData
         {
             using(var reader = System.IO.File.OpenText(path))
             {
-                int itemSlotRef = 0;
+                int lineCount = 0;
                 string textHolder = reader.ReadLine();
 
                 //Read In Basic Settings e.g. #SETTINGS ... #
-                while(textHolder != "#" && textHolder != string.Empty && itemSlotRef < 20)
+                while(textHolder != "#" && textHolder != string.Empty && lineCount < 20)
                 {//while not at the end "#" 
 
                     //Read In settings
@@ -919,29 +919,29 @@ public class UserData
                         else UserData.enableBarView = false;
                     }
 
-                    itemSlotRef++;
+                    lineCount++;
                     textHolder = reader.ReadLine();
                 }
             }
         }
         else //Create new if file does not exist
         {
-            using(var reader = System.IO.File.CreateText(path))
+            using(var writer = System.IO.File.CreateText(path))
             {
-                reader.WriteLine("#DETAILEDDATA");
-                reader.WriteLine("true");
+                writer.WriteLine("#DETAILEDDATA");
+                writer.WriteLine("true");
                 UserData.detailedData = true;
 
-                reader.WriteLine("#CLICKDROP");
-                reader.WriteLine("false");
+                writer.WriteLine("#CLICKDROP");
+                writer.WriteLine("false");
 
-                reader.WriteLine("#DEVELOPER");
-                reader.WriteLine("false");
+                writer.WriteLine("#DEVELOPER");
+                writer.WriteLine("false");
 
-                reader.WriteLine("#BARVIEW");
-                reader.WriteLine("false");
+                writer.WriteLine("#BARVIEW");
+                writer.WriteLine("false");
 
-                reader.WriteLine("#"); //ending
+                writer.WriteLine("#"); //ending
                 UserData.clickDropEnabled = false; //default value
             }
         }
@@ -2090,7 +2090,7 @@ public class UserData
 
         //offItems new list, snt changes are not saved well, only used new refs
         sendVal["offItemCount"] = offensiveItems.Count.ToString();
-        int numOfMItem = offensiveItems.Count;
+        int itemCount = offensiveItems.Count;
 
         for(int i = 0; i < offensiveItems.Count; i++)
         {
@@ -2107,9 +2107,9 @@ public class UserData
 
         //defItems temp fix
         sendVal["defItemCount"] = defensiveItems.Count.ToString();
-        numOfMItem = defensiveItems.Count;
+        itemCount = defensiveItems.Count;
 
-        for(int i = 0; i < numOfMItem; i++)
+        for(int i = 0; i < itemCount; i++)
         {
             sendVal["defensiveItems2.0"][-1]["itemID"] = defensiveItems[i].itemID;
             sendVal["defensiveItems2.0"][i]["itemRarity"] = defensiveItems[i].itemRarity.ToString();
@@ -2123,9 +2123,9 @@ public class UserData
         }
 
         sendVal["mobItemCount"] = mobilityItems.Count.ToString();
-        numOfMItem = mobilityItems.Count;
+        itemCount = mobilityItems.Count;
 
-        for(int i = 0; i < numOfMItem; i++)
+        for(int i = 0; i < itemCount; i++)
         {
             sendVal["mobilityItems2.0"][-1]["itemID"] = mobilityItems[i].itemID;
             sendVal["mobilityItems2.0"][i]["itemRarity"] = mobilityItems[i].itemRarity.ToString();
