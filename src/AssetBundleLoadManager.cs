@@ -46,8 +46,7 @@ public class AssetBundleLoadManager : MonoBehaviour{
         }
         if (bundle != null)
         {
-            UnityEngine.Object assetObj = bundle.LoadAsset(objName, typeof(GameObject));
-            return assetObj;
+            return bundle.LoadAsset(objName, typeof(GameObject));
         }
         return null;
 	}
@@ -71,8 +70,7 @@ public class AssetBundleLoadManager : MonoBehaviour{
             assetBundleDictionary[bundleName.ToLower()] = loadedBundle;
         }
         AssetBundle bundle = assetBundleDictionary[bundleName.ToLower()];
-        Sprite spriteObj = bundle.LoadAsset<Sprite>(objName);
-		return spriteObj;
+		return bundle.LoadAsset<Sprite>(objName);
 	}
 	public void unload_combat_object(){
 		if(combatBundleObj!=null){
@@ -87,8 +85,7 @@ public class AssetBundleLoadManager : MonoBehaviour{
             combatBundleObj = AssetBundle.LoadFromFile(Application.persistentDataPath+"/files/"+bundleName);
 			combatObjName=bundleName;
 		}
-		UnityEngine.Object loadedObject=combatBundleObj.LoadAsset(objName, typeof(GameObject));
-        return loadedObject;
+        return combatBundleObj.LoadAsset(objName, typeof(GameObject));
 	}
 	public UnityEngine.Object[] load_resource_obj_batch(string bundleName, string editorPath, string[] nameBatch){
         AssetBundle loadedBundle = AssetBundle.LoadFromFile(Application.dataPath + "/PC AssetBundles/" + bundleName);

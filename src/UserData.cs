@@ -1001,7 +1001,7 @@ public class UserData
         {
             saveFileNode["Scouting"][-1]["State"] = scoutingList[i].state.ToString();
 
-            if(scoutingList[i].state > 2)
+            if(scoutingList[i].state > (int)GameData.ScoutingState.CONFIRMED)
             {
                 saveFileNode["Scouting"][i]["tankID"] = scoutingList[i].tankData.tankID;
                 saveFileNode["Scouting"][i]["level"] = scoutingList[i].tankData.level.ToString();
@@ -1077,7 +1077,7 @@ public class UserData
             {
                 scoutingList[i].state = inputNode["Scouting"][i]["State"].AsInt;
 
-                if(scoutingList[i].state > 2)
+                if(scoutingList[i].state > (int)GameData.ScoutingState.CONFIRMED)
                 {
                     scoutingList[i].tankData.tankID = inputNode["Scouting"][i]["tankID"];
                     scoutingList[i].tankData.level = inputNode["Scouting"][i]["level"].AsInt;
@@ -2161,9 +2161,9 @@ public class UserData
         if(!validationMode)
         {
             //save local file
-            sendVal["curSessionTimeH"] = ((int)(CustomTimeManager.CurInstance.GetUTCTime() - AmazonCognitoServices.curTime).Hours).ToString();
-            sendVal["curSessionTimeM"] = ((int)(CustomTimeManager.CurInstance.GetUTCTime() - AmazonCognitoServices.curTime).Minutes).ToString();
-            sendVal["curSessionTimeS"] = ((int)(CustomTimeManager.CurInstance.GetUTCTime() - AmazonCognitoServices.curTime).Seconds).ToString();
+            sendVal["curSessionTimeH"] = (CustomTimeManager.CurInstance.GetUTCTime() - AmazonCognitoServices.curTime).Hours.ToString();
+            sendVal["curSessionTimeM"] = (CustomTimeManager.CurInstance.GetUTCTime() - AmazonCognitoServices.curTime).Minutes.ToString();
+            sendVal["curSessionTimeS"] = (CustomTimeManager.CurInstance.GetUTCTime() - AmazonCognitoServices.curTime).Seconds.ToString();
             File.WriteAllText(Application.persistentDataPath + "/TempData.txt", sendVal.ToString());
         }
 
