@@ -3,8 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
-//Stands in for the game's missing AmazonCognitoServices, written from its callers:
-//the player's sign-in (cloud identity) and the save of the player's data to the game server.
+//The player's sign-in (cloud identity) and the save of the player's data to the game server.
 public class AmazonCognitoServices : MonoBehaviour {
 
     //Free packs, repairs, research and friend battles for the developers: stays false.

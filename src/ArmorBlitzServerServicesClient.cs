@@ -3,7 +3,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml;
 
-//Stands in for the game's missing generated WCF proxy of IArmorBlitzServerServices.
+//The WCF client (proxy) of IArmorBlitzServerServices.
 public class ArmorBlitzServerServicesClient : ClientBase<IArmorBlitzServerServices>, IArmorBlitzServerServices {
 
     public ArmorBlitzServerServicesClient(Binding binding, EndpointAddress remoteAddress) : base(allow_large_messages(binding), remoteAddress)

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Globalization;
 
-//Stands in for the game's missing CustomTimeManager, written from its callers.
 //The game's clock: UTC corrected by the server. Once the server's time is known (LogInUser's answer),
 //GetUTCTime is that time plus the time passed since; before that it is the device's UTC time.
 public class CustomTimeManager {

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 
-//Stands in for the game's missing CustomTimer, written from its callers.
 //A start/end pair of UTC times kept both as the save file's six-field structure and as DateTime.
 //"Now" is always CustomTimeManager's server-corrected UTC time.
 public class CustomTimer {

@@ -1,7 +1,7 @@
 using System;
 using System.ServiceModel;
 
-//Stands in for the game's missing WCF service contract (generated with its proxy, ArmorBlitzServerServicesClient).
+//The game server's WCF service contract (its proxy: ArmorBlitzServerServicesClient).
 //SOAP 1.1 actions: http://tempuri.org/IArmorBlitzServerServices/<Operation>.
 [ServiceContract(Namespace = "http://tempuri.org/")]
 public interface IArmorBlitzServerServices {

@@ -2,7 +2,6 @@ using System;
 using System.Net.Sockets;
 using System.Threading;
 
-//Stands in for the game's missing RequestServerAcc, written from its caller (ConnectToServer).
 //Tests a TCP connection to the server on a worker thread; ConnectToServer polls the flags each frame.
 public class RequestServerAcc {
 

@@ -3,7 +3,6 @@ using System.ServiceModel;
 using System.Threading;
 using UnityEngine;
 
-//Stands in for the game's missing WCFServerConnection, written from its callers.
 //The game's own operations on the game server. The server's address comes from a setting (InitializeServerEP).
 //Each operation resets its flag or result at once, then a worker thread sends it through
 //ArmorBlitzServerServicesClient.SendServerRequest on a channel of its own and sets the result; the callers poll.
