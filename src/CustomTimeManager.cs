@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Globalization;
 
-//Stands in for the game's missing CustomTimeManager, written from its callers.
 //The game's clock: UTC corrected by the server. Once the server's time is known (LogInUser's answer),
 //GetUTCTime is that time plus the time passed since; before that it is the device's UTC time.
 public class CustomTimeManager {
@@ -44,7 +43,7 @@ public class CustomTimeManager {
     }
 
     //Parses the server's time, yyyy-MM-ddTHH:mm:ss (UTC), as a UTC DateTime.
-    public static DateTime ParseISO1806Time(string rawTime)
+    public static DateTime ParseISO8601Time(string rawTime)
     {
         return DateTime.ParseExact(rawTime.Trim(), new string[] { "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ssK", "yyyy-MM-ddTHH:mm:ss.FFFFFFFK" },
             CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);

@@ -3,7 +3,6 @@ using System.ServiceModel;
 using System.Threading;
 using UnityEngine;
 
-//Stands in for the game's missing WCFServerConnection, written from its callers.
 //The game's own operations on the game server. The server's address comes from a setting (InitializeServerEP).
 //Each operation resets its flag or result at once, then a worker thread sends it through
 //ArmorBlitzServerServicesClient.SendServerRequest on a channel of its own and sets the result; the callers poll.
@@ -110,7 +109,7 @@ public static class WCFServerConnection {
                 string serverTime = client.LogInUser(userEmail, DateTime.UtcNow);
                 client.Close();
 
-                CustomTimeManager.CurInstance.SetServerTime(CustomTimeManager.ParseISO1806Time(serverTime));
+                CustomTimeManager.CurInstance.SetServerTime(CustomTimeManager.ParseISO8601Time(serverTime));
                 UserData.loggedIn = true;
             }
             catch (Exception e)
