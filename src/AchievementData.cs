@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-//Stands in for the game's missing AchievementData, written from its callers.
 //Lifetime achievements in tiers, one per AchieveType (achievementRTD is indexed by (int)AchieveType).
 //An achievement's tiers (requirement, description, reward) are game content; one with no tiers is not shown.
 public class AchievementData {

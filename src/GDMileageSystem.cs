@@ -1,6 +1,5 @@
 using SimpleJSON;
 
-//Stands in for the game's missing GDMileageSystem, written from its callers.
 //Mileage points earned by booster pack pulls, kept in the save file.
 public class GDMileageSystem {
 
