@@ -64,9 +64,9 @@ public class AchievementEventManager : MonoBehaviour
                 else
                     display.rewardCount.gameObject.SetActive(false);
 
-                GDEventTrackerBucket tmpTracker = eventTracker.progressEntries.Find(x => x.conditionID == entry.Value.eventEntries[i].conditionID);
+                GDEventTrackerBucket trackerBucket = eventTracker.progressEntries.Find(x => x.conditionID == entry.Value.eventEntries[i].conditionID);
                 int required = entry.Value.eventEntries[i].incReq;
-                int current = tmpTracker.curValue;
+                int current = trackerBucket.curValue;
                 float percentage = (float)current/(float)required;
                 display.bar.testVal = percentage;
 

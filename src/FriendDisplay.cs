@@ -31,11 +31,11 @@ public class FriendDisplay : MonoBehaviour
 		friendSelection.interactable = false;
 		frWindow = frWindowInput;
 		userName.text = friendRawData.userID;
-        UnitData tmpUnit = UnitDictionary.unitDictionaryRef.get_unit_data(friendRawData.tankID);
-        unitType.sprite = tankTypeSprite[(int)tmpUnit.myData.tankType];
-		unitName.text = tmpUnit.myData.unitName;
-		unitPortrait.sprite = tmpUnit.TankCardSprite;
-		unitRarity.sprite = raritySprite[tmpUnit.myData.rarity - 1];
+        UnitData friendUnit = UnitDictionary.unitDictionaryRef.get_unit_data(friendRawData.tankID);
+        unitType.sprite = tankTypeSprite[(int)friendUnit.myData.tankType];
+		unitName.text = friendUnit.myData.unitName;
+		unitPortrait.sprite = friendUnit.TankCardSprite;
+		unitRarity.sprite = raritySprite[friendUnit.myData.rarity - 1];
         levelDisplay.text = friendRawData.tankLevel.ToString();
         dateStamp.text = friendRawData.lastLoginTime;
 
@@ -47,11 +47,11 @@ public class FriendDisplay : MonoBehaviour
 		frDat = friendRawData;
 		deleteButton.gameObject.SetActive(false);
 		userName.text = friendRawData.userID;
-        UnitData tmpUnit = UnitDictionary.unitDictionaryRef.get_unit_data(friendRawData.tankID);
-        unitType.sprite = tankTypeSprite[(int)tmpUnit.myData.tankType];
-        unitName.text = tmpUnit.myData.unitName;
-        unitPortrait.sprite = tmpUnit.TankCardSprite;
-        unitRarity.sprite = raritySprite[tmpUnit.myData.rarity - 1];
+        UnitData friendUnit = UnitDictionary.unitDictionaryRef.get_unit_data(friendRawData.tankID);
+        unitType.sprite = tankTypeSprite[(int)friendUnit.myData.tankType];
+        unitName.text = friendUnit.myData.unitName;
+        unitPortrait.sprite = friendUnit.TankCardSprite;
+        unitRarity.sprite = raritySprite[friendUnit.myData.rarity - 1];
         levelDisplay.text = friendRawData.tankLevel.ToString();
 		frTankWindow = frTankRentWindowInput;
         loginDisplay.gameObject.SetActive(false);

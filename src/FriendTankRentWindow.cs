@@ -82,11 +82,11 @@ public class FriendTankRentWindow : MonoBehaviour {
         clear_display();
 
         for(int i = 0; i < friendList.Count; i++) {
-            GameObject temp = Instantiate(friendCardPrefab);
-            temp.transform.SetParent(cardPrefabHolder.transform);
+            GameObject friendCard = Instantiate(friendCardPrefab);
+            friendCard.transform.SetParent(cardPrefabHolder.transform);
 
-            temp.GetComponent<FriendDisplay>().initialize_friend_battle_display(friendList[i], this);
-            temp.transform.localScale = new Vector3(1f, 1f, 1f);
+            friendCard.GetComponent<FriendDisplay>().initialize_friend_battle_display(friendList[i], this);
+            friendCard.transform.localScale = new Vector3(1f, 1f, 1f);
         }
 	}
 

@@ -33,28 +33,28 @@ public class GDEventInfo {
 
         for (int i = 0; !string.IsNullOrEmpty(((object)parsedData["achievementEntry"][i]).ToString()); i++)
         {
-            GDEventEntry tempEntry = new GDEventEntry(((object)parsedData["achievementEntry"][i]).ToString());
-            achievementEntry.Add(tempEntry);
-            if (!clearConditionDictionary.ContainsKey(tempEntry.conditionID))
+            GDEventEntry entry = new GDEventEntry(((object)parsedData["achievementEntry"][i]).ToString());
+            achievementEntry.Add(entry);
+            if (!clearConditionDictionary.ContainsKey(entry.conditionID))
             {
-                clearConditionDictionary[tempEntry.conditionID] = new GDEventBucket(tempEntry);
+                clearConditionDictionary[entry.conditionID] = new GDEventBucket(entry);
             }
-            clearConditionDictionary[tempEntry.conditionID].eventEntries.Add(tempEntry);
+            clearConditionDictionary[entry.conditionID].eventEntries.Add(entry);
         }
     }
     public void FillTestData()
     {
         for (int i = 0; i < 5; i++)
         {
-            GDEventEntry tempEntry = new GDEventEntry();
-            tempEntry.conditionID = "incre_test";
-            tempEntry.incReq = 1 + 2*i; // 1 3 5 7 9
-            achievementEntry.Add(tempEntry);
-            if (!clearConditionDictionary.ContainsKey(tempEntry.conditionID))
+            GDEventEntry entry = new GDEventEntry();
+            entry.conditionID = "incre_test";
+            entry.incReq = 1 + 2*i; // 1 3 5 7 9
+            achievementEntry.Add(entry);
+            if (!clearConditionDictionary.ContainsKey(entry.conditionID))
             {
-                clearConditionDictionary[tempEntry.conditionID] = new GDEventBucket(tempEntry);
+                clearConditionDictionary[entry.conditionID] = new GDEventBucket(entry);
             }
-            clearConditionDictionary[tempEntry.conditionID].eventEntries.Add(tempEntry);
+            clearConditionDictionary[entry.conditionID].eventEntries.Add(entry);
         }
     }
     public override string ToString()

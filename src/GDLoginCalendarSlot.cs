@@ -18,8 +18,8 @@ public class GDLoginCalendarSlot : MonoBehaviour {
 
     public void SetClearMostRecent()
     {
-        GameObject temp = Instantiate(clearParticle, clearIcon.transform.position, Quaternion.identity) as GameObject;
-        temp.transform.localScale = new Vector3(1f, 1f, 1f);
+        GameObject particle = Instantiate(clearParticle, clearIcon.transform.position, Quaternion.identity) as GameObject;
+        particle.transform.localScale = new Vector3(1f, 1f, 1f);
 
         SetClearFlag(true);
     }

@@ -56,8 +56,8 @@ public class MailBox : MonoBehaviour {
 
     public void get_all_mail_box() {
         for(int i = mailBoxWindowHolder.transform.childCount - 1; i >= 0; i--) {
-            GameObject temp = mailBoxWindowHolder.transform.GetChild(i).gameObject;
-            temp.GetComponent<MailBoxGiftSlotObj>().auto_collect_mail();
+            GameObject giftSlot = mailBoxWindowHolder.transform.GetChild(i).gameObject;
+            giftSlot.GetComponent<MailBoxGiftSlotObj>().auto_collect_mail();
 		}
 
         AmazonCognitoServices.SavePlayerData(true);
@@ -118,15 +118,15 @@ public class MailBox : MonoBehaviour {
                 if(check_valid_item(UserData.mailBoxData[i].itemContent) || UserData.mailBoxData[i].itemType == 4) {
                     Debug.Log("Mailbox obj created!");
 
-                    GameObject temp = Instantiate(mailBoxGiftSlotObj);
-			        temp.transform.SetParent(mailBoxWindowHolder.transform);
-			        temp.transform.localScale = new Vector3(1f, 1f, 1f);
-			        temp.transform.position = new Vector3(0f, 0f, 0f);
+                    GameObject giftSlot = Instantiate(mailBoxGiftSlotObj);
+			        giftSlot.transform.SetParent(mailBoxWindowHolder.transform);
+			        giftSlot.transform.localScale = new Vector3(1f, 1f, 1f);
+			        giftSlot.transform.position = new Vector3(0f, 0f, 0f);
 
 			        giftIcon.SetActive(true);
 
                     slotDisplayCtr++;
-			        temp.GetComponent<MailBoxGiftSlotObj>().initialize_gift_slot(i, UserData.mailBoxData[i], this);
+			        giftSlot.GetComponent<MailBoxGiftSlotObj>().initialize_gift_slot(i, UserData.mailBoxData[i], this);
                     continue;
 				}
             }

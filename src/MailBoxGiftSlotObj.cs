@@ -21,7 +21,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
 
     MailBox parentWindow;
     int slotCtr;
-    string itemRef;
+    string itemID;
     int itemQuantity;
     MailBoxData dataHolder;
     bool buttonPressed;
@@ -46,7 +46,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
             expDateText.text += inputData.expDate.ToShortDateString() + " " + inputData.expDate.ToShortTimeString();
 		}
 
-        itemRef = inputData.itemContent;
+        itemID = inputData.itemContent;
 
         if (inputData.itemType != 4) {
             UnitData tankRef = UnitDictionary.unitDictionaryRef.get_unit_data(inputData.itemContent);
@@ -104,38 +104,38 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
             Debug.Log("Collecting: " + dataHolder.itemType);
             if (dataHolder.itemType != 4)
             {
-                UnitData tankRef = UnitDictionary.unitDictionaryRef.get_unit_data(itemRef);
-                Item itemRef1 = ItemDictionary.curItemDictionary.find_item_by_ID(itemRef);
+                UnitData tankRef = UnitDictionary.unitDictionaryRef.get_unit_data(itemID);
+                Item itemRef = ItemDictionary.curItemDictionary.find_item_by_ID(itemID);
 
                 if (tankRef != null)
                 {
-                    StartCoroutine(display_tank_window(itemRef, itemQuantity, save));
+                    StartCoroutine(display_tank_window(itemID, itemQuantity, save));
                 }
-                else if (itemRef1 != null)
+                else if (itemRef != null)
                 {
                     UserData.mailBoxData.RemoveAt(slotCtr);
-                    UserData.add_item(UserData.create_new_item(itemRef1));
-                    UIAnimatorQueue.AddToQueue(new UIAnimatorQueue.UIAnimationObject(itemRef1.itemSprite, "New Item!", itemRef1.itemName));
+                    UserData.add_item(UserData.create_new_item(itemRef));
+                    UIAnimatorQueue.AddToQueue(new UIAnimatorQueue.UIAnimationObject(itemRef.itemSprite, "New Item!", itemRef.itemName));
                     remove_reference(false);
                     AmazonCognitoServices.SavePlayerData(true);
                 }
-                else if (itemRef == "OIL")
+                else if (itemID == "OIL")
                 {
                     add_resource(UserData.ResourceType.Oil, itemQuantity, save);
                 }
-                else if (itemRef == "METAL")
+                else if (itemID == "METAL")
                 {
                     add_resource(UserData.ResourceType.Metal, itemQuantity, save);
                 }
-                else if (itemRef == "CURRENCY")
+                else if (itemID == "CURRENCY")
                 {
                     add_resource(UserData.ResourceType.Currency, itemQuantity, save);
                 }
-                else if (itemRef == "CORES")
+                else if (itemID == "CORES")
                 {
                     add_resource(UserData.ResourceType.Cores, itemQuantity, save);
                 }
-                else if (itemRef == "BLUEPRINT")
+                else if (itemID == "BLUEPRINT")
                 {
                     add_resource(UserData.ResourceType.Blueprints, itemQuantity, save);
                 }
@@ -144,7 +144,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
             {
                 if (DropTableNetworkManager.CurInstance != null)
                 {
-                    DropTableNetworkManager.CurInstance.GetItemDrop(itemRef, DelayedDropObtained);
+                    DropTableNetworkManager.CurInstance.GetItemDrop(itemID, DelayedDropObtained);
                 }
                 else
                 {
@@ -195,9 +195,9 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
             else if (rewardType == 1)
             {
                 UserData.mailBoxData.RemoveAt(slotCtr);
-                Item itemRef1 = ItemDictionary.curItemDictionary.find_item_by_ID(rewardID);
-                UserData.add_item(UserData.create_new_item(itemRef1));
-                UIAnimatorQueue.AddToQueue(new UIAnimatorQueue.UIAnimationObject(itemRef1.itemSprite, "New Item!", itemRef1.itemName));
+                Item itemRef = ItemDictionary.curItemDictionary.find_item_by_ID(rewardID);
+                UserData.add_item(UserData.create_new_item(itemRef));
+                UIAnimatorQueue.AddToQueue(new UIAnimatorQueue.UIAnimationObject(itemRef.itemSprite, "New Item!", itemRef.itemName));
                 remove_reference(false);
                 AmazonCognitoServices.SavePlayerData(true);
             }

@@ -61,17 +61,17 @@ public class PVELB_RankDisplay : MonoBehaviour
         {
             for (ctr = 0; ctr < 4; ctr++)
             {
-                GameObject temp = Instantiate(rankSlotPrefab);
-                temp.transform.SetParent(slotHolder.transform);
-                temp.transform.localScale = new Vector3(1f, 1f, 1f);
+                GameObject rankSlot = Instantiate(rankSlotPrefab);
+                rankSlot.transform.SetParent(slotHolder.transform);
+                rankSlot.transform.localScale = new Vector3(1f, 1f, 1f);
 
                 if (ctr < playerData.Count)
                 {
-                    temp.GetComponent<PVELB_RankSlot>().initialize_rank_slot(playerData[ctr]);
+                    rankSlot.GetComponent<PVELB_RankSlot>().initialize_rank_slot(playerData[ctr]);
                 }
                 else
                 {
-                    temp.gameObject.SetActive(false);
+                    rankSlot.gameObject.SetActive(false);
                 }
             }
         }
@@ -79,16 +79,16 @@ public class PVELB_RankDisplay : MonoBehaviour
         {
             for (ctr = 0; ctr < 4; ctr++)
             {
-                GameObject temp = slotHolder.transform.GetChild(ctr).gameObject;
+                GameObject rankSlot = slotHolder.transform.GetChild(ctr).gameObject;
 
                 if (ctr < playerData.Count)
                 {
-                    temp.gameObject.SetActive(true);
-                    temp.GetComponent<PVELB_RankSlot>().initialize_rank_slot(playerData[ctr]);
+                    rankSlot.gameObject.SetActive(true);
+                    rankSlot.GetComponent<PVELB_RankSlot>().initialize_rank_slot(playerData[ctr]);
                 }
                 else
                 {
-                    temp.gameObject.SetActive(false);
+                    rankSlot.gameObject.SetActive(false);
                 }
             }
         }

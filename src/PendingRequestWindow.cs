@@ -16,18 +16,18 @@ public class PendingRequestWindow : MonoBehaviour {
 	}
     
     public void initialize_request_window() {
-		List<FriendWindow.LocalUserFriendData> temp = friendWindow.friendReqList;
-        int tempCount = temp.Count;
+		List<FriendWindow.LocalUserFriendData> requestList = friendWindow.friendReqList;
+        int requestCount = requestList.Count;
         
         delete_existing_window();
         
-        for(int i = 0; i < tempCount; i++) {
+        for(int i = 0; i < requestCount; i++) {
             GameObject fr_req_pend_window = Instantiate(pendingReqWinPrefab);
             fr_req_pend_window.transform.SetParent(displayHolder.transform);
             fr_req_pend_window.transform.localPosition = new Vector3(0f, 0f, 0f);
             fr_req_pend_window.transform.localScale = new Vector3(1, 1, 1);
             fr_req_pend_window.GetComponent<PendingRequestDisplay>().
-            intialize_pending_fr_req_display(temp[i], this, i);
+            intialize_pending_fr_req_display(requestList[i], this, i);
 		}
 	}
 
