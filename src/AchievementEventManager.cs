@@ -67,8 +67,7 @@ public class AchievementEventManager : MonoBehaviour
                 GDEventTrackerBucket trackerBucket = eventTracker.progressEntries.Find(x => x.conditionID == entry.Value.eventEntries[i].conditionID);
                 int required = entry.Value.eventEntries[i].incReq;
                 int current = trackerBucket.curValue;
-                float percentage = (float)current/(float)required;
-                display.bar.testVal = percentage;
+                display.bar.testVal = (float)current/(float)required;
 
                 if (current < required)
                 {

@@ -31,9 +31,9 @@ public class GDEventInfo {
         achievementEntry = new List<GDEventEntry>();
         clearConditionDictionary = new Dictionary<string, GDEventBucket>(); // create evententry container
 
-        for (int i = 0; !string.IsNullOrEmpty(((object)parsedData["achievementEntry"][i]).ToString()); i++)
+        for (int i = 0; !string.IsNullOrEmpty(parsedData["achievementEntry"][i].ToString()); i++)
         {
-            GDEventEntry entry = new GDEventEntry(((object)parsedData["achievementEntry"][i]).ToString());
+            GDEventEntry entry = new GDEventEntry(parsedData["achievementEntry"][i].ToString());
             achievementEntry.Add(entry);
             if (!clearConditionDictionary.ContainsKey(entry.conditionID))
             {
@@ -81,8 +81,7 @@ public class GDEventInfo {
 
     public GDEventTracker CreatePlayerTracker()
     {
-        GDEventTracker playerTracker = new GDEventTracker(this);
-        return playerTracker;
+        return new GDEventTracker(this);
     }
 }
 

@@ -48,7 +48,7 @@ public class GDLoginCalendarManager : MonoBehaviour {
         rewardData.expDate = new System.DateTime(9999, 1, 1);
 
         rewardData.itemContent = data["resultMsg"]["itemReward"]["itemID"].Value;
-        rewardData.itemType = (int)data["resultMsg"]["itemReward"]["itemType"].AsInt;
+        rewardData.itemType = data["resultMsg"]["itemReward"]["itemType"].AsInt;
         rewardData.itemQuantity = get_quantity_value(data).ToString();
 
         MailBox.receive_mail(rewardData, true);
@@ -60,7 +60,7 @@ public class GDLoginCalendarManager : MonoBehaviour {
     {
         int retVal = 1;
 
-        int type = (int)data["resultMsg"]["itemReward"]["itemType"].AsInt;
+        int type = data["resultMsg"]["itemReward"]["itemType"].AsInt;
 
         if (type == (int)GDEventEntry.REWARD_TYPE.DROPTABLE || type == (int)GDEventEntry.REWARD_TYPE.RESOURCE) {
             int minVal = data["resultMsg"]["itemReward"]["minValue"].AsInt;

@@ -18,7 +18,7 @@ public class GDLoginCalendarSlot : MonoBehaviour {
 
     public void SetClearMostRecent()
     {
-        GameObject particle = Instantiate(clearParticle, clearIcon.transform.position, Quaternion.identity) as GameObject;
+        GameObject particle = Instantiate(clearParticle, clearIcon.transform.position, Quaternion.identity);
         particle.transform.localScale = new Vector3(1f, 1f, 1f);
 
         SetClearFlag(true);

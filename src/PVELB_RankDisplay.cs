@@ -33,8 +33,7 @@ public class PVELB_RankDisplay : MonoBehaviour
             yield return null;
         }
 
-        string retData = WCFServerConnection.PVELB_rankRetDat;
-        var jsonDat = JSON.Parse(retData);
+        var jsonDat = JSON.Parse(WCFServerConnection.PVELB_rankRetDat);
 
         List<PVELB_UIController.PVELB_PlayerData> playerData = new List<PVELB_UIController.PVELB_PlayerData>();
 

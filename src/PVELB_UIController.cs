@@ -61,8 +61,7 @@ public class PVELB_UIController : MonoBehaviour
             yield return null;
         }
 
-        string retString = WCFServerConnection.PVELB_retData;
-        var jsonDat = SimpleJSON.JSON.Parse(retString);
+        var jsonDat = SimpleJSON.JSON.Parse(WCFServerConnection.PVELB_retData);
 
         PVELB_PlayerData pData = new PVELB_PlayerData
         {
@@ -86,8 +85,7 @@ public class PVELB_UIController : MonoBehaviour
             yield return null;
         }
 
-        string retString = WCFServerConnection.PVELB_retData;
-        var jsonDat = SimpleJSON.JSON.Parse(retString);
+        var jsonDat = SimpleJSON.JSON.Parse(WCFServerConnection.PVELB_retData);
 
         PVELB_PlayerData pData = new PVELB_PlayerData
         {

@@ -21,7 +21,7 @@ public class PendingRequestDisplay : MonoBehaviour {
         userName.text = frData.userID;
 
         Debug.Log(frData.tankID);
-		smallCardDisplay.initialize_unit_card(UnitDictionary.unitDictionaryRef.get_unit_data(frData.tankID), System.Convert.ToInt32(frData.tankLevel), -2, 0);
+		smallCardDisplay.initialize_unit_card(UnitDictionary.unitDictionaryRef.get_unit_data(frData.tankID), frData.tankLevel, -2, 0);
 
         dateDisplay.text = frData.lastLoginTime;
     }
