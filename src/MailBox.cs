@@ -115,7 +115,7 @@ public class MailBox : MonoBehaviour {
             if(showGift != string.IsNullOrEmpty(UserData.mailBoxData[i].itemContent)) {
                 //Check if it is an exception like OIL, METAL, CURRENCY 
 				//Also check if its a tank data.
-                if(check_valid_item(UserData.mailBoxData[i].itemContent) || UserData.mailBoxData[i].itemType == 4) {
+                if(check_valid_item(UserData.mailBoxData[i].itemContent) || UserData.mailBoxData[i].itemType == (int)GDEventEntry.REWARD_TYPE.DROPTABLE) {
                     Debug.Log("Mailbox obj created!");
 
                     GameObject giftSlot = Instantiate(mailBoxGiftSlotObj);

@@ -48,7 +48,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
 
         itemID = inputData.itemContent;
 
-        if (inputData.itemType != 4) {
+        if (inputData.itemType != (int)GDEventEntry.REWARD_TYPE.DROPTABLE) {
             UnitData tankRef = UnitDictionary.unitDictionaryRef.get_unit_data(inputData.itemContent);
             Item itemRef = ItemDictionary.curItemDictionary.find_item_by_ID(inputData.itemContent);
 
@@ -102,7 +102,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
     public void collect_mail_item(bool save) {
         if(!buttonPressed) { 
             Debug.Log("Collecting: " + dataHolder.itemType);
-            if (dataHolder.itemType != 4)
+            if (dataHolder.itemType != (int)GDEventEntry.REWARD_TYPE.DROPTABLE)
             {
                 UnitData tankRef = UnitDictionary.unitDictionaryRef.get_unit_data(itemID);
                 Item itemRef = ItemDictionary.curItemDictionary.find_item_by_ID(itemID);
@@ -171,7 +171,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
             int maxRange = 0;
             int quantity = 0;
 
-            if (rewardType == 0 || rewardType == 3)
+            if (rewardType == (int)GDEventEntry.REWARD_TYPE.UNIT || rewardType == (int)GDEventEntry.REWARD_TYPE.RESOURCE)
             {
                 minRange = data["resultMsg"]["itemReward"]["minValue"].AsInt;
                 maxRange = data["resultMsg"]["itemReward"]["maxValue"].AsInt;
@@ -187,12 +187,12 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
             }
 
             //Add unit of type determined in objects.
-            if (rewardType == 0)
+            if (rewardType == (int)GDEventEntry.REWARD_TYPE.UNIT)
             {
                 Debug.Log("Adding unit of level " + quantity);
                 StartCoroutine(display_tank_window(rewardID, quantity, true));
             }
-            else if (rewardType == 1)
+            else if (rewardType == (int)GDEventEntry.REWARD_TYPE.ITEM)
             {
                 UserData.mailBoxData.RemoveAt(slotCtr);
                 Item itemRef = ItemDictionary.curItemDictionary.find_item_by_ID(rewardID);
@@ -201,7 +201,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
                 remove_reference(false);
                 AmazonCognitoServices.SavePlayerData(true);
             }
-            else if (rewardType == 3)
+            else if (rewardType == (int)GDEventEntry.REWARD_TYPE.RESOURCE)
             {
                 quantity = minRange;
 
@@ -240,7 +240,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
 
     //This function is only executed when all the mail in the mail box is gathered. 
     public void auto_collect_mail() {
-        if(dataHolder.itemType != 4) {
+        if(dataHolder.itemType != (int)GDEventEntry.REWARD_TYPE.DROPTABLE) {
         	collect_mail_item(false);
 		}
 	}
