@@ -64,11 +64,10 @@ public class AchievementEventManager : MonoBehaviour
                 else
                     display.rewardCount.gameObject.SetActive(false);
 
-                GDEventTrackerBucket tmpTracker = eventTracker.progressEntries.Find(x => x.conditionID == entry.Value.eventEntries[i].conditionID);
+                GDEventTrackerBucket trackerBucket = eventTracker.progressEntries.Find(x => x.conditionID == entry.Value.eventEntries[i].conditionID);
                 int required = entry.Value.eventEntries[i].incReq;
-                int current = tmpTracker.curValue;
-                float percentage = (float)current/(float)required;
-                display.bar.testVal = percentage;
+                int current = trackerBucket.curValue;
+                display.bar.testVal = (float)current/(float)required;
 
                 if (current < required)
                 {

@@ -21,7 +21,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
 
     MailBox parentWindow;
     int slotCtr;
-    string itemRef;
+    string itemID;
     int itemQuantity;
     MailBoxData dataHolder;
     bool buttonPressed;
@@ -46,9 +46,9 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
             expDateText.text += inputData.expDate.ToShortDateString() + " " + inputData.expDate.ToShortTimeString();
 		}
 
-        itemRef = inputData.itemContent;
+        itemID = inputData.itemContent;
 
-        if (inputData.itemType != 4) {
+        if (inputData.itemType != (int)GDEventEntry.REWARD_TYPE.DROPTABLE) {
             UnitData tankRef = UnitDictionary.unitDictionaryRef.get_unit_data(inputData.itemContent);
             Item itemRef = ItemDictionary.curItemDictionary.find_item_by_ID(inputData.itemContent);
 
@@ -102,40 +102,40 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
     public void collect_mail_item(bool save) {
         if(!buttonPressed) { 
             Debug.Log("Collecting: " + dataHolder.itemType);
-            if (dataHolder.itemType != 4)
+            if (dataHolder.itemType != (int)GDEventEntry.REWARD_TYPE.DROPTABLE)
             {
-                UnitData tankRef = UnitDictionary.unitDictionaryRef.get_unit_data(itemRef);
-                Item itemRef1 = ItemDictionary.curItemDictionary.find_item_by_ID(itemRef);
+                UnitData tankRef = UnitDictionary.unitDictionaryRef.get_unit_data(itemID);
+                Item itemRef = ItemDictionary.curItemDictionary.find_item_by_ID(itemID);
 
                 if (tankRef != null)
                 {
-                    StartCoroutine(display_tank_window(itemRef, itemQuantity, save));
+                    StartCoroutine(display_tank_window(itemID, itemQuantity, save));
                 }
-                else if (itemRef1 != null)
+                else if (itemRef != null)
                 {
                     UserData.mailBoxData.RemoveAt(slotCtr);
-                    UserData.add_item(UserData.create_new_item(itemRef1));
-                    UIAnimatorQueue.AddToQueue(new UIAnimatorQueue.UIAnimationObject(itemRef1.itemSprite, "New Item!", itemRef1.itemName));
+                    UserData.add_item(UserData.create_new_item(itemRef));
+                    UIAnimatorQueue.AddToQueue(new UIAnimatorQueue.UIAnimationObject(itemRef.itemSprite, "New Item!", itemRef.itemName));
                     remove_reference(false);
                     AmazonCognitoServices.SavePlayerData(true);
                 }
-                else if (itemRef == "OIL")
+                else if (itemID == "OIL")
                 {
                     add_resource(UserData.ResourceType.Oil, itemQuantity, save);
                 }
-                else if (itemRef == "METAL")
+                else if (itemID == "METAL")
                 {
                     add_resource(UserData.ResourceType.Metal, itemQuantity, save);
                 }
-                else if (itemRef == "CURRENCY")
+                else if (itemID == "CURRENCY")
                 {
                     add_resource(UserData.ResourceType.Currency, itemQuantity, save);
                 }
-                else if (itemRef == "CORES")
+                else if (itemID == "CORES")
                 {
                     add_resource(UserData.ResourceType.Cores, itemQuantity, save);
                 }
-                else if (itemRef == "BLUEPRINT")
+                else if (itemID == "BLUEPRINT")
                 {
                     add_resource(UserData.ResourceType.Blueprints, itemQuantity, save);
                 }
@@ -144,7 +144,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
             {
                 if (DropTableNetworkManager.CurInstance != null)
                 {
-                    DropTableNetworkManager.CurInstance.GetItemDrop(itemRef, DelayedDropObtained);
+                    DropTableNetworkManager.CurInstance.GetItemDrop(itemID, DelayedDropObtained);
                 }
                 else
                 {
@@ -171,7 +171,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
             int maxRange = 0;
             int quantity = 0;
 
-            if (rewardType == 0 || rewardType == 3)
+            if (rewardType == (int)GDEventEntry.REWARD_TYPE.UNIT || rewardType == (int)GDEventEntry.REWARD_TYPE.RESOURCE)
             {
                 minRange = data["resultMsg"]["itemReward"]["minValue"].AsInt;
                 maxRange = data["resultMsg"]["itemReward"]["maxValue"].AsInt;
@@ -187,21 +187,21 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
             }
 
             //Add unit of type determined in objects.
-            if (rewardType == 0)
+            if (rewardType == (int)GDEventEntry.REWARD_TYPE.UNIT)
             {
                 Debug.Log("Adding unit of level " + quantity);
                 StartCoroutine(display_tank_window(rewardID, quantity, true));
             }
-            else if (rewardType == 1)
+            else if (rewardType == (int)GDEventEntry.REWARD_TYPE.ITEM)
             {
                 UserData.mailBoxData.RemoveAt(slotCtr);
-                Item itemRef1 = ItemDictionary.curItemDictionary.find_item_by_ID(rewardID);
-                UserData.add_item(UserData.create_new_item(itemRef1));
-                UIAnimatorQueue.AddToQueue(new UIAnimatorQueue.UIAnimationObject(itemRef1.itemSprite, "New Item!", itemRef1.itemName));
+                Item itemRef = ItemDictionary.curItemDictionary.find_item_by_ID(rewardID);
+                UserData.add_item(UserData.create_new_item(itemRef));
+                UIAnimatorQueue.AddToQueue(new UIAnimatorQueue.UIAnimationObject(itemRef.itemSprite, "New Item!", itemRef.itemName));
                 remove_reference(false);
                 AmazonCognitoServices.SavePlayerData(true);
             }
-            else if (rewardType == 3)
+            else if (rewardType == (int)GDEventEntry.REWARD_TYPE.RESOURCE)
             {
                 quantity = minRange;
 
@@ -240,7 +240,7 @@ public class MailBoxGiftSlotObj : MonoBehaviour {
 
     //This function is only executed when all the mail in the mail box is gathered. 
     public void auto_collect_mail() {
-        if(dataHolder.itemType != 4) {
+        if(dataHolder.itemType != (int)GDEventEntry.REWARD_TYPE.DROPTABLE) {
         	collect_mail_item(false);
 		}
 	}
