@@ -284,10 +284,10 @@ public class ConstructionSlot : MonoBehaviour
 	//finish construction
 	public void finish_construction()
 	{
-		UserData.FactoryConstState tmp = UserData.factorySlots[mySlotCtr];
-		tmp.endTime = CustomTimer.convert_to_my_structure(CustomTimeManager.CurInstance.GetUTCTime());
-		tmp.slotState = SlotState.COMPLETE;
-		UserData.factorySlots[mySlotCtr] = tmp;
+		UserData.FactoryConstState slot = UserData.factorySlots[mySlotCtr];
+		slot.endTime = CustomTimer.convert_to_my_structure(CustomTimeManager.CurInstance.GetUTCTime());
+		slot.slotState = SlotState.COMPLETE;
+		UserData.factorySlots[mySlotCtr] = slot;
 		initialize_slot(UserData.factorySlots[mySlotCtr], mySlotCtr);
 		UnitData tmpUnit = UnitDictionary.unitDictionaryRef.get_unit_data(UserData.factorySlots[mySlotCtr].droppedTank);
 		ArmorBlitzAnalytics.send_custom_event_analytics("CoreSpendEvent", "construction_skip_event", "tier " + tmpUnit.myData.rarity);
@@ -308,12 +308,12 @@ public class ConstructionSlot : MonoBehaviour
 	public void reduce_timer_val(int hour)
 	{
 		//Change timer
-		DateTime tmpSysDT = myTimer.SystemTimeEnd - new TimeSpan(hour, 0, 0);
-		myTimer = new CustomTimer(myTimer.SystemTimeStart, tmpSysDT);
-		UserData.FactoryConstState tmp = UserData.factorySlots[mySlotCtr];
-		tmp.endTime = CustomTimer.convert_to_my_structure(tmpSysDT);
-		tmp.adAvailableTime = CustomTimer.convert_to_my_structure(CustomTimeManager.CurInstance.GetUTCTime() + new TimeSpan(GameData.AD_CD_Time, 0, 0));
-		UserData.factorySlots[mySlotCtr] = tmp;
+		DateTime newEndTime = myTimer.SystemTimeEnd - new TimeSpan(hour, 0, 0);
+		myTimer = new CustomTimer(myTimer.SystemTimeStart, newEndTime);
+		UserData.FactoryConstState slot = UserData.factorySlots[mySlotCtr];
+		slot.endTime = CustomTimer.convert_to_my_structure(newEndTime);
+		slot.adAvailableTime = CustomTimer.convert_to_my_structure(CustomTimeManager.CurInstance.GetUTCTime() + new TimeSpan(GameData.AD_CD_Time, 0, 0));
+		UserData.factorySlots[mySlotCtr] = slot;
 		myState = UserData.factorySlots[mySlotCtr];
 		
 		initialize_slot(myState, mySlotCtr);
@@ -342,8 +342,8 @@ public class ConstructionSlot : MonoBehaviour
 			if (!adBUttonPopup.interactable)
 			{
 				adPopupText.SetActive(true);
-				TimeSpan tmpTimeSpan = CustomTimer.convert_to_system_struct(myState.adAvailableTime) - CustomTimeManager.CurInstance.GetUTCTime();
-				adPopupText.GetComponent<TMPro.TextMeshProUGUI>().text = tmpTimeSpan.Hours.ToString() + "h" + tmpTimeSpan.Minutes.ToString() + "m" + tmpTimeSpan.Seconds + "s";
+				TimeSpan adWaitLeft = CustomTimer.convert_to_system_struct(myState.adAvailableTime) - CustomTimeManager.CurInstance.GetUTCTime();
+				adPopupText.GetComponent<TMPro.TextMeshProUGUI>().text = adWaitLeft.Hours.ToString() + "h" + adWaitLeft.Minutes.ToString() + "m" + adWaitLeft.Seconds + "s";
 			}
 			else
 			{

@@ -181,17 +181,17 @@ public class ConstructionWindow : MonoBehaviour
 
 		for (int i = 0; i < UserData.factorySlots.Count; ++i)
 		{
-			UserData.FactoryConstState tmp = UserData.factorySlots[i];
+			UserData.FactoryConstState slot = UserData.factorySlots[i];
 			if (i < unlockedSlotCount)
 			{
-				tmp.slotState = ConstructionSlot.SlotState.NOTUSED;
+				slot.slotState = ConstructionSlot.SlotState.NOTUSED;
 			}
 			else
 			{
-				tmp.slotState = ConstructionSlot.SlotState.LOCKED;
+				slot.slotState = ConstructionSlot.SlotState.LOCKED;
 			}
 
-			UserData.factorySlots[i] = tmp;
+			UserData.factorySlots[i] = slot;
 		}
     }
 }

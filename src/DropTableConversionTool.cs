@@ -9,12 +9,12 @@ public class DropTableConversionTool : MonoBehaviour {
 
     public Object[] update_all_drop_table()
     {
-        Object[] obj = Resources.LoadAll<Object>("DropTable");
-        for(int no = 0; no < obj.Length; no++)
+        Object[] dropTableObjects = Resources.LoadAll<Object>("DropTable");
+        for(int counter = 0; counter < dropTableObjects.Length; counter++)
         {
-            CombatDrop combatdrop = ((GameObject)obj[no]).GetComponent<CombatDrop>();
+            CombatDrop combatdrop = ((GameObject)dropTableObjects[counter]).GetComponent<CombatDrop>();
             update_drop_table(ref combatdrop);
         }
-        return obj;
+        return dropTableObjects;
     }
 }

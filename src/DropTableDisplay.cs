@@ -19,11 +19,11 @@ public class DropTableDisplay : MonoBehaviour
         {
             for (int k = dropTable.dropList.Count, i = 0; i < k; i++)
             {
-                var improvedDefence = Instantiate(displayItemPrefab);
-                improvedDefence.gameObject.transform.SetParent(parentGrid.transform);
-                improvedDefence.gameObject.transform.localScale = new Vector3(1, 1, 1);
+                var rateRow = Instantiate(displayItemPrefab);
+                rateRow.gameObject.transform.SetParent(parentGrid.transform);
+                rateRow.gameObject.transform.localScale = new Vector3(1, 1, 1);
 
-                improvedDefence.initialize_entry("<b><size=22><align=center>" + dropTable.dropList[i].dropChance.ToString() + "% Drop Rate</align></size></b>");
+                rateRow.initialize_entry("<b><size=22><align=center>" + dropTable.dropList[i].dropChance.ToString() + "% Drop Rate</align></size></b>");
 
 
                 for (int j = dropTable.dropList[i].listOfDrops.Count, inner = 0; inner < j; inner++)
@@ -32,9 +32,9 @@ public class DropTableDisplay : MonoBehaviour
                     {
                         var tankData = UnitDictionary.unitDictionaryRef.get_quick_info(dropTable.dropList[i].listOfDrops[inner]);
 
-                        var newCost = Instantiate(displayItemPrefab);
-                        newCost.gameObject.transform.SetParent(parentGrid.transform);
-                        newCost.gameObject.transform.localScale = new Vector3(1, 1, 1);
+                        var tankRow = Instantiate(displayItemPrefab);
+                        tankRow.gameObject.transform.SetParent(parentGrid.transform);
+                        tankRow.gameObject.transform.localScale = new Vector3(1, 1, 1);
                         int type = -1;
 
                         if (UserData.CheckTankObtained(dropTable.dropList[i].listOfDrops[inner]))
@@ -42,7 +42,7 @@ public class DropTableDisplay : MonoBehaviour
                             type = (int)tankData.tankType;
                         }
 
-                        newCost.initialize_entry(tankData.normalName + ", " + tankData.unitName, tankData.rarity - 1, type);
+                        tankRow.initialize_entry(tankData.normalName + ", " + tankData.unitName, tankData.rarity - 1, type);
                     }
                 }
                 var newRow = Instantiate(displayItemPrefab);
