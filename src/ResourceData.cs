@@ -42,12 +42,12 @@ public class ResourceData : MonoBehaviour {
 	private float update_resource_count(DateTime timeRef) {
 
 		//fill duration
-		TimeSpan hourTimeSpan = new TimeSpan(8, 0, 0);
+		TimeSpan fillDuration = new TimeSpan(8, 0, 0);
 
 
-		TimeSpan timeRemaining = CustomTimeManager.CurInstance.GetUTCTime() - timeRef;
+		TimeSpan timeElapsed = CustomTimeManager.CurInstance.GetUTCTime() - timeRef;
 
-		float resource = ((1f) * (float) timeRemaining.TotalSeconds)/((float) hourTimeSpan.TotalSeconds); //captures resource per second collected and multiplies it by the time spent
+		float resource = ((1f) * (float) timeElapsed.TotalSeconds)/((float) fillDuration.TotalSeconds); //captures resource per second collected and multiplies it by the time spent
 
 		return resource;
 
@@ -179,18 +179,18 @@ public class ResourceData : MonoBehaviour {
 			myTileGains.startTime = timeTracker.TimeStart;
 			myTileGains.endTime = timeTracker.TimeEnd;
 
-			int deltaResource = 0;
+			int overflow = 0;
 
 			if (myResourceType == ResourceType.OIL) {
 
 
 
-				deltaResource = UserData.add_resource(UserData.ResourceType.Oil, resourceCount, false); //Overflow amount
+				overflow = UserData.add_resource(UserData.ResourceType.Oil, resourceCount, false); //Overflow amount
 
-				int overFlow = resourceCount - deltaResource;
+				int collected = resourceCount - overflow;
 
 				//Custom Timer, for specific rewards
-				float overFlowRatio = (float) deltaResource / (float) GameData.MAX_OIL_WELL_STORAGE;
+				float overFlowRatio = (float) overflow / (float) GameData.MAX_OIL_WELL_STORAGE;
 				float overFlowTime = overFlowRatio * 8f * 60f * 60f;
 
 
@@ -203,21 +203,21 @@ public class ResourceData : MonoBehaviour {
 
 				Debug.Log("Resource ratio: " + overFlowRatio);
 
-				if (overFlow > 0) {
+				if (collected > 0) {
 
-					spawn_res_particles(overFlow, oilResParticle);
+					spawn_res_particles(collected, oilResParticle);
 
 				}
 
 
 			} else if (myResourceType == ResourceType.METAL) {
 
-				deltaResource = UserData.add_resource(UserData.ResourceType.Metal, resourceCount, false);
-				int overFlow = resourceCount - deltaResource;
+				overflow = UserData.add_resource(UserData.ResourceType.Metal, resourceCount, false);
+				int collected = resourceCount - overflow;
 
 
 				//Custom Timer, for specific rewards
-				float overFlowRatio = (float) deltaResource / (float) GameData.MAX_METAL_WELL_STORAGE;
+				float overFlowRatio = (float) overflow / (float) GameData.MAX_METAL_WELL_STORAGE;
 				float overFlowTime = overFlowRatio * 8f * 60f * 60f;
 
 
@@ -231,9 +231,9 @@ public class ResourceData : MonoBehaviour {
 				Debug.Log("Resource ratio: " + overFlowRatio);
 
 
-				if (overFlow > 0) {
+				if (collected > 0) {
 
-					spawn_res_particles(overFlow, metalResParticle);
+					spawn_res_particles(collected, metalResParticle);
 
 				}
 					
@@ -242,11 +242,11 @@ public class ResourceData : MonoBehaviour {
 
 			} else if (myResourceType == ResourceType.CURRENCY) {
 
-				deltaResource = UserData.add_resource(UserData.ResourceType.Currency, resourceCount, false);
-				int overFlow = resourceCount - deltaResource;
+				overflow = UserData.add_resource(UserData.ResourceType.Currency, resourceCount, false);
+				int collected = resourceCount - overflow;
 
 				//Custom Timer, for specific rewards
-				float overFlowRatio = (float) deltaResource / (float) GameData.MAX_CURRENCY_WELL_STORAGE;
+				float overFlowRatio = (float) overflow / (float) GameData.MAX_CURRENCY_WELL_STORAGE;
 				float overFlowTime = overFlowRatio * 8f * 60f * 60f;
 
 
@@ -259,9 +259,9 @@ public class ResourceData : MonoBehaviour {
 
 				Debug.Log("Resource ratio: " + overFlowRatio);
 
-				if (overFlow > 0) {
+				if (collected > 0) {
 					
-					spawn_res_particles(overFlow, curResParticle);
+					spawn_res_particles(collected, curResParticle);
 
 				}
 
