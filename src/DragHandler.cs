@@ -45,7 +45,7 @@ public class DragHandler : MonoBehaviour {
 
 	public void update_CD_bar()
 	{
-		float resourceRatio = (float)playerLogic.ResourceAcc / (float)cardCost;
+		float resourceRatio = playerLogic.ResourceAcc / (float)cardCost;
 
 		if (resourceRatio >= 1) {
 			resourceRatio = 1;
@@ -171,7 +171,7 @@ public class DragHandler : MonoBehaviour {
 
 	public void cancel_drag_drop()
 	{
-		transform.localScale = new Vector3 (1.4f, 1.4f, 1);
+		transform.localScale = originalScale;
 		dragProcessActive = false;
 		successfulClick = false;
 		dropValid = false;

@@ -47,9 +47,8 @@ public class ResourceData : MonoBehaviour {
 
 		TimeSpan timeElapsed = CustomTimeManager.CurInstance.GetUTCTime() - timeRef;
 
-		float resource = ((1f) * (float) timeElapsed.TotalSeconds)/((float) fillDuration.TotalSeconds); //captures resource per second collected and multiplies it by the time spent
+		return ((1f) * (float) timeElapsed.TotalSeconds)/((float) fillDuration.TotalSeconds); //captures resource per second collected and multiplies it by the time spent
 
-		return resource;
 
 	}
 
@@ -289,7 +288,7 @@ public class ResourceData : MonoBehaviour {
 
 	void spawn_res_particles(int amount, GameObject particle) {
 
-		GameObject resParticle = (GameObject) Instantiate(particle, this.transform.position, Quaternion.identity);
+		GameObject resParticle = Instantiate(particle, this.transform.position, Quaternion.identity);
 		resParticle.transform.SetParent(this.transform);
 		resParticle.transform.localPosition = new Vector3(0, 0, 0);
 
