@@ -47,12 +47,12 @@ public class BaseGeneral : CharacterBaseBehavior
         }
         else
         {
-            BaseUnitStat.UnitStats levNum = unitStat.get_scale_stat(50);
-            BaseUnitStat.UnitStats levNumMinus1 = unitStat.get_scale_stat(49);
+            BaseUnitStat.UnitStats level50Stat = unitStat.get_scale_stat(50);
+            BaseUnitStat.UnitStats level49Stat = unitStat.get_scale_stat(49);
             int curLevelDifference = level - 50;
-            combatData.hp = levNum.hp + ((levNum.hp - levNumMinus1.hp) * curLevelDifference);
-            combatData.armor = levNum.armor + ((levNum.armor - levNumMinus1.armor) * curLevelDifference);
-            combatData.damage = levNum.damage + ((levNum.damage - levNumMinus1.damage) * curLevelDifference);
+            combatData.hp = level50Stat.hp + ((level50Stat.hp - level49Stat.hp) * curLevelDifference);
+            combatData.armor = level50Stat.armor + ((level50Stat.armor - level49Stat.armor) * curLevelDifference);
+            combatData.damage = level50Stat.damage + ((level50Stat.damage - level49Stat.damage) * curLevelDifference);
         }
         combatData.maxHp = combatData.hp;
 
