@@ -24,18 +24,18 @@ public class MoveToGeneral : BehaviorNode {
             return true;
         }
 
-        Vector3 targetPosition = generalPos - baseCharacter.transform.position;
-        Quaternion rotation = Quaternion.LookRotation(targetPosition.normalized);
+        Vector3 directionToGeneral = generalPos - baseCharacter.transform.position;
+        Quaternion rotation = Quaternion.LookRotation(directionToGeneral.normalized);
 
         float rotTurnSpd = baseCharacter.combatData.turnSpeed * Time.deltaTime; //turnSpeed is in degrees/second actually, so we need to adjust.
 
-        float turnSpeed = 1f;
+        float turnFraction = 1f;
         if (angleToGeneral != 0)
-            turnSpeed = 1f * rotTurnSpd / angleToGeneral;
-        if (turnSpeed > 1f)
-            turnSpeed = 1f;
+            turnFraction = 1f * rotTurnSpd / angleToGeneral;
+        if (turnFraction > 1f)
+            turnFraction = 1f;
 
-        baseCharacter.transform.rotation = Quaternion.Slerp(baseCharacter.transform.rotation, rotation, turnSpeed);
+        baseCharacter.transform.rotation = Quaternion.Slerp(baseCharacter.transform.rotation, rotation, turnFraction);
         return false;
     }
     
